@@ -5,8 +5,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Resources;
 using System.Windows.Media.Effects;
-using Excel = Microsoft.Office.Interop.Excel;
-using office = Microsoft.Office.Core;
 using System.Runtime.InteropServices.ComTypes;
 using Microsoft.Win32;
 using ZedGraph;
@@ -22,15 +20,6 @@ namespace EvlaRel
 
         #region ParamStructureDef(list)
 
-        /// <summary>
-        /// This is the shared config struct that all handlers read for restores and write for new
-        /// values.
-        /// </summary>
-        public ParamStructureDef m_sMotorParamCfg
-        {
-            get { return q; }
-            set { q = value; }
-        }
 
      
 

@@ -805,7 +805,7 @@ namespace EvlaRel
             int cnt = 0;
             for (cnt = 0; cnt < 3; cnt++)
             {
-                iRet = DllDebuggerAPI.DLL_GPLB32DownloaderGetNandID(szDevSN, wLength, out sReadInfo, (uint)InforType);
+                iRet = DllDebuggerAPI.DLL_GPLB32DownloaderGetNandID(szDevSN, wLength, ref sReadInfo, (uint)InforType);
 
                 iRet = GetCommStatus();
                 if (0 != iRet)

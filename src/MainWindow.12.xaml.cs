@@ -3,7 +3,6 @@ using System.Windows;
 using System.Xml.Serialization;
 using System.Threading;
 
-using Excel = Microsoft.Office.Interop.Excel;
 using NPOI.HSSF.UserModel;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using ZedGraph;
 using Microsoft.Win32;
 using System.Threading;
-using Microsoft.Office.Interop;
 using System.Diagnostics;
 
 namespace EvlaRel

@@ -415,12 +415,6 @@ namespace EvlaRel
             }
         }//end of CompleteWork.
 
-        //配置脚本文件对象
-        private FileScriptParser commonConfigSetting
-        {
-            get { return p; }
-            set { p = value; }
-        }
         #endregion
 
         #region 菜单和工具栏      

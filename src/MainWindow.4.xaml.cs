@@ -13,8 +13,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using System.IO;
 
-using SelsaZa;
-using FormsAndCtrls2005;
 using EvlaRel.Properties;
 
 using System.Threading;

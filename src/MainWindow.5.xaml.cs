@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Emm20204023;
 using Microsoft;
-using Excel = Microsoft.Office.Interop.Excel;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using NpoiExcelUtil;
-using EmotionUsbHid;
 using System.Windows.Threading;
 using ZedGraph;
 using System.Windows.Markup;
@@ -21,20 +17,8 @@ namespace EvlaRel
     public partial class MainWindow : Window
     {
 
-        public string FOLDER_ICON = "Resources/folder_closed_s.png";
-
-        public string TAG_ICON = "Resources/cloud.png";
-
         public ParamStructureDef m_sMotorParamCfg { get; set; }
-        private byte m_byTabIndex = 0;
         #region//treeview+tabcontrolview/
-        private float m_fMotorSpeedBase = 0;
-        private float m_fMotorVoltageBase = 0;
-        private float m_fMotorCurrentBase = 0;
-
-        private float m_fHW_RSHUNT = 0;
-        private float m_fHW_AMPGAIN = 0;
-        private float m_fHW_ADC_REF = 0;
 
         private void ShowContent()
         {

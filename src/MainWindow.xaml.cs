@@ -18,7 +18,6 @@ using System.Windows.Forms;
 using System.Data;
 using System.Data.OleDb;
 using System.Runtime.Serialization.Formatters.Binary;
-using Microsoft.Office.Interop.Excel;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 

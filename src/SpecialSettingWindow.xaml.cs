@@ -1,4 +1,3 @@
-using BitConvert;
 using EvlaRel;
 using System;
 using System.Windows;

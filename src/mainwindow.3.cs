@@ -16,31 +16,6 @@ namespace EvlaRel
 {
     public partial class MainWindow : Window
     {
-        /// <summary>
-        /// The one shared controller: it is the window's DataContext, and both pages built in the
-        /// constructor receive this same instance, so the pages and the window always see the same
-        /// state.
-        /// </summary>
-        mControls mctrl;
-        public MainWindow()
-        {
-            // The controls are built and their handlers attached here, before mControls is handed
-            // the window. Any constructor work that touches a control must come after this call.
-            InitializeComponent();
-
-            mctrl = new mControls(this);
-            // The DataContext is set on the window, so any binding with no source of its own
-            // inside the window resolves against mctrl.
-            DataContext = mctrl;
-
-            // frame1 shares column 1 with grid1. grid1 is added after it, so grid1 draws on top of
-            // this page.
-            frame1.Content = new Page1(mctrl);
-            // This page sits on the third tab next to the older on/off test group, and shares its
-            // controller with it.
-            myOnOffCtnCtrl.Content = new PageOnOff(mctrl);
-        }
-
         #region layout
         //menu and status
         MenuItem menuOpen = new MenuItem();

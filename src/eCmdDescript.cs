@@ -1,0 +1,7 @@
+namespace EvlaRel
+{
+    public enum eCmdDescript
+    {
+        eRead = 0x13,
+    }
+}
