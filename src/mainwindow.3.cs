@@ -437,6 +437,209 @@ namespace EvlaRel
             MenuItem menuLoadDefaultCfg = new MenuItem();
             MenuItem menuDebug = new MenuItem();
             MenuItem menuStop = new MenuItem();
+
+            //captions: menu
+            menuOpen.Header = "Open";
+            menuSave.Header = "Save";
+            menuLoadDefaultCfg.Header = "Load Default";
+            menuDebug.Header = "Debug";
+            menuStop.Header = "Stop";
+            menuAbout.Header = "About";
+
+            //captions: header row and id settings; the on/off test compares btn_OnOffTest with "Test"
+            checkBox_SimulateComm.Content = "Simulate Comm";
+            btnRead.Content = "Read";
+            btnDebug.Content = "Debug";
+            btnStartBw.Content = "Stop";
+            groupBox1.Header = "ID Setting";
+            label44.Content = "UID1";
+            label45.Content = "I2C Addr / Chip ID";
+            btn_ReadID.Content = "Read ID";
+            btn_WriteID.Content = "Write ID";
+            btn_OnOffTest.Content = "Test";
+
+            //captions: tab 1; the min/max run limits start as in speed control, the default mode
+            tabItem1.Header = "Setting1";
+            groupBox_mortorHwParam.Header = "Motor & Hardware";
+            label_JiDuiShu.Content = "Pole Pairs";
+            label_DianZu.Content = "Phase Resistance";
+            label_DianGan.Content = "Phase Inductance";
+            label_FanDianDongShi.Content = "Back EMF (Ke)";
+            label_CaiYandDianZu.Content = "Shunt Resistance";
+            label_FanDaBeiShu.Content = "Amp Gain";
+            groupBox_FOCParamerters.Header = "FOC Parameter";
+            label_FreqBase.Content = "Freq Base";
+            label_SVPWM.Content = "SVPWM";
+            label_DeadTimeEn.Content = "Dead Time En";
+            label_EBWMode.Content = "EBW Mode";
+            label_EBw.Content = "EBW";
+            label_EKNum.Content = "EK Num";
+            label_ATOBw.Content = "ATO BW";
+            label_SPDBw.Content = "SPD BW";
+            label_LeadAngleSet.Content = "Lead Angle";
+            label_Hz.Content = "Sample Time";
+            label65.Content = "Speed Base";
+            groupBox_AligneCfg.Header = "RPD & Align";
+            label3.Content = "Align En";
+            label4.Content = "Align Time";
+            label5.Content = "Align Duty";
+            label36.Content = "IPD En";
+            label37.Content = "IPD Current";
+            label66.Content = "IPD Test En";
+            label67.Content = "IPD Align Angle";
+            label75.Content = "deg";
+            groupBox_StartConfig.Header = "Startup";
+            label_StartupCurrent.Content = "Startup Current";
+            label_FocEfreqAccx.Content = "Efreq Acc";
+            label_FocDfreqMinx.Content = "Efreq Min";
+            label_FocEfreqHold.Content = "Efreq Hold";
+            label_CloSpeed.Content = "Close Loop Speed";
+            label_StartDuty.Content = "Start Duty";
+            label_StartDutyInc.Content = "Start Duty Inc";
+            groupBox_RunConfig.Header = "Run";
+            label_ControlMode.Content = "Control Mode";
+            label_DQKP.Content = "DQ Kp";
+            label_DQKI.Content = "DQ Ki";
+            label_RampInc.Content = "Ramp Inc";
+            label_Wkp.Content = "W Kp";
+            label_Wki.Content = "W Ki";
+            label_WoutMax.Content = "Wout Max";
+            label_MinSpeed.Content = "MinSpeed";
+            label_MaxSpeed.Content = "MaxSpeed";
+            label_LimitSpeed.Content = "LimitSpeed";
+            label_MinSpeed_rpmUnit.Content = "rpm/min";
+            label_MaxSpeed_rpmUnit.Content = "rpm/min";
+            label_LimitSpeed_rpmUnit.Content = "rpm/min";
+
+            //captions: tab 2
+            tabItem2.Header = "Setting2";
+            groupBox_ShunniWindConfig.Header = "RSD";
+            label_ISDEn.Content = "ISD En";
+            label_ISDBrakeEn.Content = "ISD Brake En";
+            label_ISDBrakeMode.Content = "ISD Brake Mode";
+            label_ISDStaTime.Content = "ISD Sta Time";
+            label_RevBrakeSpeed.Content = "Rev Brake Speed";
+            label_BrakeTime.Content = "Brake Time";
+            groupBox_ProtectConfig.Header = "Protection";
+            label_ProtectLock0.Content = "Protect Lock 0";
+            label_ProtectLock1.Content = "Protect Lock 1";
+            label_ProtectLock2.Content = "Protect Lock 2";
+            label8.Content = "Protect Lock 3";
+            label_LossPahaseEn.Content = "Loss Phase En";
+            label_LocdSetMode.Content = "Lock Set Mode";
+            label_LockFlux.Content = "Lock Flux";
+            label_LockMinSpeed.Content = "Lock Min Speed";
+            label_LockMaxSpeed.Content = "Lock Max Speed";
+            label_LPLowCur.Content = "LP Low Current";
+            label_LPNorhCur.Content = "LP Norh Current";
+            label11.Content = "rpm/min";
+            label12.Content = "rpm/min";
+            label14.Content = "A";
+            label15.Content = "A";
+            label_FaultRestoreEn.Content = "Fault Restore Times";
+            label69.Content = "Voltage Recovery";
+            groupBox_OtherConfig.Header = "Others";
+            label_SpdCtrlMD.Content = "Speed Ctrl Mode";
+            label_PwmOffMode.Content = "PWM Off Mode";
+            label_FGRD.Content = "FG RD";
+            label_FGSet.Content = "FG Set";
+            label_FGMul.Content = "FG Mul";
+            label_PwmOffThr.Content = "PWM Off Threshold";
+            label_PwmOffThrUnit.Content = "%";
+            label19.Content = "FG Div";
+            label21.Content = "PWM On Max";
+            label22.Content = "PWM Rev En";
+            label20.Content = "Lock Coeff";
+            groupBox_CtrlConfig.Header = "Chip Setting";
+            label39.Content = "Pull-up En";
+            label70.Content = "Sleep En";
+
+            //captions: tab 3; lblMessage starts as the idle motor state, EnumDevice reads it in the constructor
+            tabItem3.Header = "Display";
+            groupBox4.Header = "Motor Control";
+            label_MotorStatus.Content = "Motor Status";
+            lblMessage.Content = "IDLE";
+            label41.Content = "%";
+            label_TargetSpeed.Content = "Running Speed";
+            label7.Content = "rpm/min";
+            label71.Content = "SPI Debug";
+            label72.Content = "Motor Dir";
+            label73.Content = "FOC Debug 1/2";
+            label74.Content = "FOC Debug 3/4";
+            groupBox5.Header = "Faults";
+            label_FaultStatus.Content = "Fault Status";
+            label9.Content = "Stall";
+            label10.Content = "Phase Loss";
+            label13.Content = "Under Voltage";
+            label16.Content = "Over Voltage";
+            label17.Content = "Over Temp";
+            label18.Content = "Over Current";
+            groupBox7.Header = "Status Registers";
+            label6.Content = "UDC";
+            label49.Content = "IPD Position";
+            label50.Content = "WOUT";
+            label51.Content = "UQ";
+            label52.Content = "UD";
+            label53.Content = "IA Max";
+            label54.Content = "IB Max";
+            label55.Content = "IC Max";
+            label56.Content = "IA ARef";
+            label57.Content = "IB ARef";
+            label58.Content = "IC ARef";
+            label59.Content = "Flux";
+            label60.Content = "PWM Real";
+            label61.Content = "IQ FDB";
+            label62.Content = "IPD I1";
+            label63.Content = "IPD I2";
+            groupBox2.Header = "On/Off Test";
+            checkBox_EnOnOffTest.Content = "Enable On/Off Test";
+            label30.Content = "Start Duty";
+            label31.Content = "Stop Duty";
+            label32.Content = "Start Time";
+            label33.Content = "Stop Time";
+            label34.Content = "Total Count";
+            label35.Content = "Done Count";
+            label38.Content = "Fail Count";
+            label40.Content = "%";
+            label42.Content = "%";
+            label43.Content = "s";
+            label46.Content = "s";
+            checkBox_EnNewOnOffTest.Content = "Enable New On/Off Test";
+            checkBox_EnOnOff_Page4.Content = "Enable On/Off Test (Chart)";
+            btn_OnOffFileBrowse.Content = "Browse...";
+
+            //captions: tab 4; the CRC and address labels start as the zero values the code writes
+            tabItem4.Header = "Download";
+            btn_Generate.Content = "Generate";
+            btn_WriteEfuse.Content = "Write Efuse";
+            btn_Verify.Content = "Verify";
+            btn_Open.Content = "Open";
+            label76.Content = "Code File";
+            label_SrcCrc.Content = "0x0000";
+            label_TargetCrc.Content = "0x0000";
+            label_VerifyStatus.Content = "";
+            checkBox_EnableWritingMode.Content = "Enable Writing Mode";
+            label23.Content = "Total";
+            label24.Content = "Passed";
+            label25.Content = "Failed";
+            label26.Content = "Bin I2C Addr";
+            label_Bin_I2CAddr.Content = "0x00";
+            btnDownload.Content = "Download";
+
+            //lamps: the debug storyboards find flagEllipse and StatusLed by name in the window's name scope
+            flagEllipse.Name = "flagEllipse";
+            StatusLed.Name = "StatusLed";
+            NameScope.SetNameScope(this, new NameScope());
+            RegisterName(flagEllipse.Name, flagEllipse);
+            RegisterName(StatusLed.Name, StatusLed);
+            foreach (Ellipse lamp in new Ellipse[] { flagEllipse, StatusLed, ellipse_DuZhan, ellipse_LossPhase,
+                ellipse_UnderVoltage, ellipse_OverVoltage, ellipse_OverTemp, ellipse_OverCurrent, ellipse_Verify })
+            {
+                lamp.Width = 12;
+                lamp.Height = 12;
+                lamp.Fill = System.Windows.Media.Brushes.LightGray;
+            }
+
             Menu menu = new Menu();
             menu.Items.Add(menuOpen);
             menu.Items.Add(menuSave);
@@ -517,7 +720,7 @@ namespace EvlaRel
                 btn_Generate, btn_WriteEfuse, btn_Verify, btn_Open, label76, textBox_CodeFile, label_SrcCrc, ellipse_Verify,
                 label_TargetCrc, label_VerifyStatus, label79, label80, checkBox_EnableWritingMode, label81, label82,
                 label23, label24, label25, textBox_TotalCnt, textBox_PassedCnt, textBox_FailedCnt, label26, label_Bin_I2CAddr,
-                btnRead, btnDownload, btnDebug, btnStartBw);
+                btnDownload);
 
             tabControl1.Items.Add(tabItem1);
             tabControl1.Items.Add(tabItem2);
@@ -531,7 +734,7 @@ namespace EvlaRel
             grid1.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
             grid1.RowDefinitions.Add(new RowDefinition());
             grid1.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
-            grid1.Children.Add(Wrap(label1, checkBox_SimulateComm));
+            grid1.Children.Add(Wrap(label1, checkBox_SimulateComm, btnRead, btnDebug, btnStartBw));
             Grid.SetRow(tabControl1, 1);
             grid1.Children.Add(tabControl1);
             Grid.SetRowSpan(DisableWindows, 3);
@@ -555,6 +758,23 @@ namespace EvlaRel
             root.Children.Add(bottom);
             root.Children.Add(main);
             Content = root;
+
+            //sizes: a WrapPanel gives an empty text or combo box almost no width
+            void SetBoxWidths(DependencyObject parent)
+            {
+                foreach (object child in LogicalTreeHelper.GetChildren(parent))
+                {
+                    if (child is TextBox textBox)
+                        textBox.Width = 80;
+                    else if (child is ComboBox comboBox)
+                        comboBox.Width = 140;
+                    else if (child is DependencyObject element)
+                        SetBoxWidths(element);
+                }
+            }
+            SetBoxWidths(root);
+            textBox_CodeFile.Width = 300;
+            textBox_OnOffFilePath.Width = 300;
             #endregion
 
             #region events
