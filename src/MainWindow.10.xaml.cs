@@ -725,10 +725,8 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                // The restore writes the text of m_sStartCfg as a whole, not a single field from
-                // it.
                 if (m_byIsLoadDefault == 1)
-                    this.textBox_StartupCurrent.Text = m_sMotorParamCfg.m_sStartCfg.ToString();
+                    this.textBox_StartupCurrent.Text = m_sMotorParamCfg.m_sStartCfg.fStartCurrent.ToString();
                 else
                     this.textBox_StartupCurrent.Text = (string)this.FindResource("Cfg_StartCurrent");
             }

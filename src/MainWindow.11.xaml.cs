@@ -847,8 +847,7 @@ namespace EvlaRel
             {
                 byte bySpdCtrlMode = m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd;
                 // The motor is stopped automatically only in speed-control mode 2. In other modes
-                // the user must stop it, and iRet stays as the last comm status, which is 0 at
-                // this point.
+                // the user must stop it, and the caller is told to go no further.
                 if (bySpdCtrlMode != 2)
                 {
                     MessageBoxResult Result = System.Windows.MessageBox.Show("Please stop motor first and try again.",
@@ -856,7 +855,7 @@ namespace EvlaRel
                                                                                 MessageBoxButton.OK,
                                                                                 MessageBoxImage.Warning,
                                                                                 MessageBoxResult.OK);
-                    return iRet;
+                    return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
                 }
 
                 // The on/off test stops the motor without asking for confirmation.
@@ -869,7 +868,7 @@ namespace EvlaRel
                                                                                     MessageBoxResult.OK);
                     if (Result == MessageBoxResult.Cancel)
                     {
-                        return iRet;
+                        return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
                     }
                 }
                 iRet = (int)E_ErrorType.ERR_NONE;

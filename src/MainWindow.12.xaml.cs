@@ -385,9 +385,10 @@ namespace EvlaRel
             SurspendReadThread();
             //Stop arm motor flow
             ret = StopMotorFlow();
-            // On this path a motor stop failure returns without resuming the read thread.
+            // As on the write path, the read thread is resumed before returning.
             if (0 != ret)
             {
+                RestoreReadThread();
                 return;
             }
             ClearWriteEfuseStatus();

@@ -370,7 +370,9 @@ namespace EvlaRel
         {
             byte byVal = 0;
             m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = byVal;
+            m_bStopSpdCtrl = true;
             int iRst = ExecuteDebugOperation();
+            m_bStopSpdCtrl = false;
             DllDebuggerAPI._sTotalStepCnt = 0;
             CancelBackWorker();
             timer.Stop();
@@ -845,11 +847,10 @@ namespace EvlaRel
             }
         }
 
-        private void tabItem4_PreviewDragOver(object sender, DragEventArgs e)
+        private void tabItem4_PreviewDrop(object sender, DragEventArgs e)
         {
-            // This handler opens the dropped file. It runs on every drag-over event and the cast
-            // happens outside the try, so a drag without file data throws before reaching the
-            // catch.
+            // This handler opens the dropped file. Drag-over lets only file data be dropped, so
+            // the cast outside the try finds a file list.
             string str1 = ((Array)e.Data.GetData(DataFormats.FileDrop)).GetValue(0).ToString();
             try
             {
@@ -863,7 +864,7 @@ namespace EvlaRel
             }
         }
 
-        private void tabItem4_PreviewDrop(object sender, DragEventArgs e)
+        private void tabItem4_PreviewDragOver(object sender, DragEventArgs e)
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {

@@ -421,7 +421,7 @@ namespace EvlaRel
         //读寄存器操作 
         public void btnRead_Click(object sender, RoutedEventArgs e)
         {
-           
+            MenuReadEfuse_Click(sender, e);
         }
         
 
@@ -440,9 +440,9 @@ namespace EvlaRel
             //0，假如ui上有内容改变,重新更新参数
             ConverUIToParam();
 
-            // The saved speed-control value is put back only when the on/off test is enabled.
-            // Otherwise the value taken from the UI stands.
-            if (1 == m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn)
+            // The saved speed-control value is put back when the on/off test is enabled or a stop
+            // sends speed 0. Otherwise the value taken from the UI stands.
+            if (1 == m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn || m_bStopSpdCtrl)
             {
                 m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = m_bySpdControlCopy;//这里防止控制模式被其他使能修改掉，带刹车时用调速默认
             }

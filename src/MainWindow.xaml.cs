@@ -255,6 +255,7 @@ namespace EvlaRel
         bool m_bStopFlag = false;
         bool m_bFinishedTest = false;
         bool m_bCanceled = false;
+        bool m_bStopSpdCtrl = false;
 
         public MainWindow()
         {
