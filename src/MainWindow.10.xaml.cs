@@ -1029,7 +1029,10 @@ namespace EvlaRel
                 MessageBox.Show("please connect device...", "Warning", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
             }
             else
+            {
+                m_eBtnOptType = E_BtnOptType.eBtn_OPT_DEBUG;
                 iCheck = ExecuteDebugOperation();
+            }
         }
 
         private void MenuStop_Click(object sender, RoutedEventArgs e)
@@ -1040,7 +1043,10 @@ namespace EvlaRel
                 MessageBox.Show("please connect device...", "Warning", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
             }
             else
+            {
+                m_eBtnOptType = E_BtnOptType.eBtn_OPT_STOP;
                 ExecuteStopOperation();
+            }
         }
 
         private void MenuLoadDefaultCfg_Click(object sender, RoutedEventArgs e)

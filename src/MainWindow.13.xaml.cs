@@ -94,6 +94,7 @@ namespace EvlaRel
                 res = WriteChipIDReg();
                 if (0 != res)
                 {
+                    RestoreReadThread();
                     MessageBox.Show("usb communication fail.");
                     return;
                 }
@@ -137,6 +138,7 @@ namespace EvlaRel
                 res = WriteChipIDReg();
                 if (0 != res)
                 {
+                    RestoreReadThread();
                     MessageBox.Show("usb communication fail.");
                     return;
                 }
@@ -146,6 +148,7 @@ namespace EvlaRel
                     ShowChipIDInfo(m_byREfuseArr[38], m_byREfuseArr[39]);
                 }
             }
+            RestoreReadThread();
         }
 
         /// <summary>

@@ -642,7 +642,7 @@ namespace EvlaRel
                     dt.Rows.Add(dr);
                 }
                 ds.Tables.Add(dt);
-                if (strFileName != null)
+                if (!string.IsNullOrEmpty(strFileName))
                 {
                     using (ExcelHelper2 myExcelHelper2 = new ExcelHelper2(strFileName))
                     {

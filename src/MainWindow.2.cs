@@ -478,6 +478,12 @@ namespace EvlaRel
                 // values from the previous project.
                 ClearUIContent();
                 iRtnCode = OpenSpecifyConfig(OpenFile.FileName);
+                // As at start, a file that fails to load gives the default config.
+                if (iRtnCode != 0)
+                {
+                    LoadDefaultConfig();
+                    return;
+                }
                 UpdateUserConfigToUI();
 
                 // The checkbox is reset and then set from the loaded file's log flag, so it always

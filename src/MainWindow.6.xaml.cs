@@ -399,7 +399,7 @@ namespace EvlaRel
             byRamIncTemp = 0;
             if (byRamInc > 7)
             {
-                byRamInc = 7;
+                byRamIncTemp = 7;
             }
             else if (byRamInc < 0)
             {
@@ -789,7 +789,7 @@ namespace EvlaRel
                     byMaxSpLo = 127;
                 }
 
-                byMinSpLo = (byte)((126.0f * (((float)(uiMaxWindCurrent) / fJiSuChiBi))));
+                byMinSpLo = (byte)((126.0f * (((float)(uiMinWindCurrent) / fJiSuChiBi))));
 
                 if (byMinSpLo > 63)
                 {

@@ -164,7 +164,8 @@ namespace EvlaRel
             
             // Each of the 34 values in sPreReg is spread into eight single-bit entries of
             // sPreReg1. A set bit becomes val 1 at flat index i*8+j. Example: with value 0x05 at
-            // i=2, slots 16 and 18 are set to 1 with addresses 16 and 18.
+            // i=2, slots 16 and 18 are set to 1 with addresses 16 and 18. Registers 32 and 33
+            // take the bit addresses 304..319, as in the efuse read and in Write Efuse.
             for (i = 0; i < sPreReg.byRegisterNum; i++)
             {
                 byte index;
@@ -185,7 +186,7 @@ namespace EvlaRel
                             // address from the reset loop above, so the command receives 34*8 =
                             // 272 slots with gaps.
                             sPreReg1.adwRegVal[i * 8 + j] = 1;
-                            sPreReg1.adwRegAdd[i * 8 + j] = (UInt32)(i * 8 + j);
+                            sPreReg1.adwRegAdd[i * 8 + j] = (UInt32)((i > 31 ? i + 6 : i) * 8 + j);
                         }
                     }
 
@@ -439,34 +440,10 @@ namespace EvlaRel
                 Byte byData = 0;
                 for (i = 0; (Int32)i < sPreReg.byRegisterNum; ++i)
                 {
-                    // Clears index i before its bits are OR-ed in. For i > 31 the bits go into
-                    // i+6, which this line does not clear.
+                    // Clears index i before its bits are OR-ed in. Entry i*8+n holds bit n of
+                    // register i, registers 32 and 33 included, as in HandleVerifyFlow.
                     m_byREfuseArr[i] = 0;
 
-                    // For registers 32 and 33 the values are read from index (i+6)*8, which is 304
-                    // and up, while the addresses were placed at i*8. The result goes into
-                    // m_byREfuseArr[i+6], that is indexes 38 and 39.
-                    if (i > 31)
-                    {
-                        byData = (Byte)sPreRegE.adwRegVal[(i + 6) * 8];
-                        if (byData == 255) m_byREfuseArr[i + 6] |= 0x01;
-                        byData = (Byte)sPreRegE.adwRegVal[(i + 6) * 8 + 1];
-                        if (byData == 255) m_byREfuseArr[i + 6] |= 0x02;
-                        byData = (Byte)sPreRegE.adwRegVal[(i + 6) * 8 + 2];
-                        if (byData == 255) m_byREfuseArr[i + 6] |= 0x04;
-                        byData = (Byte)sPreRegE.adwRegVal[(i + 6) * 8 + 3];
-                        if (byData == 255) m_byREfuseArr[i + 6] |= 0x08;
-                        byData = (Byte)sPreRegE.adwRegVal[(i + 6) * 8 + 4];
-                        if (byData == 255) m_byREfuseArr[i + 6] |= 0x10;
-                        byData = (Byte)sPreRegE.adwRegVal[(i + 6) * 8 + 5];
-                        if (byData == 255) m_byREfuseArr[i + 6] |= 0x20;
-                        byData = (Byte)sPreRegE.adwRegVal[(i + 6) * 8 + 6];
-                        if (byData == 255) m_byREfuseArr[i + 6] |= 0x40;
-                        byData = (Byte)sPreRegE.adwRegVal[(i + 6) * 8 + 7];
-                        if (byData == 255) m_byREfuseArr[i + 6] |= 0x80;
-
-                    }
-                    else
                     {
                         byData = (Byte)sPreRegE.adwRegVal[i * 8];
                         if (byData == 255) m_byREfuseArr[i] |= 0x01;
