@@ -15,9 +15,9 @@ namespace EvlaRel
     /// </summary>
     public class ExcelHelper : IDisposable
     {
-        private string m_strFileName;
-        private IWorkbook m_workbook;
-        private FileStream m_fileStream;
+        protected string m_strFileName;
+        protected IWorkbook m_workbook;
+        protected FileStream m_fileStream;
 
         /// <summary>
         /// Remembers the workbook file; nothing is opened until DataTableToExcel.
@@ -129,9 +129,9 @@ namespace EvlaRel
         }
 
         /// <summary>
-        /// Closes the file stream and the workbook.
+        /// Closes the file stream and the workbook. ExcelHelper2 uses it too.
         /// </summary>
-        private void Close()
+        protected void Close()
         {
             if (m_fileStream != null)
             {

@@ -17,20 +17,16 @@ namespace EvlaRel
     /// With the add-bar flag set, the sheet of the last table in an .xlsx file gets a bar chart of
     /// that table (column 0 as categories, column 1 as values) unless it already has a chart.
     /// </summary>
-    public class ExcelHelper2 : IDisposable
+    public class ExcelHelper2 : ExcelHelper
     {
-        private string m_strFileName;
         private bool m_bAddBar;
         private bool m_bIsClosed;
-        private IWorkbook m_workbook;
-        private FileStream m_fileStream;
 
         /// <summary>
         /// Remembers the workbook file; nothing is opened until DataSetToExcel.
         /// </summary>
-        public ExcelHelper2(string strFileName)
+        public ExcelHelper2(string strFileName) : base(strFileName)
         {
-            m_strFileName = strFileName;
         }
 
         /// <summary>
@@ -57,7 +53,7 @@ namespace EvlaRel
         public void DataSetToExcel(DataSet ds, string[] strSheetNames)
         {
             Close();
-            m_workbook = ExcelHelper.OpenWorkbook(m_strFileName, true);
+            m_workbook = OpenWorkbook(m_strFileName, true);
             for (int i = 0; i < ds.Tables.Count; i++)
             {
                 DataTable data = ds.Tables[i];
@@ -85,7 +81,7 @@ namespace EvlaRel
                     IRow row = sheet.CreateRow(iRowNum);
                     for (int j = 0; j < data.Columns.Count; j++)
                     {
-                        ExcelHelper.SetCellText(row.CreateCell(j), dr[j].ToString());
+                        SetCellText(row.CreateCell(j), dr[j].ToString());
                     }
                 }
                 if (m_bAddBar && i == ds.Tables.Count - 1 && sheet is XSSFSheet && data.Rows.Count > 0)
@@ -100,14 +96,6 @@ namespace EvlaRel
             {
                 Close();
             }
-        }
-
-        /// <summary>
-        /// Releases the workbook and the file stream if still open.
-        /// </summary>
-        public void Dispose()
-        {
-            Close();
         }
 
         /// <summary>
@@ -133,23 +121,6 @@ namespace EvlaRel
             IColumnChartData<double, double> barData = chart.ChartDataFactory.CreateColumnChartData<double, double>();
             barData.AddSeries(xs, ys).SetTitle(sheet.GetRow(0).GetCell(1).StringCellValue);
             chart.Plot(barData, bottomAxis, leftAxis);
-        }
-
-        /// <summary>
-        /// Closes the file stream and the workbook.
-        /// </summary>
-        private void Close()
-        {
-            if (m_fileStream != null)
-            {
-                m_fileStream.Close();
-                m_fileStream = null;
-            }
-            if (m_workbook != null)
-            {
-                m_workbook.Close();
-                m_workbook = null;
-            }
         }
     }
 }

@@ -175,6 +175,16 @@ int GPL_API DLL_GPL32DownloaderGetDeviceCount(void)
     return count;
 }
 
+/* Whether i32Index names a board found by the last EnumerateDevices. */
+static BOOL board_found(int i32Index)
+{
+    BOOL found;
+    lock();
+    found = i32Index >= 0 && i32Index < g_deviceCount;
+    unlock();
+    return found;
+}
+
 /* Copies the serial of board i32Index into lpszDevSN (room for 50 chars
  * plus NUL). An index past the count gives an empty string and FALSE. */
 BOOL GPL_API DLL_GPL32DownloaderGetDeviceSerial(int i32Index, LPSTR lpszDevSN)
@@ -182,9 +192,7 @@ BOOL GPL_API DLL_GPL32DownloaderGetDeviceSerial(int i32Index, LPSTR lpszDevSN)
     BOOL found;
     if (lpszDevSN == NULL)
         return FALSE;
-    lock();
-    found = i32Index >= 0 && i32Index < g_deviceCount;
-    unlock();
+    found = board_found(i32Index);
     if (found)
         strcpy(lpszDevSN, BOARD_SERIAL);
     else
@@ -198,9 +206,7 @@ BOOL GPL_API DLL_GPDwnLibGetUSBPortInfoByIdx(int i32Index, S_DevMapInfo *sDevMap
     BOOL found;
     if (sDevMapInfo == NULL)
         return FALSE;
-    lock();
-    found = i32Index >= 0 && i32Index < g_deviceCount;
-    unlock();
+    found = board_found(i32Index);
     memset(sDevMapInfo, 0, sizeof *sDevMapInfo);
     if (!found)
         return FALSE;
@@ -265,6 +271,16 @@ static BOOL address_ok(unsigned char space, unsigned int addr)
     }
 }
 
+/* Whether every entry in use has a valid address in the space. */
+static BOOL all_addresses_ok(const S_PreReg *p, unsigned char space)
+{
+    unsigned int k;
+    for (k = 0; k < p->byRegisterNum; k++)
+        if (!address_ok(space, p->adwRegAdd[k]))
+            return FALSE;
+    return TRUE;
+}
+
 static BOOL efuse_bit(unsigned int bit)
 {
     return (g_efuse[bit / 8] >> (bit % 8)) & 1;
@@ -283,9 +299,8 @@ static void efuse_burn(unsigned int bit)
 static int do_read(S_PreReg *p, unsigned char space)
 {
     unsigned int k;
-    for (k = 0; k < p->byRegisterNum; k++)
-        if (!address_ok(space, p->adwRegAdd[k]))
-            return RC_BAD_ADDR;
+    if (!all_addresses_ok(p, space))
+        return RC_BAD_ADDR;
     for (k = 0; k < p->byRegisterNum; k++) {
         unsigned int a = p->adwRegAdd[k];
         if (space == SPACE_CHIP_REGS)
@@ -304,9 +319,8 @@ static int do_read(S_PreReg *p, unsigned char space)
 static int do_write(const S_PreReg *p, unsigned char space)
 {
     unsigned int k;
-    for (k = 0; k < p->byRegisterNum; k++)
-        if (!address_ok(space, p->adwRegAdd[k]))
-            return RC_BAD_ADDR;
+    if (!all_addresses_ok(p, space))
+        return RC_BAD_ADDR;
     for (k = 0; k < p->byRegisterNum; k++) {
         unsigned int a = p->adwRegAdd[k];
         unsigned int v = p->adwRegVal[k];
