@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -50,12 +51,18 @@ namespace EvlaRel
             // The trimmed text is written back into the box, so the comparison and any later read
             // see the same value.
             passwordBox_Super.Password = passwordBox_Super.Password.Trim(); // 密码输入框去除空格
-            string superPassword = "fT8201";
+            // Only a salted PBKDF2-SHA256 hash of the super-user password is kept, not the
+            // password itself.
+            byte[] abySuperPasswordSalt = Convert.FromBase64String("+GnomGvbwmlQApeHEG3EkQ==");
+            string superPasswordHash = "U+TqmSG/3tR42jJz0YG12pYOjlED63CecLi84d6mDwU=";
             // Input that trims to nothing never reaches the comparison and returns 2.
             if (passwordBox_Super.Password.Length > 0)
             {
                 // The comparison is exact and case-sensitive.
-                if (passwordBox_Super.Password == superPassword)
+                string inputPasswordHash;
+                using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(passwordBox_Super.Password, abySuperPasswordSalt, 100000, HashAlgorithmName.SHA256))
+                    inputPasswordHash = Convert.ToBase64String(pbkdf2.GetBytes(32));
+                if (inputPasswordHash == superPasswordHash)
                 {
                     SpecialSettingWindow specialSettingWindow = new SpecialSettingWindow();
                     // The dialog gets the main window's configuration object itself, not a
@@ -152,7 +159,7 @@ namespace EvlaRel
                 bool bRemember,
                 bool bForceDisplayInterface);
 
-        [System.Runtime.InteropServices.DllImport("LRunas.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+        [System.Runtime.InteropServices.DllImport("LRunas.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall, CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
         public static extern int RunasUserA(
                 string lpwszUserName,
                 string lpwszUserPsw,

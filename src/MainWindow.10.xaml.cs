@@ -148,8 +148,7 @@ namespace EvlaRel
             {
                 float tempValue = float.Parse(textTemp);
 
-                // Only the upper bound is tested here. Any float up to 200 passes the check.
-                bool flagTemp = tempValue <= 200;
+                bool flagTemp = tempValue >= 0 && tempValue <= 200;
                 if (!flagTemp)
                 {
                     MessageBox.Show("invalid value, please input float between 0 and 200.00");
@@ -407,10 +406,10 @@ namespace EvlaRel
 
         #region SpeedControlMax
         /// <summary>
-        /// This runs on every text change, so each keystroke is parsed and checked. A partly typed
-        /// or empty box fails the parse and is put back at once.
+        /// This runs when the box loses focus, like the other settings boxes, so a value is
+        /// checked only once it has been typed in full.
         /// </summary>
-        private void textBox_MaxSpeed_TextChanged(object sender, TextChangedEventArgs e)
+        private void textBox_MaxSpeed_LostFocus(object sender, RoutedEventArgs e)
         {
             byte mode = m_sMotorParamCfg.m_sRunCfg.byControlMode;
             m_fMotorVoltageBase = 0;

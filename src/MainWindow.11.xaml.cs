@@ -15,7 +15,7 @@ namespace EvlaRel
     {
         //////////////////////////configuration parameter for Basic item
 
-        private void textBox_LimitSpeed_TextChanged(object sender, TextChangedEventArgs e)
+        private void textBox_LimitSpeed_LostFocus(object sender, RoutedEventArgs e)
         {
             // The bases are cleared before recalculation so that each check uses limits derived
             // from the current inputs and not from earlier stale values.
@@ -106,15 +106,14 @@ namespace EvlaRel
             CacluCurrenAndSpeedBase();
             int iRet = 0;
             // Both low-power current limits are half the current base. For example, a base of 10.0
-            // allows values up to 5.0. A negative number still passes because only the upper bound
-            // is checked.
+            // allows values from 0.0 up to 5.0.
             float maxCurrent = m_fMotorCurrentBase / 2;
             string strText = this.textBox_LPLowCur.Text;
             float num = 0.0f;
             try
             {
                 num = float.Parse(strText);
-                if (num > maxCurrent)
+                if (num < 0 || num > maxCurrent)
                 {
                     System.Windows.MessageBox.Show("invalid value, please input float data between 0.0 and " + maxCurrent.ToString());
                     iRet = 1;
@@ -153,7 +152,7 @@ namespace EvlaRel
             try
             {
                 num = float.Parse(strText);
-                if (num > maxCurrent)
+                if (num < 0 || num > maxCurrent)
                 {
                     System.Windows.MessageBox.Show("invalid value, please input float data between 0.0 and " + maxCurrent.ToString());
                     iRet = 1;
@@ -361,8 +360,7 @@ namespace EvlaRel
                 }
                 else
                 {
-                    // The default for this field is taken from the Cfg_RunRampInc resource key.
-                    this.textBox_PwmOffThr.Text = (string)this.FindResource("Cfg_RunRampInc");
+                    this.textBox_PwmOffThr.Text = (string)this.FindResource("Cfg_OtherPwmOffThr");
                 }
                 return;
             }

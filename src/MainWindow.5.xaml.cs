@@ -387,11 +387,9 @@ namespace EvlaRel
             //速度基值
             ushort wFreqBase = GetFreqBase(m_sMotorParamCfg.m_sFocParamCfg.byFreqBase);
             byte byMotorpPlairPolesNum = m_sMotorParamCfg.m_sMotorParamHwCfg.byJiDuiShu;
-            // Integer division: 60 * wFreqBase is divided by the pole-pair count before the result
-            // is widened to float, so the fraction is dropped. For example, base 40 with 3 pole
-            // pairs gives 2400 / 3 = 800 exactly, but 7 pole pairs gives 342 rather than 342.86. A
-            // pole-pair count of zero throws DivideByZeroException.
-            float fSpeedBaseTemp = 60 * wFreqBase / byMotorpPlairPolesNum;
+            // Float division keeps the fraction. For example, base 40 with 3 pole pairs gives
+            // 2400 / 3 = 800, and 7 pole pairs gives 342.86.
+            float fSpeedBaseTemp = 60.0f * wFreqBase / byMotorpPlairPolesNum;
 
             m_fMotorSpeedBase = fSpeedBaseTemp;
             return 0;

@@ -329,11 +329,11 @@ namespace EvlaRel
                 byFocEfreqAccxTemp = byFocEfreqAccx;
             }
 
-            // byFocEfreqAccx is packed from the raw setting, not the limited copy. Bits 0..2 go
-            // into bits 5..7 here, and bits 3..5 into byte 15 bits 0..2.
-            m_byEfuseArr[14] = (byte)(((byte)(byFocEfreqAccx & 0x07) << 5) + ((byte)((byEkNum & 0x03) << 3)) + (byte)((uiKapevTemp >> 7) & 0x07));
+            // The limited copy of byFocEfreqAccx is packed. Bits 0..2 go into bits 5..7 here, and
+            // bits 3..5 into byte 15 bits 0..2.
+            m_byEfuseArr[14] = (byte)(((byte)(byFocEfreqAccxTemp & 0x07) << 5) + ((byte)((byEkNum & 0x03) << 3)) + (byte)((uiKapevTemp >> 7) & 0x07));
             // Bit 0 of byFocEfreqHoldx goes into bit 7 here; bit 1 goes into byte 16 bit 0.
-            m_byEfuseArr[15] = (byte)(((byte)((byFocEfreqHoldx & 0x01) << 7) + ((byte)(byFocEfreqMinx & 0x0f) << 3) + ((byte)(byFocEfreqAccx >> 3) & 0x07)));
+            m_byEfuseArr[15] = (byte)(((byte)((byFocEfreqHoldx & 0x01) << 7) + ((byte)(byFocEfreqMinx & 0x0f) << 3) + ((byte)(byFocEfreqAccxTemp >> 3) & 0x07)));
 
             byte byCloSpeed = m_sMotorParamCfg.m_sStartCfg.byCloSpeed;
             float fDqKp;
@@ -562,7 +562,7 @@ namespace EvlaRel
             float fIPDAlignAngle;
             byIPDTestEn = m_sMotorParamCfg.m_sIpdAlignCfg.byIPDTestEn;
             wIPDAlignAngle = m_sMotorParamCfg.m_sIpdAlignCfg.wIPDAlignAngle;
-            fIPDAlignAngle = (float)(wIPDAlignAngle / 180);
+            fIPDAlignAngle = (float)wIPDAlignAngle / 180;
             wIPDAlignAngle = GetQFamatVal(fIPDAlignAngle, 15);
 
             if (byIPDTestEn == 1)
@@ -576,7 +576,6 @@ namespace EvlaRel
             {
                 m_byEfuseArr[24] = (byte)((byte)((byLockRef & 0x7f) << 1) + (byte)(byLockSetMode & 1));
             }
-            m_byEfuseArr[24] = (byte)((byte)((byLockRef & 0x7f) << 1) + (byte)(byLockSetMode & 1));
 
 
 

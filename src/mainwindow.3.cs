@@ -138,10 +138,6 @@ namespace EvlaRel
         Label label_MinSpeed = new Label();
         TextBox textBox_MinSpeed = new TextBox();
         Label label_MaxSpeed = new Label();
-        /// <summary>
-        /// Maximum and limit speed react on TextChanged, not LostFocus, so their handlers run on
-        /// every keystroke and see partial or empty text.
-        /// </summary>
         TextBox textBox_MaxSpeed = new TextBox();
         Label label_LimitSpeed = new Label();
         TextBox textBox_LimitSpeed = new TextBox();
@@ -835,8 +831,8 @@ namespace EvlaRel
             textBox_Wki.LostFocus += textBox_Wki_LostFocus;
             comboBox_WoutMax.SelectionChanged += comboBox_WoutMax_SelectionChanged;
             textBox_MinSpeed.LostFocus += textBox_MinSpeed_LostFocus;
-            textBox_MaxSpeed.TextChanged += textBox_MaxSpeed_TextChanged;
-            textBox_LimitSpeed.TextChanged += textBox_LimitSpeed_TextChanged;
+            textBox_MaxSpeed.LostFocus += textBox_MaxSpeed_LostFocus;
+            textBox_LimitSpeed.LostFocus += textBox_LimitSpeed_LostFocus;
 
             comboBox_ISDEn.SelectionChanged += comboBox_ISDEn_SelectionChanged;
             comboBox_ISDBrakeEn.SelectionChanged += comboBox_ISDBrakeEn_SelectionChanged;

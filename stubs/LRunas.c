@@ -9,7 +9,7 @@
  *   IsUserAdminPrivilege  asks Windows whether this process runs elevated.
  *   RunasUserW            starts a program elevated through the UAC prompt
  *                         (ShellExecuteExW with the verb "runas").
- *   RunasUserA            the same; see the note above it about its strings.
+ *   RunasUserA            the same, for ANSI strings.
  *
  * All three are __stdcall and exported without @N decoration (build with
  * -Wl,--kill-at). Every C# bool is marshalled as a 32-bit Win32 BOOL.
@@ -93,18 +93,44 @@ int LRUNAS_API RunasUserW(LPCWSTR lpwszUserName, LPCWSTR lpwszUserPsw,
     return run_program(lpwszCmdLine, lpwszParam, bAdminPrivilege);
 }
 
+/* Widens an ANSI string (system code page) into a heap copy; NULL stays NULL. */
+static LPWSTR widen(LPCSTR s)
+{
+    LPWSTR w;
+    int n;
+
+    if (s == NULL)
+        return NULL;
+    n = MultiByteToWideChar(CP_ACP, 0, s, -1, NULL, 0);
+    w = (LPWSTR)HeapAlloc(GetProcessHeap(), 0, (n > 0 ? n : 1) * sizeof(WCHAR));
+    if (w != NULL && (n <= 0 || MultiByteToWideChar(CP_ACP, 0, s, -1, w, n) <= 0))
+        w[0] = L'\0';
+    return w;
+}
+
 /*
- * RunasUserA: despite the "A" the C# side declares it CharSet.Auto, which on
- * Windows NT means Unicode, so its strings arrive as wchar_t* too and it
- * behaves exactly like RunasUserW.
+ * RunasUserA: CharSet.Ansi, so every string is a char* in the system code
+ * page. The strings are widened and the call behaves exactly like RunasUserW.
  */
-int LRUNAS_API RunasUserA(LPCWSTR lpwszUserName, LPCWSTR lpwszUserPsw,
-                          LPCWSTR lpwszCmdLine, LPCWSTR lpwszParam,
+int LRUNAS_API RunasUserA(LPCSTR lpszUserName, LPCSTR lpszUserPsw,
+                          LPCSTR lpszCmdLine, LPCSTR lpszParam,
                           BOOL bAdminPrivilege, BOOL bRemember,
                           BOOL bForceDisplayInterface)
 {
-    return RunasUserW(lpwszUserName, lpwszUserPsw, lpwszCmdLine, lpwszParam,
-                      bAdminPrivilege, bRemember, bForceDisplayInterface);
+    LPWSTR cmdLine = widen(lpszCmdLine);
+    LPWSTR param = widen(lpszParam);
+    int ret;
+
+    (void)lpszUserName;
+    (void)lpszUserPsw;
+    ret = (lpszCmdLine != NULL && cmdLine == NULL) ? ERROR_NOT_ENOUGH_MEMORY
+          : RunasUserW(NULL, NULL, cmdLine, param, bAdminPrivilege, bRemember,
+                       bForceDisplayInterface);
+    if (cmdLine != NULL)
+        HeapFree(GetProcessHeap(), 0, cmdLine);
+    if (param != NULL)
+        HeapFree(GetProcessHeap(), 0, param);
+    return ret;
 }
 
 /*
