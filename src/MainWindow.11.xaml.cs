@@ -461,18 +461,18 @@ namespace EvlaRel
                     // OpenOrCreate does not truncate. Writing a shorter buffer over an existing
                     // longer file leaves the old tail bytes in place. Names made from a timestamp
                     // make this unlikely for Generate.
+                    // The writer closes the stream on every path, the early return and a throw
+                    // included.
                     fs = new FileStream(path, FileMode.OpenOrCreate);
-                    BinaryWriter writeBin = new BinaryWriter(fs);
-                    // This return happens after the stream has already been opened, and the stream
-                    // is not closed on this path.
-                    if (pbyDataBuf == null)
+                    using (BinaryWriter writeBin = new BinaryWriter(fs))
                     {
-                        System.Windows.MessageBox.Show("write buffer invalid.");
-                        return 1;
+                        if (pbyDataBuf == null)
+                        {
+                            System.Windows.MessageBox.Show("write buffer invalid.");
+                            return 1;
+                        }
+                        writeBin.Write(pbyDataBuf);
                     }
-                    writeBin.Write(pbyDataBuf);
-                    writeBin.Close();
-                    fs.Close();
                     iRet = 0;
                 }
                 catch (Exception ex)

@@ -215,6 +215,7 @@ namespace EvlaRel
             if (false == bret)
             {
                 ret = 2;
+                MessageBox.Show("Write efuse Fail...");
                 return;
             }
 
