@@ -53,11 +53,15 @@ namespace EvlaRel
                 {
                     return;
                 }
-                // The chart step is parsed without validation, so non-numeric text throws here; an
+                // Text that is not a number above 0 stops the start, before anything is locked; an
                 // empty box falls back to a step of one second.
                 if (!string.IsNullOrEmpty(textBox_OnoffChartStep.Text))
                 {
-                    m_ChartStep = Convert.ToDouble(textBox_OnoffChartStep.Text);
+                    if (!double.TryParse(textBox_OnoffChartStep.Text, out m_ChartStep) || m_ChartStep <= 0)
+                    {
+                        MessageBox.Show("invalid chart step, please input a number above 0.");
+                        return;
+                    }
                 }
                 else
                 {
@@ -211,14 +215,13 @@ namespace EvlaRel
                             break;
                         case 7:
                             intValue = Convert.ToInt32(itemArr[i]);
-                            if (intValue < 0 || (intValue > 99999))
+                            // The count is a ushort, so the limit is 65535.
+                            if (intValue < 0 || (intValue > 65535))
                             {
                                 rst = 3;
-                                MessageBox.Show("invalid value, please input decimal integer between 0 and 99999.");
+                                MessageBox.Show("invalid value, please input decimal integer between 0 and 65535.");
                                 break;
                             }
-                            // The 99999 limit fits in a ushort (max 65535) only up to 65535;
-                            // larger accepted values wrap when cast.
                             m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt = (ushort)intValue;
                             break;
                         default:
@@ -796,9 +799,7 @@ namespace EvlaRel
             try
             {
                 byVal = byte.Parse(strVal);
-                // Only the upper limit is checked, so values below the 5 given in the message are
-                // accepted.
-                if (byVal > 60)
+                if (byVal < 5 || byVal > 60)
                 {
                     MessageBox.Show("invalid value, please input decimal integer between 5 and 60.");
                     bRst = 1;
@@ -826,7 +827,7 @@ namespace EvlaRel
             try
             {
                 byVal = byte.Parse(strVal);
-                if (byVal > 120)
+                if (byVal < 5 || byVal > 120)
                 {
                     MessageBox.Show("invalid value, please input decimal integer between 5 and 120.");
                     bRst = 1;
