@@ -764,13 +764,19 @@ namespace EvlaRel
                     return iRet;
                 }
                 RestoreReadThread();
-                // This loop has no timeout. It depends on the read thread eventually reporting a
-                // speed of 0.
+                // The read thread is to report a speed of 0. After 30 s (1500 x 20 ms) without it
+                // the stop fails.
+                int iWaitCnt = 0;
                 while (0 != m_wRunningSpeed)
                 {
                     Thread.Sleep(20); 
                     if (0 == m_wRunningSpeed)
                         break;
+                    if (++iWaitCnt >= 1500)
+                    {
+                        System.Windows.MessageBox.Show("stop motor timeout.");
+                        return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
+                    }
                 }
                 // There is an extra settling delay after the motor reports zero. The read thread
                 // is then paused again and left paused for the caller's next operation.
@@ -816,7 +822,8 @@ namespace EvlaRel
                 else
                 {
                     // The address rescan happens only once, on the second attempt. If the status
-                    // is still 1 after the rescan, the method returns without checking the motor.
+                    // is still 1 after the rescan, or again on the third attempt, the method fails
+                    // without checking the motor.
                     if (1 == cnt)
                     {             
                         iRet = ScanI2CAddrDevID();
@@ -827,13 +834,16 @@ namespace EvlaRel
                         }
                         if (1 == m_byCommunicationStatus)
                         {
-                            return iRet;
+                            return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
                         }
+                    }
+                    else if (2 == cnt)
+                    {
+                        System.Windows.MessageBox.Show("usb communication fail.");
+                        return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
                     }
                 }
             }
-            // If all three attempts hit status 1 without the rescan returning, this still reads
-            // byte 0 of the last response.
             m_byMotorStatus = (byte)sReadInfo.byStatusBuf[0];
             cnt = 0;
             if ((m_byMotorStatus == (byte)E_MotorStatus.eStop) || (m_byMotorStatus == (byte)E_MotorStatus.eInitailing)

@@ -899,8 +899,9 @@ namespace EvlaRel
             }
             else
             {
-                //Target device address
+                //Target device address, kept where GetCommStatus keeps it
                 tempaddr = (byte)(sPreReg.adwRegVal[0] & 0xFF);
+                m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = (byte)tempaddr;
                 return ret;
             }
         }

@@ -49,9 +49,8 @@ namespace EvlaRel
             string pcDevSN = m_DevList.ElementAt(0).m_strDevSN;
             int ReRead = 0;
             // Tries up to three times while the device reports communication status 1. On the
-            // second try the address is rescanned, and a second status 1 after the rescan aborts.
-            // If all three tries report status 1, the loop ends and the last buffer contents are
-            // used.
+            // second try the address is rescanned, and a second status 1 after the rescan aborts,
+            // as a status 1 on the third try does.
             for (ReRead = 0; ReRead < 3; ReRead++)
             {
                 res = DllDebuggerAPI.DLL_GPLB32DownloaderGetNandID(pcDevSN, uiExpectCmdNum, ref tmpArrayBuf, 1);
@@ -78,6 +77,12 @@ namespace EvlaRel
                             RestoreReadThread();
                             return;
                         }
+                    }
+                    else if (2 == ReRead)
+                    {
+                        RestoreReadThread();
+                        MessageBox.Show("usb communication fail.");
+                        return;
                     }
                     continue;
                 }

@@ -146,6 +146,11 @@ namespace EvlaRel
                                         break;
                                     }
                                 }
+                                // A third failed attempt fails the cycle too.
+                                else if (j == 2)
+                                {
+                                    resultValue = 1;
+                                }
                             }
                             else
                             {
@@ -212,8 +217,8 @@ namespace EvlaRel
                     m_wIPDI2Val = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 37]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 36]);
                                  
                     // This only applies after a standby status was seen in an earlier cycle. A
-                    // zero speed then marks the run as failed, unless the standby branch below
-                    // resets the result in this same cycle.
+                    // zero speed then marks the run as failed and ends it after this cycle, unless
+                    // the standby branch below resets the result in this same cycle.
                     if ((m_byFaultCnt == 1) && (m_wRunningSpeed == 0)) //欠压第二次读取时速度为0获取保护回复时间大于0，从欠压停止恢复进入到看门狗停止之间间隔时间大于100MS内，这样才不会被读取到
                     {
                         resultValue = 1;//发生故障时，就结束
@@ -243,6 +248,8 @@ namespace EvlaRel
                         // failure.
                         m_byFaultCnt = 1;
                     }
+                    if (resultValue != 0)
+                        break;
                 }
                 catch (Exception)
                 {
@@ -398,7 +405,6 @@ namespace EvlaRel
                 }
 
                 statusBarText.Width = 80;
-                statusBarText.Text = lblMessage.Content.ToString();
                 statusBar1.Items.Add(statusBarText);
 
                 if (myStoryboard != null)

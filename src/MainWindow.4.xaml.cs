@@ -442,8 +442,8 @@ namespace EvlaRel
 
         /// <summary>
         /// Initialises the debugger library with conf\EvlaRel.ini and the given config path, which
-        /// is relative to the current directory. It returns false only when the library reports
-        /// failure. If it throws, the error is shown and true is still returned.
+        /// is relative to the current directory. It returns false when the library reports failure
+        /// or throws; a throw is shown first.
         /// </summary>
         public bool InitUserConfig(string strConfigFile)
         {
@@ -465,6 +465,7 @@ namespace EvlaRel
                 LOG.Write(ex.ToString());
                 System.Windows.MessageBox.Show(ex.Message);
                 System.Windows.MessageBox.Show("load dll failed.");
+                return false;
             }
 
             return true;
@@ -520,10 +521,10 @@ namespace EvlaRel
                     if (!bResult) return System.IntPtr.Zero;
                     
                     int i32DevCnt = DllDebuggerAPI.DLL_GPL32DownloaderGetDeviceCount();
-                    // The arrival or removal guess from the message is overwritten by the live
-                    // device count. A removal message that still leaves one debugger attached is
-                    // treated as an arrival.
-                    if (i32DevCnt > 0) i32Flag = 1;
+                    // The live device count turns the message into an arrival when a debugger is
+                    // attached, except that a removal message stays a removal, so a debugger
+                    // pulled out while another is still attached is released.
+                    if (i32DevCnt > 0 && i32Flag != 2) i32Flag = 1;
                     else i32Flag = 2;
 
                     EnumDevice();
@@ -633,12 +634,13 @@ namespace EvlaRel
                         m_strDevSN.Append("fail");
                     }
                     newItem.DevWorkState = CDevListItemData.WORKER_STATE.WS_READY;
-                    arrDeviceSN.Add(m_strDevSN.ToString());
-                    newItem.m_strDevSN = m_strDevSN.ToString();
-                    m_DevList.Add(newItem);
+                    // The port info is fetched first, so a failure leaves the three lists aligned.
                     DllDebuggerAPI.S_DevMapInfo devinfo = new DllDebuggerAPI.S_DevMapInfo();
                     bResult = DllDebuggerAPI.DLL_GPDwnLibGetUSBPortInfoByIdx(i, ref devinfo);
                     if (!bResult) return false;
+                    arrDeviceSN.Add(m_strDevSN.ToString());
+                    newItem.m_strDevSN = m_strDevSN.ToString();
+                    m_DevList.Add(newItem);
                     arrPortMapInfo.Add(devinfo);
                     string strTmp = new string(devinfo.tszDevSN);
                     // Selects the device and loads the debugger config for it. A failure here
@@ -717,12 +719,14 @@ namespace EvlaRel
                             if (item.CompareTo(strTmp) == 0)
                             {
                                 // A device in the middle of a task is not released until its state
-                                // reaches WS_ENDEDTASK. This busy-wait blocks the UI thread, which
-                                // runs the message hook, until another thread changes the state.
+                                // reaches WS_ENDEDTASK. The wait keeps the dispatcher running, so
+                                // the window stays live and a worker that needs the UI thread can
+                                // finish its task.
                                 if (m_DevList.ElementAt(m).DevWorkState == CDevListItemData.WORKER_STATE.WS_DOINGTASK) 
                                 {
                                     while (m_DevList.ElementAt(m).DevWorkState != CDevListItemData.WORKER_STATE.WS_ENDEDTASK)
                                     {
+                                        Dispatcher.Invoke(DispatcherPriority.Background, new Action(delegate { }));
                                     }
                                     PulloutUSBDevice(strTmp);
                                     m_DevList.RemoveAt(m);

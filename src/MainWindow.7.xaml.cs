@@ -255,6 +255,7 @@ namespace EvlaRel
             {
                 // A return of 2 means the operation type could not be set. It is used for both
                 // scalar 1 and scalar 2.
+                RestoreReadThread();
                 nRet = 2;
                 return nRet;
             }
@@ -262,8 +263,8 @@ namespace EvlaRel
             int bTryI2CAddr;
             // At most three pass-through reads are made. The loop leaves at once when the device
             // reports communication off. On the second attempt with communication on, the I2C
-            // address and device ID are scanned, and the method returns when that leaves
-            // communication on.
+            // address and device ID are scanned, and the method fails when that leaves
+            // communication on, as it does when the third attempt still finds it on.
             for (bTryI2CAddr = 0; bTryI2CAddr < 3; bTryI2CAddr++)
             {
                 // A nonzero result from the pass-through read is returned as is, after the polling
@@ -293,15 +294,22 @@ namespace EvlaRel
                         nRet = ScanI2CAddrDevID();
                         if (0 != nRet)
                         {
+                            RestoreReadThread();
                             MessageBox.Show("usb communication fail.");
                             return nRet;
                         }
                         if (COMMUNICAT_ON == m_byCommunicationStatus)
                         {
-                            return nRet;
+                            RestoreReadThread();
+                            return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
                         }
                     }
-                   
+                    else if (bTryI2CAddr == 2)
+                    {
+                        RestoreReadThread();
+                        MessageBox.Show("usb communication fail.");
+                        return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
+                    }
                 }
                 else
                 {
@@ -322,10 +330,10 @@ namespace EvlaRel
                 else
                 {
                     wAddr = (byte)(sPreReg.adwRegAdd[i]);
-                    // Index i+4 maps entries 32 and 33 (addresses 0x36 and 0x37) to array slots 36
-                    // and 37, which keeps the array position equal to the register address minus
-                    // 0x10. For example, entry 32 at 0x36 goes to slot 36.
-                    m_byREfuseArr[i+4] = (byte)sPreReg.adwRegVal[i];
+                    // Index i+6 maps entries 32 and 33 (addresses 0x36 and 0x37) to array slots 38
+                    // and 39, which keeps the array position equal to the register address minus
+                    // 0x10. For example, entry 32 at 0x36 goes to slot 38.
+                    m_byREfuseArr[i+6] = (byte)sPreReg.adwRegVal[i];
                 }
             }
 
@@ -364,12 +372,16 @@ namespace EvlaRel
             bh = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptStruct, byDceript);
             if (!bh)
             {
+                RestoreReadThread();
                 nRet = 2;
                 return nRet;
             }
             nRet = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(0, ref sPreCcfgReg);
             if (0 != nRet)
+            {
+                RestoreReadThread();
                 return nRet;
+            }
             wAddr = 0;
             for (i = 0; i < sPreCcfgReg.byRegisterNum; i++)
             {
@@ -474,8 +486,8 @@ namespace EvlaRel
                     else
                     {
                         sPreReg.adwRegAdd[i] = (uint)(0x10 + i + 6);
-                        // Slots 36 and 37 hold the values for 0x36 and 0x37, matching the
-                        // read-back mapping.
+                        // Slots 36 and 37 of the computed array hold the values for 0x36 and
+                        // 0x37; the read-back array keeps them in slots 38 and 39.
                         sPreReg.adwRegVal[i] = m_byEfuseArr[i + 4];
                     }
                     

@@ -72,13 +72,13 @@ namespace EvlaRel
                 // comes from the header instead.
                 strSave = strSave.Substring(0, strSave.Length - 1);
                 
-                // FileMode.Create truncates an existing file.
-                FileStream fs = new FileStream(path, FileMode.Create);
-                StreamWriter sw = new StreamWriter(fs);
-                sw.Write(strSave);
-                sw.Flush();
-                sw.Close();
-                fs.Close();
+                // FileMode.Create truncates an existing file. The writer closes the file even when
+                // the write throws.
+                using (StreamWriter sw = new StreamWriter(new FileStream(path, FileMode.Create)))
+                {
+                    sw.Write(strSave);
+                    sw.Flush();
+                }
                 return true;
             }
             catch (Exception e)
@@ -221,8 +221,8 @@ namespace EvlaRel
                 sPreReg.byRegisterNum = 32;
                 // At most three write attempts. Communication status 1 means retry, and any other
                 // status ends the loop. On the second attempt the I2C address is rescanned, and if
-                // the status is still 1 the method returns. So a third attempt happens only after
-                // the rescan cleared the status.
+                // the status is still 1 the method fails. So a third attempt happens only after
+                // the rescan cleared the status, and a status of 1 there fails too.
                 for (int j = 0; j < 3; j++) //通信重试3次
                 {
                     //  刷寄存器参数
@@ -247,8 +247,13 @@ namespace EvlaRel
                             }
                             if (m_byCommunicationStatus == 1)
                             {
-                                return i32Return;
+                                return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
                             }
+                        }
+                        else if (j == 2)
+                        {
+                            MessageBox.Show("usb communication fail.");
+                            return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
                         }
                     }
                     else
