@@ -946,6 +946,7 @@ namespace EvlaRel
                 m_byTsdDis = ReadXMLByteValue((XmlElement)doc.SelectSingleNode("/UserConfig/SpcTsdDis"));
                 m_byWkBtEn = ReadXMLByteValue((XmlElement)doc.SelectSingleNode("/UserConfig/SpcWkBtEn"));
 
+                m_byOnoffTestEn = ReadXMLByteValue((XmlElement)doc.SelectSingleNode("/UserConfig/StartOnoffEn"));
                 m_byStartOnOffDuty = ReadXMLByteValue((XmlElement)doc.SelectSingleNode("/UserConfig/StartOnoffDuty"));
                 m_byStartDurationTime = ReadXMLByteValue((XmlElement)doc.SelectSingleNode("/UserConfig/StartDurationTime"));
                 m_byStopDuty = ReadXMLByteValue((XmlElement)doc.SelectSingleNode("/UserConfig/StopDuty"));
@@ -1215,6 +1216,8 @@ namespace EvlaRel
                 WriteXMLIntValue(doc1, nod, "SpcTsdDis", (int)m_byTsdDis);
 
                 WriteXMLIntValue(doc1, nod, "SpcWkBtEn", (int)m_byWkBtEn);
+
+                WriteXMLIntValue(doc1, nod, "StartOnoffEn", (int)m_byOnoffTestEn);
 
                 WriteXMLIntValue(doc1, nod, "StartOnoffDuty", (int)m_byStartOnOffDuty);
 

@@ -382,6 +382,12 @@ namespace EvlaRel
             textBox_DoneCnt.Text = wVal.ToString();
             wVal = 0;
             textBox_FailCnt.Text = wVal.ToString();
+            // The enable flag sets the new on/off test box, unless the page-4 test is checked.
+            if (checkBox_EnOnOff_Page4.IsChecked != true)
+            {
+                checkBox_EnNewOnOffTest.IsChecked = (1 == m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn);
+                InitOnOffConfig(checkBox_EnNewOnOffTest.IsChecked == true);
+            }
             //end-Turn on/off test
 
             return iRetValue;

@@ -574,8 +574,8 @@ namespace EvlaRel
             m_strDevSN.Capacity = 50;
             // Runs only when the library reports fewer devices than are recorded. Recorded serials
             // that do not match the queried serial move to arrPulloutDeviceSN. Their port mapping
-            // is captured in m_wHubIndex and m_wPortIndex for PulloutUSBDevice before the entry is
-            // dropped.
+            // moves to arrPulloutPortInfo at the same index, for PulloutUSBDevice, before the entry
+            // is dropped.
             if (i32DevCnt < m_wHubCount)
             {
                 for (int i = 0; i < m_wHubCount; i++)
@@ -592,8 +592,7 @@ namespace EvlaRel
                             arrPulloutDeviceSN.Add(item);
                             arrDeviceSN.Remove(item);
                             
-                            m_wHubIndex = arrPortMapInfo.ElementAt(m).wHubIndex;
-                            m_wPortIndex = arrPortMapInfo.ElementAt(m).wPortIndex;
+                            arrPulloutPortInfo.Add(arrPortMapInfo.ElementAt(m));
                             arrPortMapInfo.RemoveAt(m);
                         }
                         else
@@ -823,9 +822,9 @@ namespace EvlaRel
         private bool PulloutUSBDevice(string lpszDeviceSN)
         {
             bool bResult;
-            // Uses the hub and port captured during the last removal scan in EnumDevice, not ones
-            // looked up for this serial.
-            bResult = DllDebuggerAPI.DLL_GPL32DownloadPlugOutDevice(m_wHubIndex, m_wPortIndex, lpszDeviceSN);
+            // Uses the hub and port captured for this serial during its latest removal scan.
+            int i = arrPulloutDeviceSN.LastIndexOf(lpszDeviceSN);
+            bResult = DllDebuggerAPI.DLL_GPL32DownloadPlugOutDevice(arrPulloutPortInfo.ElementAt(i).wHubIndex, arrPulloutPortInfo.ElementAt(i).wPortIndex, lpszDeviceSN);
             if (!bResult) return false;
 
             return true;

@@ -149,6 +149,9 @@ namespace EvlaRel
                 this.m_sMotorParamCfg.m_eSpecialRegCfg.byOvolDis = this.commonConfigSetting.m_byOvolDis;
                 this.m_sMotorParamCfg.m_eSpecialRegCfg.byTsdDis = this.commonConfigSetting.m_byTsdDis;
                 this.m_sMotorParamCfg.m_eSpecialRegCfg.byWkBtEn = this.commonConfigSetting.m_byWkBtEn;
+                // A checked page-4 test keeps its own enable flag.
+                if (checkBox_EnOnOff_Page4.IsChecked != true)
+                    this.m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = this.commonConfigSetting.m_byOnoffTestEn;
                 this.m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty = this.commonConfigSetting.m_byStartOnOffDuty;
                 this.m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration = this.commonConfigSetting.m_byStartDurationTime;
                 this.m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty = this.commonConfigSetting.m_byStopDuty;

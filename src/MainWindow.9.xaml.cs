@@ -106,10 +106,11 @@ namespace EvlaRel
             if (bLock3)
             {
                 // Each index change here runs the Lock1 or Lock2 handler. That handler stores 0 in
-                // the config and re-evaluates the other lock before the box is disabled.
+                // the config and re-enables every box, so both boxes are disabled only after both
+                // index changes.
                 comboBox_ProtectLock1.SelectedIndex = 0;
-                comboBox_ProtectLock1.IsEnabled = false;
                 comboBox_ProtectLock2.SelectedIndex = 0;
+                comboBox_ProtectLock1.IsEnabled = false;
                 comboBox_ProtectLock2.IsEnabled = false;
             }
 
@@ -321,7 +322,9 @@ namespace EvlaRel
             commonConfigSetting.m_byWkBtEn = m_sMotorParamCfg.m_eSpecialRegCfg.byWkBtEn;
 
             // On/off test values are exported even when the new on/off test is not enabled. In
-            // that case they hold whatever was last read.
+            // that case they hold whatever was last read. The enable flag saved is the new on/off
+            // test box's; the page-4 test is not saved.
+            commonConfigSetting.m_byOnoffTestEn = (byte)(checkBox_EnNewOnOffTest.IsChecked == true ? 1 : 0);
             commonConfigSetting.m_byStartOnOffDuty = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty;
             commonConfigSetting.m_byStartDurationTime = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration;
             commonConfigSetting.m_byStopDuty = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty;

@@ -88,6 +88,7 @@ namespace EvlaRel
         private List<DllDebuggerAPI.S_DevMapInfo> arrPortMapInfo = new List<DllDebuggerAPI.S_DevMapInfo>();
         private List<string> arrDeviceSN = new List<string>();
         private List<string> arrPulloutDeviceSN = new List<string>();
+        private List<DllDebuggerAPI.S_DevMapInfo> arrPulloutPortInfo = new List<DllDebuggerAPI.S_DevMapInfo>();
 
         private System.Windows.Threading.DispatcherTimer timer;
 
