@@ -111,9 +111,6 @@ namespace EvlaRel
         private DateTime dtInitTime;
         private DateTime dtFinalTime;
 
-        private ushort m_wHubIndex = 0;
-        private ushort m_wPortIndex = 0;
-
         private uint m_dwOkFailFlag = 0;
 
         public string FOLDER_ICON;
@@ -311,9 +308,6 @@ namespace EvlaRel
             InitDataGridView();
             InitOnOffChart(0);
             m_dwOkFailFlag = 0;
-
-            m_wHubIndex = 0;
-            m_wPortIndex = 0;
 
             m_byMotorStatus = 0;
             m_byFaultStatus = 0;
