@@ -3,7 +3,7 @@
  *
  * This is NOT the real library. It is a small replacement written from the
  * program's own declarations (class DllDebuggerAPI2 in src/LoginWindow.xaml.cs)
- * and its one caller (RunasUser in src/MainWindow.2.xaml.cs). It offers the
+ * and its one caller (RunasUser in src/MainWindow.Startup.cs). It offers the
  * three entry points the program imports, and nothing else:
  *
  *   IsUserAdminPrivilege  asks Windows whether this process runs elevated.
