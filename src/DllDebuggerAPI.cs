@@ -65,7 +65,7 @@ namespace EvlaRel
         /// <summary>
         /// The polling switch of the status read loop: 1 polls, 0 stops.
         /// </summary>
-        public static int _sTotalStepCnt = 0;
+        public static int _sReadThreadEn = 0;
 
         public static void _DeviceStatusCallback(int i32Status)
         {

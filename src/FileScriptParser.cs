@@ -978,11 +978,9 @@ namespace EvlaRel
         }
         
         /// <summary>
-        /// This overload shares the Int name but writes the float's culture-dependent text, for
-        /// example "0.25". Overload resolution picks it whenever the argument is a float, which is
-        /// why the byte and word values are cast to int at each call site.
+        /// Writes the float's culture-dependent text, for example "0.25".
         /// </summary>
-        public void WriteXMLIntValue(XmlDocument doc, XmlElement root, string strKeyName, float fValue)
+        public void WriteXMLFloatValue(XmlDocument doc, XmlElement root, string strKeyName, float fValue)
         {
             XmlElement ele = doc.CreateElement(strKeyName);
             ele.InnerText = fValue.ToString();
@@ -1023,13 +1021,13 @@ namespace EvlaRel
                 // side alone makes that setting silently load as 0 or empty.
                 WriteXMLIntValue(doc1, nod, "MotorParamPolePairs", (int)m_byPolePairs);
 
-                WriteXMLIntValue(doc1, nod, "MotorParamRS", m_fRS);
+                WriteXMLFloatValue(doc1, nod, "MotorParamRS", m_fRS);
 
-                WriteXMLIntValue(doc1, nod, "MotorParamLQ", m_fLQ);
+                WriteXMLFloatValue(doc1, nod, "MotorParamLQ", m_fLQ);
 
-                WriteXMLIntValue(doc1, nod, "MotorParamKe", m_fKe);
+                WriteXMLFloatValue(doc1, nod, "MotorParamKe", m_fKe);
 
-                WriteXMLIntValue(doc1, nod, "MotorParamHwRSHunt", m_fHwRSHunt);
+                WriteXMLFloatValue(doc1, nod, "MotorParamHwRSHunt", m_fHwRSHunt);
 
                 WriteXMLIntValue(doc1, nod, "MotorParamHwAmpGain", (int)m_byHwAmpGain);
 
@@ -1042,7 +1040,7 @@ namespace EvlaRel
 
                 WriteXMLIntValue(doc1, nod, "FocParamEbw", (int)m_wEbw);
 
-                WriteXMLIntValue(doc1, nod, "FocParamAtoBw", m_fAtoBw);
+                WriteXMLFloatValue(doc1, nod, "FocParamAtoBw", m_fAtoBw);
 
                 WriteXMLIntValue(doc1, nod, "FocParamSpdBw", (int)m_bySpdBw);
 
@@ -1069,7 +1067,7 @@ namespace EvlaRel
                 WriteXMLIntValue(doc1, nod, "AlignCfgAlignDuty",(int) m_byPreLocCurrent);
                  
 
-                WriteXMLIntValue(doc1, nod, "StartCfgStartCurrent", m_fStartCurrent);
+                WriteXMLFloatValue(doc1, nod, "StartCfgStartCurrent", m_fStartCurrent);
                  
 
                 WriteXMLIntValue(doc1, nod, "StartCfgFocAccx", (int)m_byFocEfreqAccx);
@@ -1086,14 +1084,14 @@ namespace EvlaRel
 
                 WriteXMLIntValue(doc1, nod, "RunCfgCtrlMode", (int)m_byControlMode);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgDqKp", m_fDqKp);
-                WriteXMLIntValue(doc1, nod, "RunCfgDqKi", m_fDqKi);
+                WriteXMLFloatValue(doc1, nod, "RunCfgDqKp", m_fDqKp);
+                WriteXMLFloatValue(doc1, nod, "RunCfgDqKi", m_fDqKi);
 
                 WriteXMLIntValue(doc1, nod, "RunCfgRampInc", (int)m_byRamInc);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgWkp", m_fWKp);
+                WriteXMLFloatValue(doc1, nod, "RunCfgWkp", m_fWKp);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgWki", m_fWKi);
+                WriteXMLFloatValue(doc1, nod, "RunCfgWki", m_fWKi);
 
                 WriteXMLIntValue(doc1, nod, "RunCfgWoutMax", (int)m_byWoutMax);
 
@@ -1101,17 +1099,17 @@ namespace EvlaRel
 
                 WriteXMLIntValue(doc1, nod, "RunCfgMaxDuty", (int)m_wMaxDuty);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgMinCurrent", m_fMinCurrent);
+                WriteXMLFloatValue(doc1, nod, "RunCfgMinCurrent", m_fMinCurrent);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgMaxCurrent", m_fMaxCurrent);
+                WriteXMLFloatValue(doc1, nod, "RunCfgMaxCurrent", m_fMaxCurrent);
 
                 WriteXMLIntValue(doc1, nod, "RunCfgMinSpeed", (int)m_wMinSpeed);
 
                 WriteXMLIntValue(doc1, nod, "RunCfgMaxSpeed", (int)m_wMaxSpeed);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgMinWindCurrent", m_fMinWindCurrent);
+                WriteXMLFloatValue(doc1, nod, "RunCfgMinWindCurrent", m_fMinWindCurrent);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgMaxWindCurrent", m_fMaxWindCurrent);
+                WriteXMLFloatValue(doc1, nod, "RunCfgMaxWindCurrent", m_fMaxWindCurrent);
 
                 WriteXMLIntValue(doc1, nod, "RunCfgLimitSpeed", (int)m_wLimitSpeed);
 
@@ -1168,9 +1166,9 @@ namespace EvlaRel
 
                 WriteXMLIntValue(doc1, nod, "PtCfgLockCoeffSet",(int) m_byLockCoeffSet);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLPLowCur", fLpLowCurrent);
+                WriteXMLFloatValue(doc1, nod, "PtCfgLPLowCur", fLpLowCurrent);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLPNorhCur", fLpNorhCurrent);
+                WriteXMLFloatValue(doc1, nod, "PtCfgLPNorhCur", fLpNorhCurrent);
 
                 WriteXMLIntValue(doc1, nod, "PtCfgFaultVolRestorTime",(int) m_byVolatageRevTime);
 

@@ -28,29 +28,29 @@ namespace EvlaRel
             float maxCurrent = m_fMotorCurrentBase;
             // The upper limit is the speed base truncated to an integer. A negative or NaN base
             // would give a meaningless cast here.
-            UInt16 fMaxRpm = (UInt16)(m_fMotorSpeedBase);
+            UInt16 wMaxRpm = (UInt16)(m_fMotorSpeedBase);
             string strText = this.textBox_LimitSpeed.Text;
             UInt16 num = 0;
             try
             {
                 num = UInt16.Parse(strText);
-                if (num > fMaxRpm)
+                if (num > wMaxRpm)
                 {
-                    System.Windows.MessageBox.Show("invalid value, please input decimal integer between 0 and " + fMaxRpm.ToString());
+                    System.Windows.MessageBox.Show("invalid value, please input decimal integer between 0 and " + wMaxRpm.ToString());
                     iRet = 1;
                 }
             }
             catch (Exception exp)
             {
                 LOG.Write(exp.ToString());
-                System.Windows.MessageBox.Show("invalid value, please input decimal integer between 0 and " + fMaxRpm.ToString());
+                System.Windows.MessageBox.Show("invalid value, please input decimal integer between 0 and " + wMaxRpm.ToString());
                 iRet = 1;
             }
             if (iRet != 0)
             {
-                // After a failed check, the field is restored to the loaded config value if
-                // defaults were loaded, and otherwise to the resource default.
-                if (m_byIsLoadDefault == 1)
+                // After a failed check, the field is restored to the loaded config value if a
+                // user config is shown, and otherwise to the resource default.
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     this.textBox_LimitSpeed.Text = m_sMotorParamCfg.m_sRunCfg.wLimitSpeed.ToString();
                 }
@@ -86,7 +86,7 @@ namespace EvlaRel
             }
             if (iRet != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     this.textBox_LockFlux.Text = m_sMotorParamCfg.m_sProtectCfg.wLockFlux.ToString();
                 }
@@ -127,7 +127,7 @@ namespace EvlaRel
             }
             if (iRet != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     this.textBox_LPLowCur.Text = m_sMotorParamCfg.m_sProtectCfg.fLpLowCurrent.ToString();
                 }
@@ -166,7 +166,7 @@ namespace EvlaRel
             }
             if (iRet != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     this.textBox_LPNorhCur.Text = m_sMotorParamCfg.m_sProtectCfg.fLpNorhCurrent.ToString(); 
                 }
@@ -208,7 +208,7 @@ namespace EvlaRel
             }
             if (iRet != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     this.textBox_LockMinSpeed.Text = m_sMotorParamCfg.m_sProtectCfg.wLockMinSpeed.ToString();
                 }
@@ -246,7 +246,7 @@ namespace EvlaRel
             }
             if (iRet != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     this.textBox_LockMaxSpeed.Text = m_sMotorParamCfg.m_sProtectCfg.wLocMaxSpeed.ToString();
                 }
@@ -282,7 +282,7 @@ namespace EvlaRel
             }
             if (iRet != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     num = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId;
                     string retString = String.Format("0x{0:X2}", num);
@@ -318,7 +318,7 @@ namespace EvlaRel
             }
             if (iRet != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     num = m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1;
                     string retString = String.Format("0x{0:X2}", num);
@@ -354,7 +354,7 @@ namespace EvlaRel
             }
             if (iRet != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     this.textBox_PwmOffThr.Text = m_sMotorParamCfg.m_sOhterCfg.byPwmOffThr.ToString();
                 }
@@ -388,7 +388,7 @@ namespace EvlaRel
             }
             if (iRet != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     this.textBox_SpdCtrl.Text = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl.ToString(); 
                 }
@@ -487,7 +487,7 @@ namespace EvlaRel
                 try
                 {
                     fs = new FileStream(path, FileMode.Open);
-                    BinaryReader writeBin = new BinaryReader(fs);
+                    BinaryReader readBin = new BinaryReader(fs);
                     // Only a file of exactly 1024 bytes is accepted. In that case the whole file
                     // is read into pbyDataBuf, so the buffer must hold at least 1024 bytes. Any
                     // other length returns 2, which DoOpenOperation reports as an invalid length.
@@ -495,12 +495,12 @@ namespace EvlaRel
                     {
                         byte[] pbyCode = pbyDataBuf;
 
-                        writeBin.Read(pbyCode, 0, (int)fs.Length);
+                        readBin.Read(pbyCode, 0, (int)fs.Length);
                         iRet = 0;
                     }
                     else
                         iRet = 2;
-                    writeBin.Close();
+                    readBin.Close();
                     fs.Close();
                 }
                 catch (Exception ex)
@@ -518,17 +518,17 @@ namespace EvlaRel
             int iRet = 0;
              iRet = this.InitParamBeforeDebug();
 
-            string byByte = textBox_SlvID.Text;
+            string strValue = textBox_SlvID.Text;
             // This throws if the text is not valid hex. It relies on the LostFocus handlers having
             // already reset bad input to a default.
-            byte SlaveIDByte = Convert.ToByte(byByte, 16);
-            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = SlaveIDByte;
+            byte byValue = Convert.ToByte(strValue, 16);
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = byValue;
             byte bySlaveId = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId;
             byte byIsdDrvM = m_sMotorParamCfg.m_eSpecialRegCfg.byIsdDrvM;
 
-            byByte = textBox_UID1.Text;
-            SlaveIDByte = Convert.ToByte(byByte, 16);
-            m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1 = SlaveIDByte;
+            strValue = textBox_UID1.Text;
+            byValue = Convert.ToByte(strValue, 16);
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1 = byValue;
 
             int num = 0;
             int RegisterNum = 0;
@@ -643,8 +643,8 @@ namespace EvlaRel
             m_byWEfuseBitArr[391] = (byte)((wCrc16 & 0xFF00) >> 8);
 
             string strDis = string.Format("0x{0:X4}", wCrc16);
-            string byByte = textBox_CodeFile.Text;
-            if (byByte.Length > 0)
+            string strValue = textBox_CodeFile.Text;
+            if (strValue.Length > 0)
                 this.label_SrcCrc.Content = strDis;
 
             bool WriteFlag = true;

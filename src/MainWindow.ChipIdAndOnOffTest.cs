@@ -39,12 +39,12 @@ namespace EvlaRel
             res = SetCurrentDevID();
 
             //First, Get Motor Status.
-            byte bySectorIndex = 4;
+            byte byOptType = 4;
             byte byCmdType = 0x13;
             bool bRes;
             // Selects the operation type the DLL uses for the next transfer. This must come before
             // the GetNandID call, which returns the status buffer.
-            bRes = DllDebuggerAPI.DLL_GPLB32SetOptType(bySectorIndex, byCmdType);
+            bRes = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byCmdType);
             uint uiExpectCmdNum = 64;
             string pcDevSN = m_DevList.ElementAt(0).m_strDevSN;
             int ReRead = 0;
@@ -157,16 +157,16 @@ namespace EvlaRel
         }
 
         /// <summary>
-        /// Setting _sTotalStepCnt to 0 halts the read loop. m_wMotorFlag records that the loop was
+        /// Setting _sReadThreadEn to 0 halts the read loop. m_wReadThreadWasOn records that the loop was
         /// running, so RestoreReadThread restarts it only in that case. The 20 ms sleep gives a
         /// loop pass already in progress time to finish.
         /// </summary>
         private int SurspendReadThread()
         {
-            if (DllDebuggerAPI._sTotalStepCnt == 1)
+            if (DllDebuggerAPI._sReadThreadEn == 1)
             {
-                DllDebuggerAPI._sTotalStepCnt = 0;
-                m_wMotorFlag = 1;
+                DllDebuggerAPI._sReadThreadEn = 0;
+                m_wReadThreadWasOn = 1;
                 Thread.Sleep(20);
             }
             return 0;
@@ -177,8 +177,8 @@ namespace EvlaRel
         /// </summary>
         private int RestoreReadThread()
         {
-            if(m_wMotorFlag != 0)
-                DllDebuggerAPI._sTotalStepCnt = 1;
+            if(m_wReadThreadWasOn != 0)
+                DllDebuggerAPI._sReadThreadEn = 1;
             return 0;
         }
 
@@ -190,12 +190,12 @@ namespace EvlaRel
         private void btn_ReadID_Click(object sender, RoutedEventArgs e)
         {
             int res = 0;
-            DllDebuggerAPI.S_PreReg preRegArrTest = new DllDebuggerAPI.S_PreReg();
+            DllDebuggerAPI.S_PreReg sPreRegId = new DllDebuggerAPI.S_PreReg();
             // Both arrays are sized to 384 entries, while byRegisterNum sets how many of them a
             // pass-through call uses: one for the probe, two for the ID read.
-            preRegArrTest.adwRegAdd = new uint[384];
-            preRegArrTest.adwRegVal = new uint[384];
-            byte bySectorIndex, byCmdType;
+            sPreRegId.adwRegAdd = new uint[384];
+            sPreRegId.adwRegVal = new uint[384];
+            byte byOptType, byCmdType;
             uint byIndex = 0;
             bool bRes;
             if (btnRead.IsEnabled == false)
@@ -207,13 +207,13 @@ namespace EvlaRel
             res = SetCurrentDevID();
             // Check status code firstly
 
-            preRegArrTest.byRegisterNum = 0x1;
-            preRegArrTest.adwRegAdd[0] = 0x10;
-            preRegArrTest.adwRegVal[0] = 0x0;
-            bySectorIndex = 0x13;
+            sPreRegId.byRegisterNum = 0x1;
+            sPreRegId.adwRegAdd[0] = 0x10;
+            sPreRegId.adwRegVal[0] = 0x0;
+            byOptType = 0x13;
             byCmdType = 0x13;
-            bRes = DllDebuggerAPI.DLL_GPLB32SetOptType(bySectorIndex, byCmdType);
-            res = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(0, ref preRegArrTest);
+            bRes = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byCmdType);
+            res = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(0, ref sPreRegId);
             if (0 != res)
             {
                 RestoreReadThread();
@@ -243,9 +243,9 @@ namespace EvlaRel
                     return;
                 }
             }
-            bySectorIndex = 0x13;
+            byOptType = 0x13;
             byCmdType = 0x13;
-            bRes = DllDebuggerAPI.DLL_GPLB32SetOptType(bySectorIndex, byCmdType);
+            bRes = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byCmdType);
             if (!bRes)
             {
                 RestoreReadThread();
@@ -253,22 +253,22 @@ namespace EvlaRel
                 return;
             }
             {
-                preRegArrTest.byRegisterNum = 0x2;
-                preRegArrTest.adwRegAdd[0] = 0x36;
-                preRegArrTest.adwRegAdd[1] = 0x37;
-                res = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(0, ref preRegArrTest);
+                sPreRegId.byRegisterNum = 0x2;
+                sPreRegId.adwRegAdd[0] = 0x36;
+                sPreRegId.adwRegAdd[1] = 0x37;
+                res = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(0, ref sPreRegId);
                 if (0 != res)
                 {
                     RestoreReadThread();
                     return;
                 }
                 uint devByte = 0;
-                for (byIndex = 0; byIndex < preRegArrTest.byRegisterNum; byIndex++)
+                for (byIndex = 0; byIndex < sPreRegId.byRegisterNum; byIndex++)
                 {
-                    devByte = (byte)preRegArrTest.adwRegAdd[byIndex];
+                    devByte = (byte)sPreRegId.adwRegAdd[byIndex];
                     // Register values are truncated to a byte. Index 0 (0x36) goes to slot 38 and
                     // index 1 (0x37) to slot 39.
-                    m_byREfuseArr[38 + byIndex] = (byte)preRegArrTest.adwRegVal[byIndex];
+                    m_byREfuseArr[38 + byIndex] = (byte)sPreRegId.adwRegVal[byIndex];
                 }
                 ShowChipIDInfo(m_byREfuseArr[38], m_byREfuseArr[39]);
                 RestoreReadThread();
@@ -338,15 +338,15 @@ namespace EvlaRel
             if (e.Key == Key.Return)
             {
                 int res = 0;
-                string strOnOffCntTemp = textBox_FailedCnt.Text;
-                res = CheckPassOrFailValidation(strOnOffCntTemp);
+                string strFailedCntTemp = textBox_FailedCnt.Text;
+                res = CheckPassOrFailValidation(strFailedCntTemp);
                 if (0 != res)
                 {
                     textBox_FailedCnt.Text = m_dwFailCnt.ToString();
                     return;
                 }
 
-                m_dwFailCnt = uint.Parse(strOnOffCntTemp);
+                m_dwFailCnt = uint.Parse(strFailedCntTemp);
                 HandlePassOrFailCntShow();
             }
         }
@@ -657,11 +657,11 @@ namespace EvlaRel
         {
             try
             {
-                ParamStructureDef.S_OnOffTestRecordCfg test = new ParamStructureDef.S_OnOffTestRecordCfg();
+                ParamStructureDef.S_OnOffTestRecordCfg sRecord = new ParamStructureDef.S_OnOffTestRecordCfg();
                 for (int i = 0; i < m_OnOffTestTotalList.Count; i++)
                 {
-                    test = m_OnOffTestTotalList[i];
-                    string sShow = string.Format("list{0:d}: beginTime:{1:s}, endTime:{2:s}, interval:{3:f}, speed:{4:f}", i, test.dtBeginTime.ToString(), test.dtEndTime.ToString(), test.dTimeInterval, test.dCurSpeed);
+                    sRecord = m_OnOffTestTotalList[i];
+                    string sShow = string.Format("list{0:d}: beginTime:{1:s}, endTime:{2:s}, interval:{3:f}, speed:{4:f}", i, sRecord.dtBeginTime.ToString(), sRecord.dtEndTime.ToString(), sRecord.dTimeInterval, sRecord.dCurSpeed);
                     OutputDebugString(sShow);
                 }
             }
@@ -705,7 +705,7 @@ namespace EvlaRel
 
         /// <summary>
         /// Enables the on/off inputs with the checkbox. The test button is only usable with a
-        /// device found, and it disables the debug and start buttons while enabled.
+        /// device found, and it disables the debug and stop buttons while enabled.
         /// </summary>
         private bool InitOnOffConfig(bool bChecked)
         {
@@ -720,13 +720,13 @@ namespace EvlaRel
             {
                 btn_OnOffTest.IsEnabled = true;
                 btnDebug.IsEnabled = false;
-                btnStartBw.IsEnabled = false;
+                btnStop.IsEnabled = false;
             }
             else
             {
                 btn_OnOffTest.IsEnabled = false;
                 btnDebug.IsEnabled = m_bFindDev;// restore as before change status
-                btnStartBw.IsEnabled = m_bFindDev;// restore as before change status
+                btnStop.IsEnabled = m_bFindDev;// restore as before change status
             }
 
             return true;
@@ -760,11 +760,11 @@ namespace EvlaRel
 
             
             byte byOnOffTestEn = m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn;
-            // While the on/off test is enabled, the start and debug buttons are set opposite to
+            // While the on/off test is enabled, the stop and debug buttons are set opposite to
             // each other according to bCtrlShow.
             if (1 == byOnOffTestEn)
             {
-                btnStartBw.IsEnabled = !bCtrlShow;
+                btnStop.IsEnabled = !bCtrlShow;
                 btnDebug.IsEnabled = bCtrlShow;
             }
 

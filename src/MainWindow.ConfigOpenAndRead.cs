@@ -252,9 +252,9 @@ namespace EvlaRel
             //读操作
             byDceript = (byte)eCmdDescript.eRead;
 
-            bool bh;
-            bh = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptStruct, byDceript);
-            if (!bh)
+            bool bRet;
+            bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptStruct, byDceript);
+            if (!bRet)
             {
                 // A return of 2 means the operation type could not be set. It is used for both
                 // scalar 1 and scalar 2.
@@ -263,12 +263,12 @@ namespace EvlaRel
                 return nRet;
             }
             
-            int bTryI2CAddr;
+            int i32ReadCnt;
             // At most three pass-through reads are made. The loop leaves at once when the device
             // reports communication off. On the second attempt with communication on, the I2C
             // address and device ID are scanned, and the method fails when that leaves
             // communication on, as it does when the third attempt still finds it on.
-            for (bTryI2CAddr = 0; bTryI2CAddr < 3; bTryI2CAddr++)
+            for (i32ReadCnt = 0; i32ReadCnt < 3; i32ReadCnt++)
             {
                 // A nonzero result from the pass-through read is returned as is, after the polling
                 // thread is resumed.
@@ -292,7 +292,7 @@ namespace EvlaRel
                 }
                 if (COMMUNICAT_ON == m_byCommunicationStatus)
                 {
-                    if(bTryI2CAddr == 1)
+                    if(i32ReadCnt == 1)
                     {
                         nRet = ScanI2CAddrDevID();
                         if (0 != nRet)
@@ -307,7 +307,7 @@ namespace EvlaRel
                             return (int)E_ErrorType.ERR_CALL_FUNC_FAILED;
                         }
                     }
-                    else if (bTryI2CAddr == 2)
+                    else if (i32ReadCnt == 2)
                     {
                         RestoreReadThread();
                         MessageBox.Show("usb communication fail.");
@@ -372,8 +372,8 @@ namespace EvlaRel
             // 判断标量1是否性能模式，入选调整标量1的模式
             byOptStruct = (byte)eOptStruct.eScalInTer1;
          
-            bh = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptStruct, byDceript);
-            if (!bh)
+            bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptStruct, byDceript);
+            if (!bRet)
             {
                 RestoreReadThread();
                 nRet = 2;
@@ -449,7 +449,7 @@ namespace EvlaRel
         {
             // The speed-control value is saved before ConverUIToParam, which rebuilds the
             // parameters from the UI and may overwrite it.
-            byte m_bySpdControlCopy = this.m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl;
+            byte bySpdCtrlCopy = this.m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl;
 
 
             //0，假如ui上有内容改变,重新更新参数
@@ -459,7 +459,7 @@ namespace EvlaRel
             // sends speed 0. Otherwise the value taken from the UI stands.
             if (1 == m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn || m_bStopSpdCtrl)
             {
-                m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = m_bySpdControlCopy;//这里防止控制模式被其他使能修改掉，带刹车时用调速默认
+                m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = bySpdCtrlCopy;//这里防止控制模式被其他使能修改掉，带刹车时用调速默认
             }
 
          

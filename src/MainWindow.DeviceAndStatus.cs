@@ -188,22 +188,22 @@ namespace EvlaRel
         }
         
         /// <summary>
-        /// byIndex is a fault bit mask. Bits 0 to 5 map to Stall, PhaseLoss, UVLO, OVLO, TSD and
+        /// byFaultBits is a fault bit mask. Bits 0 to 5 map to Stall, PhaseLoss, UVLO, OVLO, TSD and
         /// OCP, and higher bits are ignored. Each set bit appends its name and turns its lamp red.
         /// All lamps go gray first. For example, 0x05 appends "StallUVLO" and lights the stall and
         /// undervoltage lamps. Always returns true.
         /// </summary>
-        private bool GetFaultStringByIndex(StringBuilder strBuildTmp, byte byIndex)
+        private bool GetFaultStringByIndex(StringBuilder strBuildTmp, byte byFaultBits)
         {
             string strTmp = strBuildTmp.ToString();
             int i = 0;
             byte byMask = 0;
             InitStautsDisplay();
-            if (byIndex == 0) return true;
+            if (byFaultBits == 0) return true;
 
             for (i = 0; i < 6; i++)
             {
-                byMask = (byte)(byIndex & (0x01 << i));
+                byMask = (byte)(byFaultBits & (0x01 << i));
                 if (byMask > 0)
                 {
                     switch (i)
@@ -392,7 +392,7 @@ namespace EvlaRel
         public void InitUserControl()
         {          
             btnDebug.IsEnabled = false;
-            btnStartBw.IsEnabled = false;
+            btnStop.IsEnabled = false;
             btnRead.IsEnabled = false;
             btnDownload.IsEnabled = false;
             btn_ReadID.IsEnabled = false;
@@ -491,27 +491,27 @@ namespace EvlaRel
                 {
                     int i32UsbDevFlag = wParam.ToInt32();
                     OutputDebugString(i32UsbDevFlag.ToString());
-                    i32Flag = 0;
+                    i32DevChangeFlag = 0;
 
                     switch (i32UsbDevFlag)
                     {
                         case DBT_DEVICEARRIVAL:
                             {
                                 // An arrival counts only when some removable drive is present.
-                                // Otherwise i32Flag stays 0, but the device count below overrides
+                                // Otherwise i32DevChangeFlag stays 0, but the device count below overrides
                                 // it anyway.
                                 foreach (DriveInfo driveinfo in DriveInfo.GetDrives())
                                 {
                                     if (driveinfo.DriveType == DriveType.Removable)
                                     {
-                                        i32Flag = 1;
+                                        i32DevChangeFlag = 1;
                                         break;
                                     }
                                 }
                                 break;
                             }
                         case DBT_DEVICEREMOVECOMPLETE:
-                            i32Flag = 2;
+                            i32DevChangeFlag = 2;
                             break;
                     }
                     
@@ -524,14 +524,14 @@ namespace EvlaRel
                     // The live device count turns the message into an arrival when a debugger is
                     // attached, except that a removal message stays a removal, so a debugger
                     // pulled out while another is still attached is released.
-                    if (i32DevCnt > 0 && i32Flag != 2) i32Flag = 1;
-                    else i32Flag = 2;
+                    if (i32DevCnt > 0 && i32DevChangeFlag != 2) i32DevChangeFlag = 1;
+                    else i32DevChangeFlag = 2;
 
                     EnumDevice();
-                    // i32Flag is only a hint for EnumDevice while this message is handled: 1 means
+                    // i32DevChangeFlag is only a hint for EnumDevice while this message is handled: 1 means
                     // add devices, 2 means handle removal. It is reset to 0 afterwards so calls
                     // from elsewhere act on neither branch.
-                    i32Flag = 0;
+                    i32DevChangeFlag = 0;
                 }
             }
             catch (Exception exp)
@@ -556,38 +556,38 @@ namespace EvlaRel
 
             int i32DevCnt = DllDebuggerAPI.DLL_GPL32DownloaderGetDeviceCount();
             int i32TmpCnt = 0;
-            int m_wHubCount = arrDeviceSN.Count();
+            int i32RecordedDevCnt = arrDeviceSN.Count();
 
             // An arrival with devices already recorded, or a removal with none recorded, is a
             // no-op. This keeps a repeated device-change message from adding the same debugger
             // twice.
-            if (i32Flag == 1)
+            if (i32DevChangeFlag == 1)
             {
-                if (m_wHubCount > 0) return true;
+                if (i32RecordedDevCnt > 0) return true;
             }
-            else if (i32Flag == 2)
+            else if (i32DevChangeFlag == 2)
             {
-                if (m_wHubCount <= 0) return true;
+                if (i32RecordedDevCnt <= 0) return true;
             }
             
-            StringBuilder m_strDevSN = new StringBuilder();
-            m_strDevSN.Capacity = 50;
+            StringBuilder strDevSN = new StringBuilder();
+            strDevSN.Capacity = 50;
             // Runs only when the library reports fewer devices than are recorded. Recorded serials
             // that do not match the queried serial move to arrPulloutDeviceSN. Their port mapping
             // moves to arrPulloutPortInfo at the same index, for PulloutUSBDevice, before the entry
             // is dropped.
-            if (i32DevCnt < m_wHubCount)
+            if (i32DevCnt < i32RecordedDevCnt)
             {
-                for (int i = 0; i < m_wHubCount; i++)
+                for (int i = 0; i < i32RecordedDevCnt; i++)
                 {
-                    DllDebuggerAPI.DLL_GPL32DownloaderGetDeviceSerial(i, m_strDevSN);
+                    DllDebuggerAPI.DLL_GPL32DownloaderGetDeviceSerial(i, strDevSN);
                     int m = 0;
                     // This loop walks a snapshot copy because entries are removed from arrDeviceSN
                     // inside it. m advances only when an entry is kept, so it stays aligned with
                     // arrPortMapInfo after each RemoveAt.
                     foreach (var item in arrDeviceSN.ToArray())
                     {
-                        if (item.CompareTo(m_strDevSN.ToString()) != 0)
+                        if (item.CompareTo(strDevSN.ToString()) != 0)
                         {
                             arrPulloutDeviceSN.Add(item);
                             arrDeviceSN.Remove(item);
@@ -603,7 +603,7 @@ namespace EvlaRel
                 }
             }
 
-            if (i32Flag == 1)
+            if (i32DevChangeFlag == 1)
             {
                 for (int i = 0; i < i32DevCnt; i++)
                 {
@@ -618,10 +618,10 @@ namespace EvlaRel
                     CDevListItemData newItem = new CDevListItemData();
                     try
                     {
-                        DllDebuggerAPI.DLL_GPL32DownloaderGetDeviceSerial(i, m_strDevSN);
+                        DllDebuggerAPI.DLL_GPL32DownloaderGetDeviceSerial(i, strDevSN);
                         // An empty serial aborts the whole enumeration. Devices already added in
                         // this pass stay recorded.
-                        if(m_strDevSN == null || m_strDevSN.Length == 0)
+                        if(strDevSN == null || strDevSN.Length == 0)
                             return false;
 
                     }
@@ -630,21 +630,21 @@ namespace EvlaRel
                         LOG.Write(e.ToString());
                         // If reading the serial throws, the device is still recorded, with "fail"
                         // appended to whatever the buffer held.
-                        m_strDevSN.Append("fail");
+                        strDevSN.Append("fail");
                     }
                     newItem.DevWorkState = CDevListItemData.WORKER_STATE.WS_READY;
                     // The port info is fetched first, so a failure leaves the three lists aligned.
                     DllDebuggerAPI.S_DevMapInfo devinfo = new DllDebuggerAPI.S_DevMapInfo();
                     bResult = DllDebuggerAPI.DLL_GPDwnLibGetUSBPortInfoByIdx(i, ref devinfo);
                     if (!bResult) return false;
-                    arrDeviceSN.Add(m_strDevSN.ToString());
-                    newItem.m_strDevSN = m_strDevSN.ToString();
+                    arrDeviceSN.Add(strDevSN.ToString());
+                    newItem.m_strDevSN = strDevSN.ToString();
                     m_DevList.Add(newItem);
                     arrPortMapInfo.Add(devinfo);
                     string strTmp = new string(devinfo.tszDevSN);
                     // Selects the device and loads the debugger config for it. A failure here
                     // returns with the serial and port info already added to the lists.
-                    bResult = PluginUSBDevice(m_strDevSN.ToString(), devinfo.wHubIndex, devinfo.wPortIndex);
+                    bResult = PluginUSBDevice(strDevSN.ToString(), devinfo.wHubIndex, devinfo.wPortIndex);
                     if (!bResult) return false;
 
                     statusBar1.Items.Clear();
@@ -689,11 +689,11 @@ namespace EvlaRel
                     btn_WriteID.IsEnabled = true;
 
                     // While an on/off test option is enabled, only the on/off test button works.
-                    // Debug and start are disabled so the two modes cannot run together.
-                    bool bTmpFlag = (checkBox_EnNewOnOffTest.IsChecked == true || checkBox_EnOnOff_Page4.IsChecked==true) ? true : false;
-                    btn_OnOffTest.IsEnabled = bTmpFlag;
-                    btnDebug.IsEnabled = !bTmpFlag;
-                    btnStartBw.IsEnabled = !bTmpFlag;
+                    // Debug and stop are disabled so the two modes cannot run together.
+                    bool bOnOffTestEn = (checkBox_EnNewOnOffTest.IsChecked == true || checkBox_EnOnOff_Page4.IsChecked==true) ? true : false;
+                    btn_OnOffTest.IsEnabled = bOnOffTestEn;
+                    btnDebug.IsEnabled = !bOnOffTestEn;
+                    btnStop.IsEnabled = !bOnOffTestEn;
      
                     
                     m_bFindDev = true;
@@ -703,7 +703,7 @@ namespace EvlaRel
                 }
             }
 
-            if (i32Flag == 2)
+            if (i32DevChangeFlag == 2)
             {
                 if (arrPulloutDeviceSN.Count > 0)
                 {
@@ -791,7 +791,7 @@ namespace EvlaRel
                 // Every removal pass disables all device buttons, even if some recorded device is
                 // still present.
                 btnDebug.IsEnabled = false;
-                btnStartBw.IsEnabled = false;
+                btnStop.IsEnabled = false;
                 btnRead.IsEnabled = false;
                 btnDownload.IsEnabled = false;
                 btn_ReadID.IsEnabled = false;
@@ -809,10 +809,10 @@ namespace EvlaRel
             bResult = DllDebuggerAPI.DLL_GPL32DownloaderSelectDevice(lpszDeviceSN);
             if (!bResult) return false;
 
-            string strConfigDirectionName;
-            strConfigDirectionName = "\\conf\\EvlaRel.conf";
+            string strConfigFile;
+            strConfigFile = "\\conf\\EvlaRel.conf";
             
-            bResult = InitUserConfig(strConfigDirectionName);
+            bResult = InitUserConfig(strConfigFile);
 
             if (!bResult) return false;
 

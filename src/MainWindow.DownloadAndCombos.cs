@@ -50,7 +50,7 @@ namespace EvlaRel
             // The status bar is rebuilt in a fixed order. Later code reaches the elapsed-time text
             // at index 3 and the progress bar at index 6 by position, so adding or reordering
             // items here breaks those casts.
-            DllDebuggerAPI._sTotalStepCnt = 0;
+            DllDebuggerAPI._sReadThreadEn = 0;
             statusBar1.Items.Clear();
             //status bar 1 device
             TextBlock Device = new TextBlock();
@@ -174,13 +174,13 @@ namespace EvlaRel
                 if (index == 1)
                 {
                     UInt32 Efusedata = 0;
-                    UInt32 A21reg = 1;
+                    UInt32 dwBitVal = 1;
 
                     Efusedata = sPreReg.adwRegVal[i];
                     for (j = 0; j < 8; j++)
                     {
-                        A21reg = (UInt32)(((0x01 << (Int32)j) & Efusedata) >> (Int32)j);
-                        if (A21reg == 1)
+                        dwBitVal = (UInt32)(((0x01 << (Int32)j) & Efusedata) >> (Int32)j);
+                        if (dwBitVal == 1)
                         {
                             // Only set bits are written. Clear bits keep the zero value and zero
                             // address from the reset loop above, so the command receives 34*8 =
@@ -225,17 +225,17 @@ namespace EvlaRel
             dtEndTime = DateTime.Now;
             TimeSpan ts1= dtEndTime.Subtract(dtBeginTime);
                
-            string structName1 = ts1.ToString();
+            string strRunTimeTotal = ts1.ToString();
             // The TimeSpan text is "hh:mm:ss.fffffff", so 11 characters keep hours to hundredths,
             // as in "00:00:01.23". A span of exactly whole seconds prints only 8 characters, and
             // then Substring throws.
-            string struct1 = structName1.Substring(0, 11);
+            string strRunTime = strRunTimeTotal.Substring(0, 11);
             TextBlock tbkTotalTime = new TextBlock();
-            tbkTotalTime.Text = struct1;
+            tbkTotalTime.Text = strRunTime;
             // The new TextBlock above is replaced at once by the existing status bar item at index
             // 3, so only that item is updated.
             tbkTotalTime = (TextBlock)statusBar1.Items.GetItemAt(3);
-            tbkTotalTime.Text = struct1;
+            tbkTotalTime.Text = strRunTime;
 
             statusBar1.Items.Refresh();
             ProgressBar pro7 = new ProgressBar();
@@ -260,7 +260,7 @@ namespace EvlaRel
             // The motor-running check above returns earlier, so this branch only runs if the speed
             // changed during the write.
             if (m_wRunningSpeed != 0)
-                DllDebuggerAPI._sTotalStepCnt = 1;
+                DllDebuggerAPI._sReadThreadEn = 1;
             return iRet;
         }
 
@@ -302,7 +302,7 @@ namespace EvlaRel
                     return;
             }
 
-            DllDebuggerAPI._sTotalStepCnt = 0;
+            DllDebuggerAPI._sReadThreadEn = 0;
             statusBar1.Items.Clear();
             //status bar 1 device
             TextBlock Device = new TextBlock();
@@ -355,7 +355,7 @@ namespace EvlaRel
             dtBeginTime = DateTime.Now;
 
             //Read Efuse
-            DllDebuggerAPI._sTotalStepCnt = 0;
+            DllDebuggerAPI._sReadThreadEn = 0;
 
             // sPreRegE holds one entry per efuse bit: 34 registers times 8 bits is 272, within its
             // 384 slots.
@@ -473,12 +473,12 @@ namespace EvlaRel
                 dtEndTime = DateTime.Now;
                 TimeSpan ts1= dtEndTime.Subtract(dtBeginTime);
       
-                string structName1 = ts1.ToString();
-                string struct1 = structName1.Substring(0, 11);
+                string strRunTimeTotal = ts1.ToString();
+                string strRunTime = strRunTimeTotal.Substring(0, 11);
                 TextBlock tbkTotalTime = new TextBlock();
-                tbkTotalTime.Text = struct1;
+                tbkTotalTime.Text = strRunTime;
                 tbkTotalTime = (TextBlock)statusBar1.Items.GetItemAt(3);
-                tbkTotalTime.Text = struct1;
+                tbkTotalTime.Text = strRunTime;
 
                 statusBar1.Items.Refresh();
                 ProgressBar pro7 = new ProgressBar();
@@ -498,15 +498,12 @@ namespace EvlaRel
                 this.LogReadEfueToTxt();
 
                 if (m_wRunningSpeed != 0)
-                    DllDebuggerAPI._sTotalStepCnt = 1;
+                    DllDebuggerAPI._sReadThreadEn = 1;
             }
 
         }
    
-        /// <summary>
-        /// Despite its name, this handler performs a stop.
-        /// </summary>
-        private void btnStartBw_Click(object sender, RoutedEventArgs e)
+        private void btnStop_Click(object sender, RoutedEventArgs e)
         {
             m_eBtnOptType = E_BtnOptType.eBtn_OPT_STOP;
 
@@ -526,7 +523,7 @@ namespace EvlaRel
 
         /// <summary>
         /// Changing the frequency base recomputes the displayed speed base. isModified is true
-        /// unless default values are being loaded (m_byIsLoadDefault == 1).
+        /// unless a user config is shown (m_byIsUserCfgLoaded == 1).
         /// </summary>
         private void comboBox_FreqBase_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -538,7 +535,7 @@ namespace EvlaRel
 
             UInt32 dwTemp = 0;
             bool isModified = false;
-            if (m_byIsLoadDefault != 1) isModified = true;
+            if (m_byIsUserCfgLoaded != 1) isModified = true;
             else isModified = false;
             dwTemp = GetSpeedBase(isModified);
             textBox_SpeedBase.Text = dwTemp.ToString();
@@ -625,7 +622,7 @@ namespace EvlaRel
             byte byControlMode = 0;
             byControlMode = m_sMotorParamCfg.m_sRunCfg.byControlMode;
 
-            if (m_byIsLoadDefault == 1)
+            if (m_byIsUserCfgLoaded == 1)
                 HandleControlModeShow(byControlMode, false);
             else
                 HandleControlModeShow(byControlMode, true);
@@ -711,10 +708,7 @@ namespace EvlaRel
             m_sMotorParamCfg.m_sOhterCfg.byFgSet = (byte)comboBox_FGSet.SelectedIndex;
         }
 
-        /// <summary>
-        /// This handler reads comboBox_FGMUL, not the combo box its name refers to.
-        /// </summary>
-        private void comboBox_FGCycle_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void comboBox_FGMUL_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             m_sMotorParamCfg.m_sOhterCfg.byFgMul = (byte)comboBox_FGMUL.SelectedIndex;
         }

@@ -344,10 +344,10 @@ namespace EvlaRel
             return ret;
         }
         //Convert physical byte value to efuse bit value reference
-        private int Byte2Bit(UInt16 wBitNum, byte[] byDataBuf)
+        private int Byte2Bit(UInt16 wByteNum, byte[] byDataBuf)
         {
             int ret = 0;
-            for (int i = 0; i < wBitNum; i++)
+            for (int i = 0; i < wByteNum; i++)
             {
                 for (int j = 0; j < 8; j++)
                 {
@@ -631,8 +631,8 @@ namespace EvlaRel
             //CRC16 -  based on 272 bit
             UInt16 wCheckSum = 0;
             // This is the byte count (34); Byte2Bit expands it to 272 bit entries.
-            UInt16 wBitNum = this.sPreReg.byRegisterNum;
-            Byte2Bit(wBitNum, m_byREfuseArr);              //Reference 272 bit from the read bytes
+            UInt16 wByteNum = this.sPreReg.byRegisterNum;
+            Byte2Bit(wByteNum, m_byREfuseArr);              //Reference 272 bit from the read bytes
             // The CRC is taken over 272 one-byte bit entries, not over the 34 packed bytes, so the
             // source CRC must be computed the same way to match.
             wCheckSum = crc16(m_byAdminREfuseBitArr, 272);

@@ -365,7 +365,7 @@ namespace EvlaRel
         Button btnRead = new Button();
         Button btnDownload = new Button();
         Button btnDebug = new Button();
-        Button btnStartBw = new Button();
+        Button btnStop = new Button();
 
         /// <summary>
         /// It spans all three rows of grid1 and is added after the header and tabs, so it lies over
@@ -446,7 +446,7 @@ namespace EvlaRel
             checkBox_SimulateComm.Content = "Simulate Comm";
             btnRead.Content = "Read";
             btnDebug.Content = "Debug";
-            btnStartBw.Content = "Stop";
+            btnStop.Content = "Stop";
             groupBox1.Header = "ID Setting";
             label44.Content = "UID1";
             label45.Content = "I2C Addr / Chip ID";
@@ -730,7 +730,7 @@ namespace EvlaRel
             grid1.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
             grid1.RowDefinitions.Add(new RowDefinition());
             grid1.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
-            grid1.Children.Add(Wrap(label1, checkBox_SimulateComm, btnRead, btnDebug, btnStartBw));
+            grid1.Children.Add(Wrap(label1, checkBox_SimulateComm, btnRead, btnDebug, btnStop));
             Grid.SetRow(tabControl1, 1);
             grid1.Children.Add(tabControl1);
             Grid.SetRowSpan(DisableWindows, 3);
@@ -858,7 +858,7 @@ namespace EvlaRel
             comboBox_PwmOffMode.SelectionChanged += comboBox_PwmOffMode_SelectionChanged;
             comboBox_FGRD.SelectionChanged += comboBox_FGRD_SelectionChanged;
             comboBox_FGSet.SelectionChanged += comboBox_FGSet_SelectionChanged;
-            comboBox_FGMUL.SelectionChanged += comboBox_FGCycle_SelectionChanged;
+            comboBox_FGMUL.SelectionChanged += comboBox_FGMUL_SelectionChanged;
             textBox_PwmOffThr.LostFocus += textBox_PwmOffThr_LostFocus;
             comboBox_FGDIV.SelectionChanged += comboBox_FGDIV_SelectionChanged;
             comboBox_PWMOnMAX.SelectionChanged += comboBox_PWMOnMAX_SelectionChanged;
@@ -899,7 +899,7 @@ namespace EvlaRel
             btnRead.Click += btnRead_Click;
             btnDownload.Click += btnDownload_Click;
             btnDebug.Click += btnDebug_Click;
-            btnStartBw.Click += btnStartBw_Click;
+            btnStop.Click += btnStop_Click;
 
             comboBox_ProtectLock3.SelectionChanged += comboBox_ProtectLock3_SelectionChanged;
 

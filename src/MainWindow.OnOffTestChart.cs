@@ -300,8 +300,8 @@ namespace EvlaRel
                 int i = 0;
                 int j = 0;
 
-                byte F_OnOff = (byte)0;
-                byte flags = (byte)0;
+                byte byOnTimerStarted = (byte)0;
+                byte byOffTimerStarted = (byte)0;
 
                 ushort wTotalCnt = m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt;
                 for (i = 0; i < wTotalCnt; i++)
@@ -314,11 +314,11 @@ namespace EvlaRel
                             // The executed count is written on every spin, so the UI sees the
                             // one-based number of the cycle in progress.
                             m_sMotorParamCfg.m_sOnOffTestCfg.wExecutedCnt = (ushort)(i + 1);
-                            if (F_OnOff == 0)
+                            if (byOnTimerStarted == 0)
                             {
-                                F_OnOff = 1;
+                                byOnTimerStarted = 1;
                                 OnTimer.Start();
-                                flags = 0;
+                                byOffTimerStarted = 0;
                             }
                             if (m_bStartFlag == false)
                             {
@@ -332,11 +332,11 @@ namespace EvlaRel
                         }
                         while (true)
                         {
-                            if (flags == 0)
+                            if (byOffTimerStarted == 0)
                             {
-                                flags = 1;
+                                byOffTimerStarted = 1;
                                 OffTimer.Start();
-                                F_OnOff = 0;
+                                byOnTimerStarted = 0;
                             }
                             if (m_bStopFlag == false)
                             {
@@ -376,7 +376,7 @@ namespace EvlaRel
             m_bStopSpdCtrl = true;
             int iRst = ExecuteDebugOperation();
             m_bStopSpdCtrl = false;
-            DllDebuggerAPI._sTotalStepCnt = 0;
+            DllDebuggerAPI._sReadThreadEn = 0;
             CancelBackWorker();
             timer.Stop();
             bool bEna = true;
@@ -393,7 +393,7 @@ namespace EvlaRel
             {
                 btn_OnOffTest.IsEnabled = !bEna;
                 btnDebug.IsEnabled = bEna;
-                btnStartBw.IsEnabled = bEna;
+                btnStop.IsEnabled = bEna;
             }
             m_bCanceled = true;
             m_bStartFlag = false;
@@ -443,7 +443,7 @@ namespace EvlaRel
                 btn_OnOffTest.IsEnabled = true;
             }
             btnDebug.IsEnabled = false;
-            btnStartBw.IsEnabled = false;
+            btnStop.IsEnabled = false;
             m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = (byte)1;
             // A default workbook path under the program folder is filled in only if the user has
             // not set one.
@@ -460,7 +460,7 @@ namespace EvlaRel
         {
             btn_OnOffTest.IsEnabled = false;
             btnDebug.IsEnabled = true;
-            btnStartBw.IsEnabled = true;
+            btnStop.IsEnabled = true;
             m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = (byte)0;
         }
 
@@ -728,7 +728,7 @@ namespace EvlaRel
             {
                 // On a bad value the box falls back to the loaded configuration value if one was
                 // loaded, otherwise to the default from the resource dictionary.
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     textBox_StartDuty.Text = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty.ToString();
                 else
                     textBox_StartDuty.Text = (string)FindResource("Cfg_UserOnOffStartDuty");
@@ -756,7 +756,7 @@ namespace EvlaRel
             }
             if (bRst != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     textBox_StopDuty.Text = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty.ToString();
                 else
                     textBox_StopDuty.Text = (string)FindResource("Cfg_UserOnOffStopDuty");
@@ -785,7 +785,7 @@ namespace EvlaRel
             }
             if (bRst != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     textBox_TotalOnOffCnt.Text = m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt.ToString();
                 else
                     textBox_TotalOnOffCnt.Text = (string)FindResource("Cfg_UserOnOffTotalCnt");
@@ -813,7 +813,7 @@ namespace EvlaRel
             }
             if (bRst != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     textBox_StartDurationTime.Text = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration.ToString();
                 else
                     textBox_StartDurationTime.Text = (string)FindResource("Cfg_UserOnOffStartDutyTime");
@@ -841,7 +841,7 @@ namespace EvlaRel
             }
             if (bRst != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     textBox_StopDurationTime.Text = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration.ToString();
                 else
                     textBox_StopDurationTime.Text = (string)FindResource("Cfg_UserOnOffStopDutyTime");

@@ -59,13 +59,13 @@ namespace EvlaRel
 
             UInt32 uiK1;
             uiK1 = 0;
-            float fDianGan, fDianZu, fRouTong;
+            float fDianGan, fDianZu, fSamplePeriod;
             fDianGan = m_sMotorParamCfg.m_sMotorParamHwCfg.fDianGan;
             fDianZu = m_sMotorParamCfg.m_sMotorParamHwCfg.fDianZu;
             // Fixed period used by every gain below. K1 = L / (L + R*4e-5). For example, L = 1e-3
             // and R = 1 give 1e-3 / 1.04e-3 ≈ 0.96.
-            fRouTong = 4e-5f;
-            float fK1 = (float)(fDianGan / (fDianGan + fDianZu * fRouTong));
+            fSamplePeriod = 4e-5f;
+            float fK1 = (float)(fDianGan / (fDianGan + fDianZu * fSamplePeriod));
             uiK1 = GetQFamatVal(fK1, 15);
 
             // Values under 16 are raised rather than rejected, because bits 0..3 are dropped when
@@ -83,28 +83,28 @@ namespace EvlaRel
             // K1 is a 15-bit value. Bits 4..11 go here and bits 12..14 go into byte 4 bits 0..2.
             m_byEfuseArr[3] = (byte)((uiK1 >> 4) & 0xff);
 
-            byte byFanDaBeiShu, byFace;
-            float fFanDachax;
+            byte byFanDaBeiShu, byAdcRefVoltageIdx;
+            float fAdcRefVoltage;
             float fCaiYangDianZu;
             byFanDaBeiShu = m_sMotorParamCfg.m_sMotorParamHwCfg.byFanDaBeiShu;
 
-            byFace = m_sMotorParamCfg.m_eSpecialRegCfg.byAdcRefVoltage;
-            fFanDachax = GetAdcRefVoltage(byFace);
+            byAdcRefVoltageIdx = m_sMotorParamCfg.m_eSpecialRegCfg.byAdcRefVoltage;
+            fAdcRefVoltage = GetAdcRefVoltage(byAdcRefVoltageIdx);
 
             // ADC reference * 10 / √3. It also serves as the current scale in K2, Ek0 and Ek1.
-            float fFanDachaxDivFanDachax = (float)(fFanDachax * 10.0f / 1.732);
+            float fVoltageBase = (float)(fAdcRefVoltage * 10.0f / 1.732);
 
             float fAmpGain = GetAmpGain(byFanDaBeiShu);
             fCaiYangDianZu = m_sMotorParamCfg.m_sMotorParamHwCfg.fCaiYangDDianZu;
             // Full-scale current: ADC reference / amplifier gain / shunt resistance. A zero gain
             // or a zero shunt gives an infinite or NaN value rather than an exception.
-            float fCaiYangDDianZu = (float)fFanDachax / fAmpGain / fCaiYangDianZu;
+            float fCurrentBase = (float)fAdcRefVoltage / fAmpGain / fCaiYangDianZu;
             m_fHW_RSHUNT = fCaiYangDianZu;
             m_fHW_AMPGAIN = fAmpGain;
-            m_fHW_ADC_REF = fFanDachax;
+            m_fHW_ADC_REF = fAdcRefVoltage;
 
 
-            float fK2 = (float)((fRouTong / (fDianGan + fDianZu * fRouTong)) * (fFanDachaxDivFanDachax / fCaiYangDDianZu));
+            float fK2 = (float)((fSamplePeriod / (fDianGan + fDianZu * fSamplePeriod)) * (fVoltageBase / fCurrentBase));
             UInt32 uiK2;
             uiK2 = 0;
             uiK2 = GetQFamatVal(fK2, 15);
@@ -129,7 +129,7 @@ namespace EvlaRel
 
             byte byJiDuiShu;
             byJiDuiShu = (byte)(m_sMotorParamCfg.m_sMotorParamHwCfg.byJiDuiShu);
-            float fSpeedBase;
+            float fBemfBase;
             float fJiSuChiBi;
             // Speed base in rpm: 60 * base frequency / pole pairs. The division is integer and
             // happens before the float conversion. For example, 1000 and 4 give 15000. A pole-pair
@@ -140,8 +140,8 @@ namespace EvlaRel
             float fFanDianDongShi;
             fFanDianDongShi = (float)(m_sMotorParamCfg.m_sMotorParamHwCfg.fFanDianDongShi);
 
-            fSpeedBase = (float)(fJiSuChiBi * fFanDianDongShi / 1000.0);
-            float fK3 = (float)((fRouTong / (fDianGan + fDianZu * fRouTong)) * (fSpeedBase / fCaiYangDDianZu));
+            fBemfBase = (float)(fJiSuChiBi * fFanDianDongShi / 1000.0);
+            float fK3 = (float)((fSamplePeriod / (fDianGan + fDianZu * fSamplePeriod)) * (fBemfBase / fCurrentBase));
             UInt32 uiK3;
             uiK3 = 0;
             uiK3 = GetQFamatVal(fK3, 15);
@@ -180,9 +180,9 @@ namespace EvlaRel
             wEbw2 = m_sMotorParamCfg.m_sFocParamCfg.wEbw;
 
 
-            float fEk0 = (float)(((10.68141450881958 * wEbw * fDianGan) - fDianZu) * fCaiYangDDianZu / fFanDachaxDivFanDachax);
+            float fEk0 = (float)(((10.68141450881958 * wEbw * fDianGan) - fDianZu) * fCurrentBase / fVoltageBase);
             UInt32 uiEk0 = GetQFamatVal(fEk0, 11);
-            float fEk1 = (float)(cst_2PI * wEbw2 * cst_2PI * wEbw2 * fDianGan * fRouTong * fCaiYangDDianZu / fFanDachaxDivFanDachax);
+            float fEk1 = (float)(cst_2PI * wEbw2 * cst_2PI * wEbw2 * fDianGan * fSamplePeriod * fCurrentBase / fVoltageBase);
             UInt32 uiEk1 = GetQFamatVal(fEk1, 11);
 
 
@@ -238,7 +238,7 @@ namespace EvlaRel
             float fKispeed;
             // Speed-loop integral gain: 2π * bandwidth * period. Only bits 4..7 of the 16..255
             // result are stored, in byte 11.
-            fKispeed = cst_2PI * bySpdBw * fRouTong;
+            fKispeed = cst_2PI * bySpdBw * fSamplePeriod;
             UInt32 uiKispeed = GetQFamatVal(fKispeed, 15);
 
             UInt32 uiKispeedTemp;
@@ -265,46 +265,46 @@ namespace EvlaRel
             UInt32 uiKSa;
             uiKSa = (UInt32)(43751.073828125 * fAtoBw / wFreqBase);
 
-            UInt32 uiKirevTemp;
-            uiKirevTemp = 0;
+            UInt32 uiKSaTemp;
+            uiKSaTemp = 0;
             // Limited to 64..32767. Byte 12 holds bits 6..13 and byte 13 bit 0 holds bit 14.
             if (uiKSa > 32767)
             {
-                uiKirevTemp = 32767;
+                uiKSaTemp = 32767;
             }
             else if (uiKSa < 64)
             {
-                uiKirevTemp = 64;
+                uiKSaTemp = 64;
             }
             else
             {
-                uiKirevTemp = uiKSa;
+                uiKSaTemp = uiKSa;
             }
 
 
             float fKSb;
-            fKSb = (float)(cst_2PI * fAtoBw * fAtoBw * fRouTong / wFreqBase);
+            fKSb = (float)(cst_2PI * fAtoBw * fAtoBw * fSamplePeriod / wFreqBase);
             UInt32 uiKSb = GetQFamatVal(fKSb, 12);
 
-            UInt32 uiKapevTemp;
-            uiKapevTemp = 0;
+            UInt32 uiKSbTemp;
+            uiKSbTemp = 0;
             // Limited to 1..1023. Bits 0..6 go into byte 13 bits 1..7 and bits 7..9 into byte 14
             // bits 0..2.
             if (uiKSb > 1023)
             {
-                uiKapevTemp = 1023;
+                uiKSbTemp = 1023;
             }
             else if (uiKSb < 1)
             {
-                uiKapevTemp = 1;
+                uiKSbTemp = 1;
             }
             else
             {
-                uiKapevTemp = uiKSb;
+                uiKSbTemp = uiKSb;
             }
 
-            m_byEfuseArr[12] = (byte)((uiKirevTemp >> 6) & 0xff);
-            m_byEfuseArr[13] = (byte)(((byte)((uiKapevTemp & 0x7F) << 1) + (byte)((uiKirevTemp >> 14) & 0x01)));
+            m_byEfuseArr[12] = (byte)((uiKSaTemp >> 6) & 0xff);
+            m_byEfuseArr[13] = (byte)(((byte)((uiKSbTemp & 0x7F) << 1) + (byte)((uiKSaTemp >> 14) & 0x01)));
 
 
 
@@ -331,7 +331,7 @@ namespace EvlaRel
 
             // The limited copy of byFocEfreqAccx is packed. Bits 0..2 go into bits 5..7 here, and
             // bits 3..5 into byte 15 bits 0..2.
-            m_byEfuseArr[14] = (byte)(((byte)(byFocEfreqAccxTemp & 0x07) << 5) + ((byte)((byEkNum & 0x03) << 3)) + (byte)((uiKapevTemp >> 7) & 0x07));
+            m_byEfuseArr[14] = (byte)(((byte)(byFocEfreqAccxTemp & 0x07) << 5) + ((byte)((byEkNum & 0x03) << 3)) + (byte)((uiKSbTemp >> 7) & 0x07));
             // Bit 0 of byFocEfreqHoldx goes into bit 7 here; bit 1 goes into byte 16 bit 0.
             m_byEfuseArr[15] = (byte)(((byte)((byFocEfreqHoldx & 0x01) << 7) + ((byte)(byFocEfreqMinx & 0x0f) << 3) + ((byte)(byFocEfreqAccxTemp >> 3) & 0x07)));
 
@@ -467,13 +467,13 @@ namespace EvlaRel
             byWoutMax = m_sMotorParamCfg.m_sRunCfg.byWoutMax;
             byWkbrake = m_sMotorParamCfg.m_sWindHandleCfg.byBrakeTime;
             byWkw = m_sMotorParamCfg.m_sWindHandleCfg.byRevBrakeSpeed;
-            byte bysand;
-            byte bysha;
-            bysand = m_sMotorParamCfg.m_sWindHandleCfg.byIsdStaTime;
-            bysha = m_sMotorParamCfg.m_sIpdAlignCfg.byAlignTime;
+            byte byIsdStaTime;
+            byte byAlignTime;
+            byIsdStaTime = m_sMotorParamCfg.m_sWindHandleCfg.byIsdStaTime;
+            byAlignTime = m_sMotorParamCfg.m_sIpdAlignCfg.byAlignTime;
             m_byEfuseArr[18] = (byte)(((byte)((uiKi & 0x07) << 5) + ((byte)(uiKp & 0x1F))));
             m_byEfuseArr[19] = (byte)(((byte)((byLock3 & 0x01) << 7) + ((byte)(byEkMode & 0x01) << 6) + ((byte)(byWoutMax & 0x0F) << 2) + ((byte)(uiKi >> 3) & 0x03)));
-            m_byEfuseArr[20] = (byte)(((byte)((bysha & 0x03) << 6) + ((byte)(byWkbrake & 0x03) << 4) + ((byte)(byWkw & 0x03) << 2) + ((byte)(bysand & 0x03))));
+            m_byEfuseArr[20] = (byte)(((byte)((byAlignTime & 0x03) << 6) + ((byte)(byWkbrake & 0x03) << 4) + ((byte)(byWkw & 0x03) << 2) + ((byte)(byIsdStaTime & 0x03))));
 
             byte byAlignDuty, byStartDutyInc, byStartDuty, byFgMul, byFgDiv, byFgSet, byFgRd;
             byAlignDuty = m_sMotorParamCfg.m_sIpdAlignCfg.byAlignDuty;
@@ -495,7 +495,7 @@ namespace EvlaRel
             byte byStartCurrentL;
 
             fStartCurrent = m_sMotorParamCfg.m_sStartCfg.fStartCurrent;
-            fStartCurrentData = (fStartCurrent * fCaiYangDianZu * fAmpGain) / (fFanDachax / 2.0f);
+            fStartCurrentData = (fStartCurrent * fCaiYangDianZu * fAmpGain) / (fAdcRefVoltage / 2.0f);
             uiStartCurrent = GetQFamatVal(fStartCurrentData, 15);
 
             uiStartCurrentData = GetIValue(fStartCurrent);
@@ -886,22 +886,22 @@ namespace EvlaRel
             m_byEfuseArr[34] = (byte)(((bybyIPDTestEn & 0x01) << 4) + ((byOpenLoopDis & 0x01) << 3) + ((byOmegaFixed & 0x01) << 2) + ((byOutpuFixed & 0x01) << 1) + (byCloseLoopDis & 0x01));
 
 
-            string teststr;
-            byte testbyte;
+            string strHexText;
+            byte byHexValue;
 
-            teststr = textBox_SlvID.Text;
+            strHexText = textBox_SlvID.Text;
             // Parses the text as hexadecimal. Text that is empty, not hexadecimal or above FF
             // throws, and the throw is not caught in this method.
-            testbyte = System.Convert.ToByte(teststr, 16);
-            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = testbyte;
+            byHexValue = System.Convert.ToByte(strHexText, 16);
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = byHexValue;
             byFDS0 = m_sMotorParamCfg.m_sUserStatusInfoCfg.byFDS0;
             byFDS1 = m_sMotorParamCfg.m_sUserStatusInfoCfg.byFDS1;
             byte byFDs = (byte)(((byFDS1 & 0x03) << 4) + (byFDS0 & 0x03));
             m_byEfuseArr[35] = byFDs;
 
-            teststr = textBox_UID1.Text;
-            testbyte = System.Convert.ToByte(teststr, 16);
-            m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1 = testbyte;
+            strHexText = textBox_UID1.Text;
+            byHexValue = System.Convert.ToByte(strHexText, 16);
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1 = byHexValue;
 
             byte bySlaveId;
             byte byIsdDrvM;

@@ -57,10 +57,9 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                // The restored value comes from the config struct only after defaults have been
-                // loaded. Before that, the struct may not hold a real value, so the resource text
-                // is used.
-                if (1 == m_byIsLoadDefault)
+                // The restored value comes from the config struct only while a user config is
+                // shown. Otherwise the resource text is used.
+                if (1 == m_byIsUserCfgLoaded)
                     this.textBox_JiDuiShu.Text = m_sMotorParamCfg.m_sMotorParamHwCfg.byJiDuiShu.ToString();
                 else
                     this.textBox_JiDuiShu.Text = (string)this.FindResource("TextBox_JiDuiShu");
@@ -83,7 +82,7 @@ namespace EvlaRel
 
             // GetSpeedBase is given the opposite of the load-default state: false when defaults
             // are loaded, true otherwise.
-            if (1 == m_byIsLoadDefault)
+            if (1 == m_byIsUserCfgLoaded)
                 flag = false;
             else
                 flag = true;
@@ -125,7 +124,7 @@ namespace EvlaRel
             uint speedBaseTemp = 0;
             bool flag = false;
 
-            if (1 == m_byIsLoadDefault)
+            if (1 == m_byIsUserCfgLoaded)
                 flag = false;
             else
                 flag = true;
@@ -164,7 +163,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_DianZu.Text = m_sMotorParamCfg.m_sMotorParamHwCfg.fDianZu.ToString();
                 else
                     this.textBox_DianZu.Text = (string)this.FindResource("TextBox_DianZu");
@@ -197,7 +196,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_DianGan.Text = m_sMotorParamCfg.m_sMotorParamHwCfg.fDianGan.ToString();
                 else
                     this.textBox_DianGan.Text = (string)this.FindResource("TextBox_DianGan");
@@ -229,7 +228,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_FanDianDongShi.Text = m_sMotorParamCfg.m_sMotorParamHwCfg.fFanDianDongShi.ToString();
                 else
                     this.textBox_FanDianDongShi.Text = (string)this.FindResource("TextBox_FanDianDongShi");
@@ -263,7 +262,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_CaiYandDianZu.Text = m_sMotorParamCfg.m_sMotorParamHwCfg.fCaiYangDDianZu.ToString();
                 else
                     this.textBox_CaiYandDianZu.Text = (string)this.FindResource("TextBox_CaiYandDianZu");
@@ -318,7 +317,7 @@ namespace EvlaRel
                 // the text goes back to the stored config value when defaults are loaded, and to
                 // the resource string otherwise.
                 if (iCheck != 0)
-                    if (m_byIsLoadDefault == 1)
+                    if (m_byIsUserCfgLoaded == 1)
                         this.textBox_MinSpeed.Text = m_sMotorParamCfg.m_sRunCfg.wMinDuty.ToString();
                     else
                         this.textBox_MinSpeed.Text = (string)this.FindResource("Cfg_RunMinDuty");
@@ -344,7 +343,7 @@ namespace EvlaRel
                     iCheck = 1;
                 }
                 if (iCheck != 0)
-                    if (m_byIsLoadDefault == 1)
+                    if (m_byIsUserCfgLoaded == 1)
                         this.textBox_MinSpeed.Text = m_sMotorParamCfg.m_sRunCfg.fMinCurrent.ToString();
                     else
                         this.textBox_MinSpeed.Text = (string)this.FindResource("Cfg_RunMinCurrent");
@@ -369,7 +368,7 @@ namespace EvlaRel
                     iCheck = 1;
                 }
                 if (iCheck != 0)
-                    if (m_byIsLoadDefault == 1)
+                    if (m_byIsUserCfgLoaded == 1)
                         this.textBox_MinSpeed.Text = m_sMotorParamCfg.m_sRunCfg.wMinSpeed.ToString();
                     else
                         this.textBox_MinSpeed.Text = (string)this.FindResource("Cfg_RunMinSpeed");
@@ -394,7 +393,7 @@ namespace EvlaRel
                     iCheck = 1;
                 }
                 if (iCheck != 0)
-                    if (m_byIsLoadDefault == 1)
+                    if (m_byIsUserCfgLoaded == 1)
                         this.textBox_MinSpeed.Text = m_sMotorParamCfg.m_sRunCfg.fMinWindCurrent.ToString();
                     else
                         this.textBox_MinSpeed.Text = (string)this.FindResource("Cfg_RunMinWindCurrent");
@@ -445,7 +444,7 @@ namespace EvlaRel
                     iCheck = 1;
                 }
                 if (iCheck != 0)
-                    if (m_byIsLoadDefault == 1)
+                    if (m_byIsUserCfgLoaded == 1)
                         this.textBox_MaxSpeed.Text = m_sMotorParamCfg.m_sRunCfg.wMaxDuty.ToString();
                     else
                         this.textBox_MaxSpeed.Text = (string)this.FindResource("Cfg_RunMaxDuty");
@@ -470,7 +469,7 @@ namespace EvlaRel
                     iCheck = 1;
                 }
                 if (iCheck != 0)
-                    if (m_byIsLoadDefault == 1)
+                    if (m_byIsUserCfgLoaded == 1)
                         this.textBox_MaxSpeed.Text = m_sMotorParamCfg.m_sRunCfg.fMaxCurrent.ToString();
                     else
                         this.textBox_MaxSpeed.Text = (string)this.FindResource("Cfg_RunMaxCurrent");
@@ -495,7 +494,7 @@ namespace EvlaRel
                     iCheck = 1;
                 }
                 if (iCheck != 0)
-                    if (m_byIsLoadDefault == 1)
+                    if (m_byIsUserCfgLoaded == 1)
                         this.textBox_MaxSpeed.Text = m_sMotorParamCfg.m_sRunCfg.wMaxSpeed.ToString();
                     else
                         this.textBox_MaxSpeed.Text = (string)this.FindResource("Cfg_RunMaxSpeed");
@@ -520,7 +519,7 @@ namespace EvlaRel
                     iCheck = 1;
                 }
                 if (iCheck != 0)
-                    if (m_byIsLoadDefault == 1)
+                    if (m_byIsUserCfgLoaded == 1)
                         this.textBox_MaxSpeed.Text = m_sMotorParamCfg.m_sRunCfg.fMaxWindCurrent.ToString();
                     else
                         this.textBox_MaxSpeed.Text = (string)this.FindResource("Cfg_RunMaxWindCurrent");
@@ -555,7 +554,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_Wkp.Text = m_sMotorParamCfg.m_sRunCfg.fWKp.ToString();
                 else
                     this.textBox_Wkp.Text = (string)this.FindResource("Cfg_RunWKP");
@@ -589,7 +588,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_Wki.Text = m_sMotorParamCfg.m_sRunCfg.fWKi.ToString();
                 else
                     this.textBox_Wki.Text = (string)this.FindResource("Cfg_RunWKI");
@@ -621,7 +620,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_DQKP.Text = m_sMotorParamCfg.m_sRunCfg.fDqKp.ToString();
                 else
                     this.textBox_DQKP.Text = (string)this.FindResource("Cfg_RunDQKP");
@@ -653,7 +652,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_DQKI.Text = m_sMotorParamCfg.m_sRunCfg.fDqKi.ToString();
                 else
                     this.textBox_DQKI.Text = (string)this.FindResource("Cfg_RunDQKI");
@@ -688,7 +687,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_RampInc.Text = m_sMotorParamCfg.m_sRunCfg.byRamInc.ToString();
                 else
                     this.textBox_RampInc.Text = (string)this.FindResource("Cfg_RunRampInc");
@@ -724,7 +723,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_StartupCurrent.Text = m_sMotorParamCfg.m_sStartCfg.fStartCurrent.ToString();
                 else
                     this.textBox_StartupCurrent.Text = (string)this.FindResource("Cfg_StartCurrent");
@@ -757,7 +756,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox__FocEfreqAccx.Text = m_sMotorParamCfg.m_sStartCfg.byFocEfreqAccx.ToString();
                 else
                     this.textBox__FocEfreqAccx.Text = (string)this.FindResource("Cfg_FocEfreqAccx");
@@ -793,7 +792,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_EBw.Text = m_sMotorParamCfg.m_sFocParamCfg.wEbw.ToString();
                 else
                     this.textBox_EBw.Text = (string)this.FindResource("Cfg_FocEbmTxtBox");
@@ -826,7 +825,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_AtoBw.Text = m_sMotorParamCfg.m_sFocParamCfg.fAtoBw.ToString();
                 else
                     this.textBox_AtoBw.Text = (string)this.FindResource("Cfg_FocAtoBw");
@@ -858,7 +857,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_SPDBw.Text = m_sMotorParamCfg.m_sFocParamCfg.bySpdBw.ToString();
                 else
                     this.textBox_SPDBw.Text = (string)this.FindResource("Cfg_FocSpdBw");
@@ -910,7 +909,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                 {
                     // The stored sample time is formatted as two-digit hex, so the restored text
                     // matches what the user is asked to type.
@@ -950,7 +949,7 @@ namespace EvlaRel
 
             if (iCheck != 0)
             {
-                if (m_byIsLoadDefault == 1)
+                if (m_byIsUserCfgLoaded == 1)
                     this.textBox_IPDAlignAngle.Text = m_sMotorParamCfg.m_sIpdAlignCfg.wIPDAlignAngle.ToString();
                 else
                     this.textBox_IPDAlignAngle.Text = (string)this.FindResource("Cfg_AlignTheta");
@@ -1036,8 +1035,8 @@ namespace EvlaRel
 
         private void MenuStop_Click(object sender, RoutedEventArgs e)
         {
-            // The stop menu checks btnStartBw, not btnDebug, before stopping.
-            if (!this.btnStartBw.IsEnabled)
+            // The stop menu checks btnStop, not btnDebug, before stopping.
+            if (!this.btnStop.IsEnabled)
             {
                 MessageBox.Show("please connect device...", "Warning", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
             }

@@ -45,14 +45,14 @@ namespace EvlaRel
             }
             comboBox_FreqBase.SelectedIndex = m_sMotorParamCfg.m_sFocParamCfg.byFreqBase;
             // The speed base is derived rather than stored. GetSpeedBase gets true only when
-            // m_byIsLoadDefault is 0, which LoadDefaultConfig sets before calling this method. It
+            // m_byIsUserCfgLoaded is 0, which LoadDefaultConfig sets before calling this method. It
             // gets false after UpdateUserConfigToUI has set the flag to 1.
             uint SpeedBaseVal;
             bool bIsUI = false;
             SpeedBaseVal = 0;
             // This flag must be set by the caller before this method runs. Both callers in this
             // file assign it first for that reason.
-            if(0 == m_byIsLoadDefault)
+            if(0 == m_byIsUserCfgLoaded)
                 bIsUI = true;
             SpeedBaseVal = GetSpeedBase(bIsUI);
             textBox_SpeedBase.Text = SpeedBaseVal.ToString();
@@ -184,7 +184,7 @@ namespace EvlaRel
             // HandleControlModeShow is used only when defaults are being loaded.
             bool bIsUIMode = false;
             ControlMode = m_sMotorParamCfg.m_sRunCfg.byControlMode;
-            if (0 == m_byIsLoadDefault)
+            if (0 == m_byIsUserCfgLoaded)
                 bIsUIMode = true;
             // This runs after the run-loop fields are filled and before wLimitSpeed is written, so
             // whatever it shows or hides is set up by then.
@@ -398,7 +398,7 @@ namespace EvlaRel
         /// </summary>
         private bool UpdateUserConfigToUI()
         {
-            m_byIsLoadDefault = 1;
+            m_byIsUserCfgLoaded = 1;
             //update config 
             HandleParamDisplay();
 
@@ -468,7 +468,7 @@ namespace EvlaRel
         /// </summary>
         bool LoadDefaultConfig()
         {
-            m_byIsLoadDefault = 0;
+            m_byIsUserCfgLoaded = 0;
             Init2DefaultConfig();
             //update config 
             HandleParamDisplay();

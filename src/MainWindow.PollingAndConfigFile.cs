@@ -26,7 +26,7 @@ namespace EvlaRel
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private int ComputeFibonacci(object sender, DoWorkEventArgs e)
+        private int PollMotorStatus(object sender, DoWorkEventArgs e)
         {
             
             // The argument is the cycle count passed to the worker. It is only unpacked here, and
@@ -77,10 +77,10 @@ namespace EvlaRel
                     // When no serial number has been collected, a fixed device name is used so the
                     // read calls still get a name.
                     String strDeviceName = (howManyDevice != 0 ? arrDeviceSN.First() : "Selmerel Device1");
-                    // When the step count is not positive, no read happens in this cycle.
+                    // While the read thread is switched off, no read happens in this cycle.
                     // resultValue keeps its previous value and the old buffer contents are decoded
                     // again.
-                    if (DllDebuggerAPI._sTotalStepCnt>0)
+                    if (DllDebuggerAPI._sReadThreadEn>0)
                     {
                         myCnt = 110;
 
@@ -160,17 +160,17 @@ namespace EvlaRel
                     }
                         
                     // Any non-zero code from the reads above becomes 1 and ends the loop. On
-                    // success i32Test is set to 1 so other code can see that the last cycle
+                    // success i32LastPollOk is set to 1 so other code can see that the last cycle
                     // succeeded.
                     if (resultValue == 0)
                     {
                         resultValue = 0;
-                        this.i32Test = 1;
+                        this.i32LastPollOk = 1;
                     }
                     else
                     {
                         resultValue = 1;
-                        this.i32Test = 0;
+                        this.i32LastPollOk = 0;
                         break;
                     }
 
@@ -259,7 +259,7 @@ namespace EvlaRel
 
             // This is reached only after a break, so the value returned here is always 1.
             return resultValue;
-        }//End of ComputeFibonacci
+        }//End of PollMotorStatus
 
         #region 后台线程运行完成之后处理情况
         /// <summary>

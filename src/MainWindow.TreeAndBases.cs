@@ -168,7 +168,7 @@ namespace EvlaRel
             int ret = 0;
 
             btnDebug.Visibility = Visibility.Visible;
-            btnStartBw.Visibility = Visibility.Visible;
+            btnStop.Visibility = Visibility.Visible;
             btnRead.Visibility = Visibility.Visible;
 
             textBox_SlvID.IsEnabled = true;
@@ -179,12 +179,12 @@ namespace EvlaRel
             m_byTabIndex = 0;
 
             // Index 3 is the Download page, selected in ShowContent for any node not otherwise
-            // matched. On that page the debug, start and read buttons and the ID controls are
+            // matched. On that page the debug, stop and read buttons and the ID controls are
             // hidden or disabled.
             if (byTabIndex == 3)
             {
                 btnDebug.Visibility = Visibility.Hidden;
-                btnStartBw.Visibility = Visibility.Hidden;
+                btnStop.Visibility = Visibility.Hidden;
                 btnRead.Visibility = Visibility.Hidden;
 
                 textBox_SlvID.IsEnabled = false;
@@ -297,61 +297,61 @@ namespace EvlaRel
         {
             // Any index outside 0 to 15 falls back to 40, the same value as index 0. The table is
             // not evenly spaced above index 7.
-            ushort fValue = 40;
+            ushort wValue = 40;
             switch (byFreqBaseIdx)
             {
                 case (0):
-                    fValue = 40;
+                    wValue = 40;
                     break;
                 case (1):
-                    fValue = 80;
+                    wValue = 80;
                     break;
                 case (2):
-                    fValue = 120;
+                    wValue = 120;
                     break;
                 case (3):
-                    fValue = 160;
+                    wValue = 160;
                     break;
                 case (4):
-                    fValue = 200;
+                    wValue = 200;
                     break;
                 case (5):
-                    fValue = 240;
+                    wValue = 240;
                     break;
                 case (6):
-                    fValue = 280;
+                    wValue = 280;
                     break;
                 case (7):
-                    fValue = 320;
+                    wValue = 320;
                     break;
                 case (8):
-                    fValue = 480;
+                    wValue = 480;
                     break;
                 case (9):
-                    fValue = 540;
+                    wValue = 540;
                     break;
                 case (10):
-                    fValue = 640;
+                    wValue = 640;
                     break;
                 case (11):
-                    fValue = 800;
+                    wValue = 800;
                     break;
                 case (12):
-                    fValue = 1080;
+                    wValue = 1080;
                     break;
                 case (13):
-                    fValue = 1600;
+                    wValue = 1600;
                     break;
                 case (14):
-                    fValue = 3200;
+                    wValue = 3200;
                     break;
                 case (15):
-                    fValue = 3800;
+                    wValue = 3800;
                     break;
                 default:
                     break;
             }
-            return fValue;
+            return wValue;
         }
 
         /// <summary>

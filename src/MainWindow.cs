@@ -206,11 +206,11 @@ namespace EvlaRel
                 i32Return = SetCurrentDevID();
 
                 //切换MCU模式
-                byte opt_type, mtped;
+                byte opt_type, byCmdType;
                 opt_type = 19;
-                mtped = 19;
+                byCmdType = 19;
 
-                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(opt_type, mtped);
+                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(opt_type, byCmdType);
                 if (!bRet)
                 {
                     i32Return = 2;
@@ -290,16 +290,16 @@ namespace EvlaRel
                     sPreCcfgReg.adwRegVal[k] = sPreReg.adwRegVal[32 + k + 2];
                 }
                 opt_type = 4;
-                mtped = 19;
+                byCmdType = 19;
 
-                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(opt_type, mtped);
+                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(opt_type, byCmdType);
                 if (!bRet)
                 {
                     i32Return = 2;
                     break;
                 }
 
-                // While the worker is running, the step counter is reset and the method waits 10
+                // While the worker is running, the read thread is switched off and the method waits 10
                 // ms so the worker's own transfers do not overlap this write.
                 if (!bw.IsBusy)
                 {
@@ -308,7 +308,7 @@ namespace EvlaRel
                 else
                 {
                     //  马达驱动过程中-重置读写计数器
-                    DllDebuggerAPI._sTotalStepCnt = 0;
+                    DllDebuggerAPI._sReadThreadEn = 0;
                     Thread.Sleep(10);
                     i32Return = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(1, ref sPreCcfgReg);
                 }
@@ -339,9 +339,9 @@ namespace EvlaRel
                 {               
                     opt_type_motor = 0;
                     opt_type = 1;
-                    mtped = 19;
+                    byCmdType = 19;
 
-                    bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(opt_type, mtped);
+                    bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(opt_type, byCmdType);
                     i32Return = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(2, ref sPreReg);
                     
                     if (i32Return != 0)
@@ -365,10 +365,10 @@ namespace EvlaRel
                 statusBar1.Items.Refresh();
 
                 m_byFaultStatus = 0;
-                // The step counter is set to 1 before the worker starts. The worker and timer
+                // The read thread is switched on before the worker starts. The worker and timer
                 // start only if the worker is idle, so a second run while busy just rewrites the
                 // registers.
-                DllDebuggerAPI._sTotalStepCnt = 1;
+                DllDebuggerAPI._sReadThreadEn = 1;
                 if (!bw.IsBusy)
                 {
                     timer.Start();
@@ -407,13 +407,13 @@ namespace EvlaRel
             return i32Return;
         }
         /// <summary>
-        /// CancelAsync only requests a stop; the worker ends on its own. The step counter and UI
+        /// CancelAsync only requests a stop; the worker ends on its own. The read thread and UI
         /// timer are stopped at once.
         /// </summary>
         private void CancelBackWorker()
         {
             bw.CancelAsync();
-            DllDebuggerAPI._sTotalStepCnt = 0;
+            DllDebuggerAPI._sReadThreadEn = 0;
             timer.Stop();
         }
        
@@ -422,7 +422,7 @@ namespace EvlaRel
         {
             BackgroundWorker bwAsyncWorker = sender as BackgroundWorker;
 
-            e.Result = ComputeFibonacci(bwAsyncWorker, e);
+            e.Result = PollMotorStatus(bwAsyncWorker, e);
         }
 
         /// <summary>
@@ -489,10 +489,10 @@ namespace EvlaRel
             byte tmp = m_byMotorStatus;
             textBox_MotorStatus.Text = m_byMotorStatus.ToString();
             // update status bar infomation
-            StringBuilder bs = new StringBuilder();
-            bs.Capacity = 30;
-            GetMotorStatusByIndex(bs, m_byMotorStatus);
-            lblMessage.Content = bs.ToString();
+            StringBuilder strMotorState = new StringBuilder();
+            strMotorState.Capacity = 30;
+            GetMotorStatusByIndex(strMotorState, m_byMotorStatus);
+            lblMessage.Content = strMotorState.ToString();
 
             TextBlock tbShowLocation = null;
             // Index 5 is the status text built in ExecuteDebugOpt.
@@ -506,9 +506,9 @@ namespace EvlaRel
             {
                 // 马达故障，显示故障信息
                 flagEllipse.Fill = Brushes.Red;
-                StringBuilder F = new StringBuilder();
-                F.Capacity = 30;
-                GetFaultStringByIndex(F, m_byFaultStatus);
+                StringBuilder strFault = new StringBuilder();
+                strFault.Capacity = 30;
+                GetFaultStringByIndex(strFault, m_byFaultStatus);
                 byte temp = m_byFaultStatus;
                 textBox_FaultStatus.Text = m_byFaultStatus.ToString();                           
 
@@ -532,7 +532,7 @@ namespace EvlaRel
                             m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = 0;
                             int i32Ret = ExecuteDebugOperation();
                             string strPath = m_strFilePath;
-                            m_strFailRemark = F.ToString();
+                            m_strFailRemark = strFault.ToString();
                             OutputDebugString(m_strFailRemark);
                             SaveAsExcel(strPath);
                         }
@@ -550,9 +550,9 @@ namespace EvlaRel
                 if (m_wRunningSpeed != 0)
                     flagEllipse.Fill = Brushes.YellowGreen;
 
-                StringBuilder F = new StringBuilder();
-                F.Capacity = 30;
-                GetFaultStringByIndex(F, m_byFaultStatus);
+                StringBuilder strFault = new StringBuilder();
+                strFault.Capacity = 30;
+                GetFaultStringByIndex(strFault, m_byFaultStatus);
                 byte temp = m_byFaultStatus;
                 textBox_FaultStatus.Text = m_byFaultStatus.ToString();
             }
@@ -563,7 +563,7 @@ namespace EvlaRel
             wMotorSpeedVal = (UInt16)(m_wRunningSpeed / 32767f * m_fMotorSpeedBase);
 
             // After the motor stops, the blink continues for several more ticks. When the counter
-            // reaches 1, the blink stops, both lights turn yellow, the step counter is cleared,
+            // reaches 1, the blink stops, both lights turn yellow, the read thread is switched off,
             // and the countdown is reset to 6.
             if ((wMotorSpeedVal == 0 && m_byMotorStatus == 0))
             {
@@ -589,7 +589,7 @@ namespace EvlaRel
                             tbShowLocation1.Text = lblMessage.Content.ToString();
 
                             statusBar1.Items.Refresh();
-                            DllDebuggerAPI._sTotalStepCnt = 0;
+                            DllDebuggerAPI._sReadThreadEn = 0;
                         }
                     }
                     m_byFlagEllipseStopCnt--;
@@ -614,54 +614,54 @@ namespace EvlaRel
             textBox_TargetSpeed.Text = wMotorSpeedVal.ToString();
 
             // Update UI
-            String R = String.Format("0x{0:X4}", m_wUDCVal);
-            textBox_UDC.Text = R;
+            String strBuffer = String.Format("0x{0:X4}", m_wUDCVal);
+            textBox_UDC.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wIPDPositionVal);
-            textBox_IPDPosition.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIPDPositionVal);
+            textBox_IPDPosition.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wWOUTVal);
-            textBox_WOUT.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wWOUTVal);
+            textBox_WOUT.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wUQVal);
-            textBox_UQ.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wUQVal);
+            textBox_UQ.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wUDVal);
-            textBox_UD.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wUDVal);
+            textBox_UD.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wIA_MaxVal);
-            textBox_IAMax.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIA_MaxVal);
+            textBox_IAMax.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wIB_MaxVal);
-            textBox_IBMax.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIB_MaxVal);
+            textBox_IBMax.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wIC_MaxVal);
-            textBox_ICMax.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIC_MaxVal);
+            textBox_ICMax.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wIA_ARefVal);
-            textBox_IAARef.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIA_ARefVal);
+            textBox_IAARef.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wIB_ARefVal);
-            textBox_IBARef.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIB_ARefVal);
+            textBox_IBARef.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wIC_ARefVal);
-            textBox_ICARef.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIC_ARefVal);
+            textBox_ICARef.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wFlux);
-            textBox_Flux.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wFlux);
+            textBox_Flux.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wPwmReal);
-            textBox_PwmReal.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wPwmReal);
+            textBox_PwmReal.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wIQFDBVal);
-            textBox_IQFDB.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIQFDBVal);
+            textBox_IQFDB.Text = strBuffer;
 
-            R = String.Format("0x{0:X4}", m_wIPDI1Val);
-            textBox_OPDI1.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIPDI1Val);
+            textBox_OPDI1.Text = strBuffer;
 
 
-            R = String.Format("0x{0:X4}", m_wIPDI2Val);
-            textBox_IPDI2.Text = R;
+            strBuffer = String.Format("0x{0:X4}", m_wIPDI2Val);
+            textBox_IPDI2.Text = strBuffer;
         }
     }
 }

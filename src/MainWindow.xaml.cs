@@ -123,7 +123,7 @@ namespace EvlaRel
 
         byte m_byFlagEllipseStopCnt = 0;
 
-        byte m_byIsLoadDefault = 0;
+        byte m_byIsUserCfgLoaded = 0;
 
         Thread timeThread;
 
@@ -193,9 +193,10 @@ namespace EvlaRel
         #endregion
 
         /// <summary>
-        /// Set to 1 in the constructor; marks whether the code table is being scanned.
+        /// What EnumDevice handles: 1 a debugger arrived (also set in the constructor), 2 one was
+        /// removed, 0 neither.
         /// </summary>
-        int i32Flag = 0;//判断是否扫着码表
+        int i32DevChangeFlag = 0;
 
         private bool m_isDgv1ValueChangedEn = true;
 
@@ -210,7 +211,7 @@ namespace EvlaRel
 
         byte m_byDebugFlag = 0;
 
-        int i32Test = 0;
+        int i32LastPollOk = 0;
 
         byte m_byMotorStatus = 0;
         byte m_byFaultStatus = 0;
@@ -248,7 +249,7 @@ namespace EvlaRel
 
         byte m_byCommunicationStatus = 0;
 
-        ushort m_wMotorFlag = 0;
+        ushort m_wReadThreadWasOn = 0;
         bool m_bStartFlag = true;
         bool m_bStopFlag = false;
         bool m_bFinishedTest = false;
@@ -288,7 +289,7 @@ namespace EvlaRel
             m_fMotorVoltageBase = (float)(0);
             m_fMotorCurrentBase = (float)(0);
 
-            m_byIsLoadDefault = (byte)(0);
+            m_byIsUserCfgLoaded = (byte)(0);
 
             // These paths depend on the process working directory, not the executable folder;
             // starting the tool from another directory makes them point elsewhere.
@@ -325,7 +326,7 @@ namespace EvlaRel
             sPreCcfgReg.adwRegAdd = new UInt32[384];
             sPreCcfgReg.adwRegVal = new UInt32[384];
             commonConfigSetting = new FileScriptParser();
-            i32Flag = 1;
+            i32DevChangeFlag = 1;
 
             #region initialize timer
             timer = new System.Windows.Threading.DispatcherTimer();
