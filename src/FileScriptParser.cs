@@ -1019,7 +1019,7 @@ namespace EvlaRel
 
                 // Each element name here must match the XPath used in LoadConfig. Renaming one
                 // side alone makes that setting silently load as 0 or empty.
-                WriteXMLIntValue(doc1, nod, "MotorParamPolePairs", (int)m_byPolePairs);
+                WriteXMLIntValue(doc1, nod, "MotorParamPolePairs", m_byPolePairs);
 
                 WriteXMLFloatValue(doc1, nod, "MotorParamRS", m_fRS);
 
@@ -1029,151 +1029,151 @@ namespace EvlaRel
 
                 WriteXMLFloatValue(doc1, nod, "MotorParamHwRSHunt", m_fHwRSHunt);
 
-                WriteXMLIntValue(doc1, nod, "MotorParamHwAmpGain", (int)m_byHwAmpGain);
+                WriteXMLIntValue(doc1, nod, "MotorParamHwAmpGain", m_byHwAmpGain);
 
-                WriteXMLIntValue(doc1, nod, "FocParamFreqBase", (int)m_byFreqBase);
+                WriteXMLIntValue(doc1, nod, "FocParamFreqBase", m_byFreqBase);
 
 
-                WriteXMLIntValue(doc1, nod, "FocParamSvpwm", ( int)m_bySvpwm);
+                WriteXMLIntValue(doc1, nod, "FocParamSvpwm", m_bySvpwm);
 
-                WriteXMLIntValue(doc1, nod, "FocParamDeadTimeEn", (int)m_byDeadtimeEn);
+                WriteXMLIntValue(doc1, nod, "FocParamDeadTimeEn", m_byDeadtimeEn);
 
-                WriteXMLIntValue(doc1, nod, "FocParamEbw", (int)m_wEbw);
+                WriteXMLIntValue(doc1, nod, "FocParamEbw", m_wEbw);
 
                 WriteXMLFloatValue(doc1, nod, "FocParamAtoBw", m_fAtoBw);
 
-                WriteXMLIntValue(doc1, nod, "FocParamSpdBw", (int)m_bySpdBw);
+                WriteXMLIntValue(doc1, nod, "FocParamSpdBw", m_bySpdBw);
 
-                WriteXMLIntValue(doc1, nod, "FocParamEbwMode", (int)m_byEbwMode);
+                WriteXMLIntValue(doc1, nod, "FocParamEbwMode", m_byEbwMode);
 
      
-                WriteXMLIntValue(doc1, nod, "FocParamEKNum", (int)m_byEkNum);
+                WriteXMLIntValue(doc1, nod, "FocParamEKNum", m_byEkNum);
 
                 WriteXMLStringValue(doc1, nod, "FocParamSampleTime", m_strSampleTime);
-                WriteXMLIntValue(doc1, nod, "FocParamLeadAngleSet", (int)m_byLeadAngleSet);
+                WriteXMLIntValue(doc1, nod, "FocParamLeadAngleSet", m_byLeadAngleSet);
 
                 
-                WriteXMLIntValue(doc1, nod, "AlignCfgIpdEn", (int)m_byIPDEn);
-                WriteXMLIntValue(doc1, nod, "AlignCfgIpdCurSet", (int)m_byIPDCurrentSet);
+                WriteXMLIntValue(doc1, nod, "AlignCfgIpdEn", m_byIPDEn);
+                WriteXMLIntValue(doc1, nod, "AlignCfgIpdCurSet", m_byIPDCurrentSet);
 
-                WriteXMLIntValue(doc1, nod, "AlignCfgIpdTestEn", (int)m_byIPDTestEn);
+                WriteXMLIntValue(doc1, nod, "AlignCfgIpdTestEn", m_byIPDTestEn);
 
-                WriteXMLIntValue(doc1, nod, "AlignCfgIPDAlignAngle", (int)m_wIPDAlignAngle);
+                WriteXMLIntValue(doc1, nod, "AlignCfgIPDAlignAngle", m_wIPDAlignAngle);
                  
-                WriteXMLIntValue(doc1, nod, "AlignCfgAlignEn", (int)m_byPreLocEn);
+                WriteXMLIntValue(doc1, nod, "AlignCfgAlignEn", m_byPreLocEn);
 
-                WriteXMLIntValue(doc1, nod, "AlignCfgAlignTime", (int)m_byPreLocTime);
+                WriteXMLIntValue(doc1, nod, "AlignCfgAlignTime", m_byPreLocTime);
 
-                WriteXMLIntValue(doc1, nod, "AlignCfgAlignDuty",(int) m_byPreLocCurrent);
+                WriteXMLIntValue(doc1, nod, "AlignCfgAlignDuty",m_byPreLocCurrent);
                  
 
                 WriteXMLFloatValue(doc1, nod, "StartCfgStartCurrent", m_fStartCurrent);
                  
 
-                WriteXMLIntValue(doc1, nod, "StartCfgFocAccx", (int)m_byFocEfreqAccx);
+                WriteXMLIntValue(doc1, nod, "StartCfgFocAccx", m_byFocEfreqAccx);
 
-                WriteXMLIntValue(doc1, nod, "StartCfgDfreQMinx", (int)m_byFocEfreqMinx);
+                WriteXMLIntValue(doc1, nod, "StartCfgDfreQMinx", m_byFocEfreqMinx);
 
-                WriteXMLIntValue(doc1, nod, "StartCfgDfreQHold", (int)m_byFocEfreqHoldx);
+                WriteXMLIntValue(doc1, nod, "StartCfgDfreQHold", m_byFocEfreqHoldx);
 
-                WriteXMLIntValue(doc1, nod, "StartCfgCloseSpeed",(int) m_byCloSpeed);
+                WriteXMLIntValue(doc1, nod, "StartCfgCloseSpeed",m_byCloSpeed);
 
-                WriteXMLIntValue(doc1, nod, "StartCfgStartDuty", (int)m_byStartDuty);
+                WriteXMLIntValue(doc1, nod, "StartCfgStartDuty", m_byStartDuty);
 
-                WriteXMLIntValue(doc1, nod, "StartCfgStartDutyInc",(int) m_byStartDutyInc);
+                WriteXMLIntValue(doc1, nod, "StartCfgStartDutyInc",m_byStartDutyInc);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgCtrlMode", (int)m_byControlMode);
+                WriteXMLIntValue(doc1, nod, "RunCfgCtrlMode", m_byControlMode);
 
                 WriteXMLFloatValue(doc1, nod, "RunCfgDqKp", m_fDqKp);
                 WriteXMLFloatValue(doc1, nod, "RunCfgDqKi", m_fDqKi);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgRampInc", (int)m_byRamInc);
+                WriteXMLIntValue(doc1, nod, "RunCfgRampInc", m_byRamInc);
 
                 WriteXMLFloatValue(doc1, nod, "RunCfgWkp", m_fWKp);
 
                 WriteXMLFloatValue(doc1, nod, "RunCfgWki", m_fWKi);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgWoutMax", (int)m_byWoutMax);
+                WriteXMLIntValue(doc1, nod, "RunCfgWoutMax", m_byWoutMax);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgMinDuty", (int)m_wMinDuty);
+                WriteXMLIntValue(doc1, nod, "RunCfgMinDuty", m_wMinDuty);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgMaxDuty", (int)m_wMaxDuty);
+                WriteXMLIntValue(doc1, nod, "RunCfgMaxDuty", m_wMaxDuty);
 
                 WriteXMLFloatValue(doc1, nod, "RunCfgMinCurrent", m_fMinCurrent);
 
                 WriteXMLFloatValue(doc1, nod, "RunCfgMaxCurrent", m_fMaxCurrent);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgMinSpeed", (int)m_wMinSpeed);
+                WriteXMLIntValue(doc1, nod, "RunCfgMinSpeed", m_wMinSpeed);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgMaxSpeed", (int)m_wMaxSpeed);
+                WriteXMLIntValue(doc1, nod, "RunCfgMaxSpeed", m_wMaxSpeed);
 
                 WriteXMLFloatValue(doc1, nod, "RunCfgMinWindCurrent", m_fMinWindCurrent);
 
                 WriteXMLFloatValue(doc1, nod, "RunCfgMaxWindCurrent", m_fMaxWindCurrent);
 
-                WriteXMLIntValue(doc1, nod, "RunCfgLimitSpeed", (int)m_wLimitSpeed);
+                WriteXMLIntValue(doc1, nod, "RunCfgLimitSpeed", m_wLimitSpeed);
 
-                WriteXMLIntValue(doc1, nod, "WindCfgIsdEn", (int)m_byIsdEn);
+                WriteXMLIntValue(doc1, nod, "WindCfgIsdEn", m_byIsdEn);
 
-                WriteXMLIntValue(doc1, nod, "WindCfgIsdBrakeEn",(int) m_byIsdBrakeEn);
+                WriteXMLIntValue(doc1, nod, "WindCfgIsdBrakeEn",m_byIsdBrakeEn);
 
-                WriteXMLIntValue(doc1, nod, "WindCfgIsdBkeMode", (int)m_byIsdBrakeMode);
+                WriteXMLIntValue(doc1, nod, "WindCfgIsdBkeMode", m_byIsdBrakeMode);
 
-                WriteXMLIntValue(doc1, nod, "WindCfgIsdStaTime", (int)m_byIsdStaTime);
+                WriteXMLIntValue(doc1, nod, "WindCfgIsdStaTime", m_byIsdStaTime);
 
-                WriteXMLIntValue(doc1, nod, "WindCfgRevBkeSpeed",(int) m_byRevBrakeSpeed);
+                WriteXMLIntValue(doc1, nod, "WindCfgRevBkeSpeed",m_byRevBrakeSpeed);
 
-                WriteXMLIntValue(doc1, nod, "WindCfgBkeTime",(int) m_byBrakeTime);
+                WriteXMLIntValue(doc1, nod, "WindCfgBkeTime",m_byBrakeTime);
 
 
-                WriteXMLIntValue(doc1, nod, "OtherCfgSpdCtrlMD", (int)m_bySpdCtrlMd);
+                WriteXMLIntValue(doc1, nod, "OtherCfgSpdCtrlMD", m_bySpdCtrlMd);
                
-                WriteXMLIntValue(doc1, nod, "OtherCfgPwmOffMode", (int)m_byPwmOffMode);
+                WriteXMLIntValue(doc1, nod, "OtherCfgPwmOffMode", m_byPwmOffMode);
 
-                WriteXMLIntValue(doc1, nod, "OtherCfgPwmOffThr",(int) m_byPwmOffThr);
-                WriteXMLIntValue(doc1, nod, "OtherCfgFGRD", (int)m_byFgRd);
-
-
-                WriteXMLIntValue(doc1, nod, "OtherCfgFGSet", (int)m_byFgSet);
-
-                WriteXMLIntValue(doc1, nod, "OtherCfgFGMul",(int) m_byFgMul);
-
-                WriteXMLIntValue(doc1, nod, "OtherCfgFGDiv",(int) m_byFgDiv);
-
-                WriteXMLIntValue(doc1, nod, "OtherCfgPwmOnMax", (int)m_byPwmOnMax);
-
-                WriteXMLIntValue(doc1, nod, "OtherCfgRevEn", (int)m_byPwmRevEn);
+                WriteXMLIntValue(doc1, nod, "OtherCfgPwmOffThr",m_byPwmOffThr);
+                WriteXMLIntValue(doc1, nod, "OtherCfgFGRD", m_byFgRd);
 
 
-                WriteXMLIntValue(doc1, nod, "PtCfgFaultRevTimes", (int)byFaultRecovTimes);
-                WriteXMLIntValue(doc1, nod, "PtCfgLock0",(int) byLock0);
+                WriteXMLIntValue(doc1, nod, "OtherCfgFGSet", m_byFgSet);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLock1", (int)byLock1);
+                WriteXMLIntValue(doc1, nod, "OtherCfgFGMul",m_byFgMul);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLock2", (int)byLock2);
+                WriteXMLIntValue(doc1, nod, "OtherCfgFGDiv",m_byFgDiv);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLock3",(int) byLock3);
+                WriteXMLIntValue(doc1, nod, "OtherCfgPwmOnMax", m_byPwmOnMax);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLossPhaseEn", (int)byLossPhaseEn);
+                WriteXMLIntValue(doc1, nod, "OtherCfgRevEn", m_byPwmRevEn);
 
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLockSetMode", (int)byLockSetMode);
-                WriteXMLIntValue(doc1, nod, "PtCfgLockFlux",(int) wLockFlux);
+                WriteXMLIntValue(doc1, nod, "PtCfgFaultRevTimes", byFaultRecovTimes);
+                WriteXMLIntValue(doc1, nod, "PtCfgLock0",byLock0);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLockMinSpeed", (int)wLockMinSpeed);
+                WriteXMLIntValue(doc1, nod, "PtCfgLock1", byLock1);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLockMaxSpeed", (int)wLocMaxSpeed);
+                WriteXMLIntValue(doc1, nod, "PtCfgLock2", byLock2);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgLockCoeffSet",(int) m_byLockCoeffSet);
+                WriteXMLIntValue(doc1, nod, "PtCfgLock3",byLock3);
+
+                WriteXMLIntValue(doc1, nod, "PtCfgLossPhaseEn", byLossPhaseEn);
+
+
+                WriteXMLIntValue(doc1, nod, "PtCfgLockSetMode", byLockSetMode);
+                WriteXMLIntValue(doc1, nod, "PtCfgLockFlux",wLockFlux);
+
+                WriteXMLIntValue(doc1, nod, "PtCfgLockMinSpeed", wLockMinSpeed);
+
+                WriteXMLIntValue(doc1, nod, "PtCfgLockMaxSpeed", wLocMaxSpeed);
+
+                WriteXMLIntValue(doc1, nod, "PtCfgLockCoeffSet",m_byLockCoeffSet);
 
                 WriteXMLFloatValue(doc1, nod, "PtCfgLPLowCur", fLpLowCurrent);
 
                 WriteXMLFloatValue(doc1, nod, "PtCfgLPNorhCur", fLpNorhCurrent);
 
-                WriteXMLIntValue(doc1, nod, "PtCfgFaultVolRestorTime",(int) m_byVolatageRevTime);
+                WriteXMLIntValue(doc1, nod, "PtCfgFaultVolRestorTime",m_byVolatageRevTime);
 
-                WriteXMLIntValue(doc1, nod, "UserInfoCfgSlpEn",(int) m_bySlpEn);
-                WriteXMLIntValue(doc1, nod, "UserInfoCfgPUEn", (int)m_byPullUpEn);
+                WriteXMLIntValue(doc1, nod, "UserInfoCfgSlpEn",m_bySlpEn);
+                WriteXMLIntValue(doc1, nod, "UserInfoCfgPUEn", m_byPullUpEn);
 
                 WriteXMLStringValue(doc1, nod, "UserInfoCfgSlvID", m_strSlaveId);
 
@@ -1181,52 +1181,52 @@ namespace EvlaRel
 
                 WriteXMLStringValue(doc1, nod, "UserInfoCfgSpdCtrl", m_strSpdCtrl);
 
-                WriteXMLIntValue(doc1, nod, "UserInfoSpiDebug", (int)m_bySpiDebug);
+                WriteXMLIntValue(doc1, nod, "UserInfoSpiDebug", m_bySpiDebug);
 
-                WriteXMLIntValue(doc1, nod, "UserInfoMotorDir",(int) m_byMotorDir);
+                WriteXMLIntValue(doc1, nod, "UserInfoMotorDir",m_byMotorDir);
 
-                WriteXMLIntValue(doc1, nod, "UserInfoCfgFDS0", (int)m_byFDS0);
+                WriteXMLIntValue(doc1, nod, "UserInfoCfgFDS0", m_byFDS0);
 
-                WriteXMLIntValue(doc1, nod, "UserInfoCfgFDS1", (int)m_byFDS1);
+                WriteXMLIntValue(doc1, nod, "UserInfoCfgFDS1", m_byFDS1);
 
-                WriteXMLIntValue(doc1, nod, "SpcAdcRefVol", (int)m_byAdcRefVoltage);
+                WriteXMLIntValue(doc1, nod, "SpcAdcRefVol", m_byAdcRefVoltage);
 
-                WriteXMLIntValue(doc1, nod, "SpcPiSatEn", (int)m_bySpcPiSatEn);
+                WriteXMLIntValue(doc1, nod, "SpcPiSatEn", m_bySpcPiSatEn);
 
-                WriteXMLIntValue(doc1, nod, "SpcCpCkSel", (int)m_bySpcCpCkSel);
+                WriteXMLIntValue(doc1, nod, "SpcCpCkSel", m_bySpcCpCkSel);
 
-                WriteXMLIntValue(doc1, nod, "SpcIsdDrvM", (int)m_byIsdDrvM);
+                WriteXMLIntValue(doc1, nod, "SpcIsdDrvM", m_byIsdDrvM);
 
-                WriteXMLIntValue(doc1, nod, "SpcCloseLoopDis", (int)m_byCloseLoopDis);
+                WriteXMLIntValue(doc1, nod, "SpcCloseLoopDis", m_byCloseLoopDis);
 
-                WriteXMLIntValue(doc1, nod, "SpcOutpuFixed", (int)m_byOutpuFixed);
+                WriteXMLIntValue(doc1, nod, "SpcOutpuFixed", m_byOutpuFixed);
 
-                WriteXMLIntValue(doc1, nod, "SpcOmegaFixed", (int)m_byOmegaFixed);
+                WriteXMLIntValue(doc1, nod, "SpcOmegaFixed", m_byOmegaFixed);
 
-                WriteXMLIntValue(doc1, nod, "SpcOpenLoopDis",(int) m_byOpenLoopDis);
+                WriteXMLIntValue(doc1, nod, "SpcOpenLoopDis",m_byOpenLoopDis);
 
-                WriteXMLIntValue(doc1, nod, "SpcCuovDis", (int)m_byCuovDis);
+                WriteXMLIntValue(doc1, nod, "SpcCuovDis", m_byCuovDis);
 
-                WriteXMLIntValue(doc1, nod, "SpcUvolDis", (int)m_byUvolDis);
+                WriteXMLIntValue(doc1, nod, "SpcUvolDis", m_byUvolDis);
 
-                WriteXMLIntValue(doc1, nod, "SpcOvolDis", (int)m_byOvolDis);
+                WriteXMLIntValue(doc1, nod, "SpcOvolDis", m_byOvolDis);
 
-                WriteXMLIntValue(doc1, nod, "SpcTsdDis", (int)m_byTsdDis);
+                WriteXMLIntValue(doc1, nod, "SpcTsdDis", m_byTsdDis);
 
-                WriteXMLIntValue(doc1, nod, "SpcWkBtEn", (int)m_byWkBtEn);
+                WriteXMLIntValue(doc1, nod, "SpcWkBtEn", m_byWkBtEn);
 
-                WriteXMLIntValue(doc1, nod, "StartOnoffEn", (int)m_byOnoffTestEn);
+                WriteXMLIntValue(doc1, nod, "StartOnoffEn", m_byOnoffTestEn);
 
-                WriteXMLIntValue(doc1, nod, "StartOnoffDuty", (int)m_byStartOnOffDuty);
+                WriteXMLIntValue(doc1, nod, "StartOnoffDuty", m_byStartOnOffDuty);
 
-                WriteXMLIntValue(doc1, nod, "StartDurationTime",(int) m_byStartDurationTime);
+                WriteXMLIntValue(doc1, nod, "StartDurationTime",m_byStartDurationTime);
 
-                WriteXMLIntValue(doc1, nod, "StopDuty",(int) m_byStopDuty);
+                WriteXMLIntValue(doc1, nod, "StopDuty",m_byStopDuty);
 
-                WriteXMLIntValue(doc1, nod, "StopDurationTime",(int) m_byStopDurationTime);
+                WriteXMLIntValue(doc1, nod, "StopDurationTime",m_byStopDurationTime);
 
-                WriteXMLIntValue(doc1, nod, "TotalSetCnt", (int)m_wTotalCnt);
-                WriteXMLIntValue(doc1, nod, "LogEn", (int)m_byLogEn);
+                WriteXMLIntValue(doc1, nod, "TotalSetCnt", m_wTotalCnt);
+                WriteXMLIntValue(doc1, nod, "LogEn", m_byLogEn);
 
 
                 // The root is attached only after all children exist. If an exception occurs

@@ -544,7 +544,7 @@ namespace EvlaRel
 
             num = 33;
             sPreReg.adwRegAdd[num] = (uint)(16 + num + 6);
-            m_byEfuseArr[num + 4] = (byte)(m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1);
+            m_byEfuseArr[num + 4] = m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1;
             sPreReg.adwRegVal[num] = m_byEfuseArr[num + 4];
 
             // iRet comes from InitParamBeforeDebug. It is checked only after registers 32 and 33
@@ -844,7 +844,7 @@ namespace EvlaRel
                     }
                 }
             }
-            m_byMotorStatus = (byte)sReadInfo.byStatusBuf[0];
+            m_byMotorStatus = sReadInfo.byStatusBuf[0];
             cnt = 0;
             if ((m_byMotorStatus == (byte)E_MotorStatus.eStop) || (m_byMotorStatus == (byte)E_MotorStatus.eInitailing)
                 || (m_byMotorStatus == (byte)E_MotorStatus.eStopByI2c))

@@ -379,7 +379,7 @@ namespace EvlaRel
             try
             {
                 uint uiPassCnt = uint.Parse(strCntTemp);
-                if (uiPassCnt < (int)0 || uiPassCnt > 100000)
+                if (uiPassCnt < 0 || uiPassCnt > 100000)
                 {
                     MessageBox.Show("invalid value, please input decimal integer between 0 and 100000.");
                     res = 1;

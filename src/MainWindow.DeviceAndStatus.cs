@@ -771,7 +771,7 @@ namespace EvlaRel
 
                                     TextBlock lblMessageNew = new TextBlock();
                                     lblMessageNew.Width = 80;
-                                    textBox_MotorStatus.Text = ((int)m_byMotorStatus).ToString();
+                                    textBox_MotorStatus.Text = m_byMotorStatus.ToString();
                                     StringBuilder strStatus = new StringBuilder();
                                     strStatus.Capacity = 30;
                                     GetMotorStatusByIndex(strStatus, m_byMotorStatus);

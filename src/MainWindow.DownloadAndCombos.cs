@@ -179,7 +179,7 @@ namespace EvlaRel
                     Efusedata = sPreReg.adwRegVal[i];
                     for (j = 0; j < 8; j++)
                     {
-                        dwBitVal = (UInt32)(((0x01 << (Int32)j) & Efusedata) >> (Int32)j);
+                        dwBitVal = (UInt32)(((0x01 << j) & Efusedata) >> j);
                         if (dwBitVal == 1)
                         {
                             // Only set bits are written. Clear bits keep the zero value and zero
@@ -365,7 +365,7 @@ namespace EvlaRel
             sPreRegE.byRegisterNum = 34;
             sPreReg.byRegisterNum = 34;
 
-            for (i = 0; (Int32)i < sPreRegE.byRegisterNum; ++i)
+            for (i = 0; i < sPreRegE.byRegisterNum; ++i)
             {
                 sPreRegE.adwRegAdd[i] = 0;
                 sPreRegE.adwRegVal[i] = 0;
@@ -375,7 +375,7 @@ namespace EvlaRel
             // Register addresses match the write path: 16+i for the first 32, and 16+i+6 for
             // registers 32 and 33.
             sPreReg.byRegisterNum = 34;
-            for (i = 0; (Int32)i < sPreReg.byRegisterNum; ++i)
+            for (i = 0; i < sPreReg.byRegisterNum; ++i)
             {
 
                 if (i > 31)
@@ -390,7 +390,7 @@ namespace EvlaRel
 
             // Bit addresses for registers above 31 skip ahead by 6 bytes. Example: register 32,
             // bit 0 is requested at address (32+6)*8 = 304, yet it is stored at flat index 256.
-            for (i = 0; (Int32)i < sPreReg.byRegisterNum; ++i)
+            for (i = 0; i < sPreReg.byRegisterNum; ++i)
             {
                 for (j = 0; j < 8; j++)
                 {
@@ -438,7 +438,7 @@ namespace EvlaRel
                 // A bit counts as set only when its returned value's low byte is 255. Any other
                 // value leaves the bit clear.
                 Byte byData = 0;
-                for (i = 0; (Int32)i < sPreReg.byRegisterNum; ++i)
+                for (i = 0; i < sPreReg.byRegisterNum; ++i)
                 {
                     // Clears index i before its bits are OR-ed in. Entry i*8+n holds bit n of
                     // register i, registers 32 and 33 included, as in HandleVerifyFlow.

@@ -706,7 +706,7 @@ namespace EvlaRel
                 ret = 1;
             }
 
-            string strVal = string.Format("0x{0:X4}", (UInt16)wCrcVal);
+            string strVal = string.Format("0x{0:X4}", wCrcVal);
             label_TargetCrc.Content = strVal;
 
             return ret;

@@ -300,8 +300,8 @@ namespace EvlaRel
                 int i = 0;
                 int j = 0;
 
-                byte byOnTimerStarted = (byte)0;
-                byte byOffTimerStarted = (byte)0;
+                byte byOnTimerStarted = 0;
+                byte byOffTimerStarted = 0;
 
                 ushort wTotalCnt = m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt;
                 for (i = 0; i < wTotalCnt; i++)

@@ -98,7 +98,7 @@ namespace EvlaRel
             fCaiYangDianZu = m_sMotorParamCfg.m_sMotorParamHwCfg.fCaiYangDDianZu;
             // Full-scale current: ADC reference / amplifier gain / shunt resistance. A zero gain
             // or a zero shunt gives an infinite or NaN value rather than an exception.
-            float fCurrentBase = (float)fAdcRefVoltage / fAmpGain / fCaiYangDianZu;
+            float fCurrentBase = fAdcRefVoltage / fAmpGain / fCaiYangDianZu;
             m_fHW_RSHUNT = fCaiYangDianZu;
             m_fHW_AMPGAIN = fAmpGain;
             m_fHW_ADC_REF = fAdcRefVoltage;
@@ -124,11 +124,11 @@ namespace EvlaRel
 
 
             UInt16 wFreqBase;
-            wFreqBase = (UInt16)GetFreqBase(m_sMotorParamCfg.m_sFocParamCfg.byFreqBase);
+            wFreqBase = GetFreqBase(m_sMotorParamCfg.m_sFocParamCfg.byFreqBase);
 
 
             byte byJiDuiShu;
-            byJiDuiShu = (byte)(m_sMotorParamCfg.m_sMotorParamHwCfg.byJiDuiShu);
+            byJiDuiShu = m_sMotorParamCfg.m_sMotorParamHwCfg.byJiDuiShu;
             float fBemfBase;
             float fJiSuChiBi;
             // Speed base in rpm: 60 * base frequency / pole pairs. The division is integer and
@@ -138,7 +138,7 @@ namespace EvlaRel
             m_fMotorSpeedBase = fJiSuChiBi;
 
             float fFanDianDongShi;
-            fFanDianDongShi = (float)(m_sMotorParamCfg.m_sMotorParamHwCfg.fFanDianDongShi);
+            fFanDianDongShi = m_sMotorParamCfg.m_sMotorParamHwCfg.fFanDianDongShi;
 
             fBemfBase = (float)(fJiSuChiBi * fFanDianDongShi / 1000.0);
             float fK3 = (float)((fSamplePeriod / (fDianGan + fDianZu * fSamplePeriod)) * (fBemfBase / fCurrentBase));

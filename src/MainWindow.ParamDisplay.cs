@@ -58,22 +58,22 @@ namespace EvlaRel
             textBox_SpeedBase.Text = SpeedBaseVal.ToString();
             comboBox_SVPWM.Items.Add((string)FindResource("Cfg_FocSvpwm0"));
             comboBox_SVPWM.Items.Add((string)FindResource("Cfg_FocSvpwm1"));
-            comboBox_SVPWM.SelectedIndex = (int)m_sMotorParamCfg.m_sFocParamCfg.bySvpwm;
+            comboBox_SVPWM.SelectedIndex = m_sMotorParamCfg.m_sFocParamCfg.bySvpwm;
             comboBox_DeadTimeEn.Items.Add((string)FindResource("Cfg_FocDeadTimeEn0"));
             comboBox_DeadTimeEn.Items.Add((string)FindResource("Cfg_FocDeadTimeEn1"));
-            comboBox_DeadTimeEn.SelectedIndex = (int)m_sMotorParamCfg.m_sFocParamCfg.byDeadtimeEn;
+            comboBox_DeadTimeEn.SelectedIndex = m_sMotorParamCfg.m_sFocParamCfg.byDeadtimeEn;
             textBox_EBw.Text = m_sMotorParamCfg.m_sFocParamCfg.wEbw.ToString();
             textBox_AtoBw.Text = m_sMotorParamCfg.m_sFocParamCfg.fAtoBw.ToString();
             textBox_SPDBw.Text = m_sMotorParamCfg.m_sFocParamCfg.bySpdBw.ToString();
             comboBox_EBWMode.Items.Add((string)FindResource("Cfg_FocEbwMode0"));
             comboBox_EBWMode.Items.Add((string)FindResource("Cfg_FocEbmMode1"));
             comboBox_EBWMode.Items.Add((string)FindResource("Cfg_FocEbmMode2"));
-            comboBox_EBWMode.SelectedIndex = (int)m_sMotorParamCfg.m_sFocParamCfg.byEbwMode;
+            comboBox_EBWMode.SelectedIndex = m_sMotorParamCfg.m_sFocParamCfg.byEbwMode;
             comboBox_EKNum.Items.Add((string)FindResource("Cfg_FocEknum0"));
             comboBox_EKNum.Items.Add((string)FindResource("Cfg_FocEknum1"));
             comboBox_EKNum.Items.Add((string)FindResource("Cfg_FocEknum2"));
             comboBox_EKNum.Items.Add((string)FindResource("Cfg_FocEknum3"));
-            comboBox_EKNum.SelectedIndex = (int)m_sMotorParamCfg.m_sFocParamCfg.byEkNum;
+            comboBox_EKNum.SelectedIndex = m_sMotorParamCfg.m_sFocParamCfg.byEkNum;
             byte SampleTime;
             string SampleStr;
             SampleTime = m_sMotorParamCfg.m_sFocParamCfg.bySampleTime;
@@ -86,41 +86,41 @@ namespace EvlaRel
                 String ComboxStr = "Cfg_FocLeadAngleSet" + i;
                 comboBoxl_LeadAngleSet.Items.Add((String)FindResource(ComboxStr));
             }
-            comboBoxl_LeadAngleSet.SelectedIndex = (int)m_sMotorParamCfg.m_sFocParamCfg.byLeadAngleSet;
+            comboBoxl_LeadAngleSet.SelectedIndex = m_sMotorParamCfg.m_sFocParamCfg.byLeadAngleSet;
             //end-foc
 
             //Align IPD
             comboBox_IPDEn.Items.Add((string)FindResource("Cfg_AlignIPDEN0"));
             comboBox_IPDEn.Items.Add((string)FindResource("Cfg_AlignIPDEN1"));
-            comboBox_IPDEn.SelectedIndex = (int)m_sMotorParamCfg.m_sIpdAlignCfg.byIPDEn;
+            comboBox_IPDEn.SelectedIndex = m_sMotorParamCfg.m_sIpdAlignCfg.byIPDEn;
             // Fifteen current settings, so byIPDCurrentSet must be 0 to 14.
             for (int i = 0; i < 15; i++)
             {
                 String ComboxStr = "Cfg_AlignIPDCurrentSet" + i;
                 comboBox_IPDCurrentSet.Items.Add((String)FindResource(ComboxStr));
             }
-            comboBox_IPDCurrentSet.SelectedIndex = (int)m_sMotorParamCfg.m_sIpdAlignCfg.byIPDCurrentSet;
+            comboBox_IPDCurrentSet.SelectedIndex = m_sMotorParamCfg.m_sIpdAlignCfg.byIPDCurrentSet;
             // The test-enable list reuses the same two resource strings as the IPD enable list, so
             // both lists show identical labels.
             comboBox_IPDTestEn.Items.Add((string)FindResource("Cfg_AlignIPDEN0"));
             comboBox_IPDTestEn.Items.Add((string)FindResource("Cfg_AlignIPDEN1"));
-            comboBox_IPDTestEn.SelectedIndex = (int)m_sMotorParamCfg.m_sIpdAlignCfg.byIPDTestEn;
+            comboBox_IPDTestEn.SelectedIndex = m_sMotorParamCfg.m_sIpdAlignCfg.byIPDTestEn;
             textBox_IPDAlignAngle.Text = m_sMotorParamCfg.m_sIpdAlignCfg.wIPDAlignAngle.ToString();
             comboBox_PreLocationEn.Items.Add((string)FindResource("Cfg_AlignEn0"));
             comboBox_PreLocationEn.Items.Add((string)FindResource("Cfg_AlignEn1"));
-            comboBox_PreLocationEn.SelectedIndex = (int)m_sMotorParamCfg.m_sIpdAlignCfg.byAlignEn;
+            comboBox_PreLocationEn.SelectedIndex = m_sMotorParamCfg.m_sIpdAlignCfg.byAlignEn;
             comboBox_PreLocTime.Items.Add((string)FindResource("Cfg_AlignTime0"));
             comboBox_PreLocTime.Items.Add((string)FindResource("Cfg_AlignTime1"));
             comboBox_PreLocTime.Items.Add((string)FindResource("Cfg_AlignTime2"));
             // This resource key spells "TIme" with a capital I. Renaming it in the resources
             // without changing it here makes FindResource throw.
             comboBox_PreLocTime.Items.Add((string)FindResource("Cfg_AlignTIme3"));
-            comboBox_PreLocTime.SelectedIndex = (int)m_sMotorParamCfg.m_sIpdAlignCfg.byAlignTime;
+            comboBox_PreLocTime.SelectedIndex = m_sMotorParamCfg.m_sIpdAlignCfg.byAlignTime;
             comboBox_PreCurrent.Items.Add((string)FindResource("Cfg_AlignCurrent0"));
             comboBox_PreCurrent.Items.Add((string)FindResource("Cfg_AlignCurrent1"));
             comboBox_PreCurrent.Items.Add((string)FindResource("Cfg_AlignCurrent2"));
             comboBox_PreCurrent.Items.Add((string)FindResource("Cfg_AlignCurrent3"));
-            comboBox_PreCurrent.SelectedIndex = (int)m_sMotorParamCfg.m_sIpdAlignCfg.byAlignDuty;
+            comboBox_PreCurrent.SelectedIndex = m_sMotorParamCfg.m_sIpdAlignCfg.byAlignDuty;
             //end--AlignIPD
 
             //Start(EFreq)
@@ -137,18 +137,18 @@ namespace EvlaRel
             comboBox_FocEfreqHold.Items.Add((string)FindResource("Cfg_FocEfreqHoldx1"));
             comboBox_FocEfreqHold.Items.Add((string)FindResource("Cfg_FocEfreqHoldx2"));
             comboBox_FocEfreqHold.Items.Add((string)FindResource("Cfg_FocEfreqHoldx3"));
-            comboBox_FocEfreqHold.SelectedIndex = (int)m_sMotorParamCfg.m_sStartCfg.byFocEfreqHoldx;
+            comboBox_FocEfreqHold.SelectedIndex = m_sMotorParamCfg.m_sStartCfg.byFocEfreqHoldx;
             comboBox_CloSpeed.Items.Add((string)FindResource("Cfg_CloSpeed0"));
             comboBox_CloSpeed.Items.Add((string)FindResource("Cfg_CloSpeed1"));
             comboBox_CloSpeed.Items.Add((string)FindResource("Cfg_CloSpeed2"));
             comboBox_CloSpeed.Items.Add((string)FindResource("Cfg_CloSpeed3"));
-            comboBox_CloSpeed.SelectedIndex = (int)m_sMotorParamCfg.m_sStartCfg.byCloSpeed;
+            comboBox_CloSpeed.SelectedIndex = m_sMotorParamCfg.m_sStartCfg.byCloSpeed;
             for (int i = 0; i < 8; i++)
             {
                 String ComboxStr = "Cfg_StartDuty" + i;
                 comboBox_StartDuty.Items.Add((String)FindResource(ComboxStr));
             }
-            comboBox_StartDuty.SelectedIndex = (int)m_sMotorParamCfg.m_sStartCfg.byStartDuty;
+            comboBox_StartDuty.SelectedIndex = m_sMotorParamCfg.m_sStartCfg.byStartDuty;
             // Seven increment entries, so byStartDutyInc must be 0 to 6. Index 7 would fall
             // outside the list.
             for (int i = 0; i < 7; i++)
@@ -156,7 +156,7 @@ namespace EvlaRel
                 String ComboxStr = "Cfg_StartDutyInc" + i;
                 comboBox_StartDutyInc.Items.Add((String)FindResource(ComboxStr));
             }
-            comboBox_StartDutyInc.SelectedIndex = (int)m_sMotorParamCfg.m_sStartCfg.byStartDutyInc;
+            comboBox_StartDutyInc.SelectedIndex = m_sMotorParamCfg.m_sStartCfg.byStartDutyInc;
             //end-start(EFreq)
 
             //conrol mode(run in loop mode)
@@ -166,7 +166,7 @@ namespace EvlaRel
             comboBox_ControlMode.Items.Add((string)FindResource("Cfg_RunControlMode3"));
             // The control mode list must be filled before HandleControlModeShow below runs,
             // because that call works on the same mode value.
-            comboBox_ControlMode.SelectedIndex = (int)m_sMotorParamCfg.m_sRunCfg.byControlMode;
+            comboBox_ControlMode.SelectedIndex = m_sMotorParamCfg.m_sRunCfg.byControlMode;
             textBox_DQKP.Text = m_sMotorParamCfg.m_sRunCfg.fDqKp.ToString();
             textBox_DQKI.Text = m_sMotorParamCfg.m_sRunCfg.fDqKi.ToString();
             textBox_RampInc.Text = m_sMotorParamCfg.m_sRunCfg.byRamInc.ToString();
@@ -177,7 +177,7 @@ namespace EvlaRel
                 String ComboxStr = "Cfg_RunWoutMax" + i;
                 comboBox_WoutMax.Items.Add((String)FindResource(ComboxStr));
             }
-            comboBox_WoutMax.SelectedIndex = (int)m_sMotorParamCfg.m_sRunCfg.byWoutMax;
+            comboBox_WoutMax.SelectedIndex = m_sMotorParamCfg.m_sRunCfg.byWoutMax;
 
             byte ControlMode;
             // The same load-default rule as for the speed base applies here. The UI flavour of
@@ -196,65 +196,65 @@ namespace EvlaRel
             //Wind-ISD start//
             comboBox_ISDEn.Items.Add((string)FindResource("Cfg_WindIsdEn0"));
             comboBox_ISDEn.Items.Add((string)FindResource("Cfg_WindIsdEn1"));
-            comboBox_ISDEn.SelectedIndex = (int)m_sMotorParamCfg.m_sWindHandleCfg.byIsdEn;
+            comboBox_ISDEn.SelectedIndex = m_sMotorParamCfg.m_sWindHandleCfg.byIsdEn;
             comboBox_ISDBrakeEn.Items.Add((string)FindResource("Cfg_WindIsdBrakeEn0"));
             comboBox_ISDBrakeEn.Items.Add((string)FindResource("Cfg_WindIsdBrakeEn1"));
-            comboBox_ISDBrakeEn.SelectedIndex = (int)m_sMotorParamCfg.m_sWindHandleCfg.byIsdBrakeEn;
+            comboBox_ISDBrakeEn.SelectedIndex = m_sMotorParamCfg.m_sWindHandleCfg.byIsdBrakeEn;
             comboBox_ISDBrakeMode.Items.Add((string)FindResource("Cfg_WindIsdBrakeMode0"));
             comboBox_ISDBrakeMode.Items.Add((string)FindResource("Cfg_WindIsdBrakeMode1"));
-            comboBox_ISDBrakeMode.SelectedIndex = (int)m_sMotorParamCfg.m_sWindHandleCfg.byIsdBrakeMode;
+            comboBox_ISDBrakeMode.SelectedIndex = m_sMotorParamCfg.m_sWindHandleCfg.byIsdBrakeMode;
             comboBox_ISDStaTime.Items.Add((string)FindResource("Cfg_WindIsdStaTime0"));
             comboBox_ISDStaTime.Items.Add((string)FindResource("Cfg_WindIsdStaTime1"));
             comboBox_ISDStaTime.Items.Add((string)FindResource("Cfg_WindIsdStaTime2"));
             comboBox_ISDStaTime.Items.Add((string)FindResource("Cfg_WindIsdStaTime3"));
-            comboBox_ISDStaTime.SelectedIndex = (int)m_sMotorParamCfg.m_sWindHandleCfg.byIsdStaTime;
+            comboBox_ISDStaTime.SelectedIndex = m_sMotorParamCfg.m_sWindHandleCfg.byIsdStaTime;
             comboBox_RevBrakeSpeed.Items.Add((string)FindResource("Cfg_WindRevBrakeSpeed0"));
             comboBox_RevBrakeSpeed.Items.Add((string)FindResource("Cfg_WindRevBrakeSpeed1"));
             comboBox_RevBrakeSpeed.Items.Add((string)FindResource("Cfg_WindRevBrakeSpeed2"));
             comboBox_RevBrakeSpeed.Items.Add((string)FindResource("Cfg_WindRevBrakeSpeed3"));
-            comboBox_RevBrakeSpeed.SelectedIndex = (int)m_sMotorParamCfg.m_sWindHandleCfg.byRevBrakeSpeed;
+            comboBox_RevBrakeSpeed.SelectedIndex = m_sMotorParamCfg.m_sWindHandleCfg.byRevBrakeSpeed;
             comboBox_BrakeTime.Items.Add((string)FindResource("Cfg_WindBrakeTime0"));
             comboBox_BrakeTime.Items.Add((string)FindResource("Cfg_WindBrakeTime1"));
             comboBox_BrakeTime.Items.Add((string)FindResource("Cfg_WindBrakeTime2"));
             comboBox_BrakeTime.Items.Add((string)FindResource("Cfg_WindBrakeTime3"));
-            comboBox_BrakeTime.SelectedIndex = (int)m_sMotorParamCfg.m_sWindHandleCfg.byBrakeTime;
+            comboBox_BrakeTime.SelectedIndex = m_sMotorParamCfg.m_sWindHandleCfg.byBrakeTime;
             //end--Wind-ISD start//
           
             //other-config
             comboBox_SpdCtrlMD.Items.Add((string)FindResource("Cfg_OtherSpdCtrlMD0"));
             comboBox_SpdCtrlMD.Items.Add((string)FindResource("Cfg_OtherSpdCtrlMD1"));
             comboBox_SpdCtrlMD.Items.Add((string)FindResource("Cfg_OtherSpdCtrlMD2"));
-            comboBox_SpdCtrlMD.SelectedIndex = (int)m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd;
+            comboBox_SpdCtrlMD.SelectedIndex = m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd;
             // The first key is spelled "Ohter" and the second "Other". Each must match its
             // resource exactly.
             comboBox_PwmOffMode.Items.Add((string)FindResource("Cfg_OhterPwmOffMode0"));
             comboBox_PwmOffMode.Items.Add((string)FindResource("Cfg_OtherPwmOffMode1"));
-            comboBox_PwmOffMode.SelectedIndex = (int)m_sMotorParamCfg.m_sOhterCfg.byPwmOffMode;
+            comboBox_PwmOffMode.SelectedIndex = m_sMotorParamCfg.m_sOhterCfg.byPwmOffMode;
             textBox_PwmOffThr.Text = m_sMotorParamCfg.m_sOhterCfg.byPwmOffThr.ToString();
             comboBox_FGRD.Items.Add((string)FindResource("Cfg_OtherFGRD0"));
             comboBox_FGRD.Items.Add((string)FindResource("Cfg_OtherFGRD1"));
-            comboBox_FGRD.SelectedIndex = (int)m_sMotorParamCfg.m_sOhterCfg.byFgRd;
+            comboBox_FGRD.SelectedIndex = m_sMotorParamCfg.m_sOhterCfg.byFgRd;
             comboBox_FGSet.Items.Add((string)FindResource("Cfg_OtherFGSet0"));
             comboBox_FGSet.Items.Add((string)FindResource("Cfg_OtherFGSet1"));
-            comboBox_FGSet.SelectedIndex = (int)m_sMotorParamCfg.m_sOhterCfg.byFgSet;
+            comboBox_FGSet.SelectedIndex = m_sMotorParamCfg.m_sOhterCfg.byFgSet;
             for (int i = 0; i < 4; i++)
             {
                 String ComboxStr = "Cfg_OtherFGMul" + i;
                 comboBox_FGMUL.Items.Add((String)FindResource(ComboxStr));
             }
-            comboBox_FGMUL.SelectedIndex = (int)m_sMotorParamCfg.m_sOhterCfg.byFgMul;
+            comboBox_FGMUL.SelectedIndex = m_sMotorParamCfg.m_sOhterCfg.byFgMul;
             for (int i = 0; i < 4; i++)
             {
                 String ComboxStr = "Cfg_OtherFGDiv" + i;
                 comboBox_FGDIV.Items.Add((String)FindResource(ComboxStr));
             }
-            comboBox_FGDIV.SelectedIndex = (int)m_sMotorParamCfg.m_sOhterCfg.byFgDiv;
+            comboBox_FGDIV.SelectedIndex = m_sMotorParamCfg.m_sOhterCfg.byFgDiv;
             comboBox_PWMOnMAX.Items.Add((string)FindResource("Cfg_OtherPWMOnMAX0"));
             comboBox_PWMOnMAX.Items.Add((string)FindResource("Cfg_OtherPWMOnMAX1"));
-            comboBox_PWMOnMAX.SelectedIndex = (int)m_sMotorParamCfg.m_sOhterCfg.byPwmOnMax;
+            comboBox_PWMOnMAX.SelectedIndex = m_sMotorParamCfg.m_sOhterCfg.byPwmOnMax;
             comboBox_PWMRevEN.Items.Add((string)FindResource("Cfg_OtherPWMRevEN0"));
             comboBox_PWMRevEN.Items.Add((string)FindResource("Cfg_OtherPWMRevEN1"));
-            comboBox_PWMRevEN.SelectedIndex = (int)m_sMotorParamCfg.m_sOhterCfg.byPwmRevEn;
+            comboBox_PWMRevEN.SelectedIndex = m_sMotorParamCfg.m_sOhterCfg.byPwmRevEn;
             //end--other-config
 
             //Protection Configuration
@@ -262,19 +262,19 @@ namespace EvlaRel
             comboBox_FaultRestoreTimes.Items.Add((string)FindResource("Cfg_PtFaultRestoreTimes1"));
             comboBox_FaultRestoreTimes.Items.Add((string)FindResource("Cfg_PtFaultRestoreTimes2"));
             comboBox_FaultRestoreTimes.Items.Add((string)FindResource("Cfg_PtFaultRestoreTimes3"));
-            comboBox_FaultRestoreTimes.SelectedIndex = (int)m_sMotorParamCfg.m_sProtectCfg.byFaultRecovTimes;
+            comboBox_FaultRestoreTimes.SelectedIndex = m_sMotorParamCfg.m_sProtectCfg.byFaultRecovTimes;
             comboBox_ProtectLock0.Items.Add((string)FindResource("Cfg_PtFaultLock00"));
             comboBox_ProtectLock0.Items.Add((string)FindResource("Cfg_PtFaultLock01"));
-            comboBox_ProtectLock0.SelectedIndex = (int)m_sMotorParamCfg.m_sProtectCfg.byLock0;
+            comboBox_ProtectLock0.SelectedIndex = m_sMotorParamCfg.m_sProtectCfg.byLock0;
             comboBox_ProtectLock1.Items.Add((string)FindResource("Cfg_PtFaultLock10"));
             comboBox_ProtectLock1.Items.Add((string)FindResource("Cfg_PtFaultLock11"));
-            comboBox_ProtectLock1.SelectedIndex = (int)m_sMotorParamCfg.m_sProtectCfg.byLock1;
+            comboBox_ProtectLock1.SelectedIndex = m_sMotorParamCfg.m_sProtectCfg.byLock1;
             comboBox_ProtectLock2.Items.Add((string)FindResource("Cfg_PtFaultLock20"));
             comboBox_ProtectLock2.Items.Add((string)FindResource("Cfg_PtFaultLock21"));
-            comboBox_ProtectLock2.SelectedIndex = (int)m_sMotorParamCfg.m_sProtectCfg.byLock2;
+            comboBox_ProtectLock2.SelectedIndex = m_sMotorParamCfg.m_sProtectCfg.byLock2;
             comboBox_ProtectLock3.Items.Add((string)FindResource("Cfg_PtFaultLock30"));
             comboBox_ProtectLock3.Items.Add((string)FindResource("Cfg_PtFaultLock31"));
-            comboBox_ProtectLock3.SelectedIndex = (int)m_sMotorParamCfg.m_sProtectCfg.byLock3;
+            comboBox_ProtectLock3.SelectedIndex = m_sMotorParamCfg.m_sProtectCfg.byLock3;
             // Each lock-show flag comes from the next lock box, so Lock1 drives the first flag,
             // Lock2 the second and Lock3 the third. Lock0 affects nothing here. The flags are read
             // back from the combo boxes after their SelectedIndex has been set, so all three boxes
@@ -291,10 +291,10 @@ namespace EvlaRel
             HandleLockShow(bIsLockShow0, bIsLockShow1, bIsLockShow2);
             comboBox_LossPahaseEn.Items.Add((string)FindResource("Cfg_PtLossPhaseeEn0"));
             comboBox_LossPahaseEn.Items.Add((string)FindResource("Cfg_PtLossPhaseeEn1"));
-            comboBox_LossPahaseEn.SelectedIndex = (int)m_sMotorParamCfg.m_sProtectCfg.byLossPhaseEn;
+            comboBox_LossPahaseEn.SelectedIndex = m_sMotorParamCfg.m_sProtectCfg.byLossPhaseEn;
             comboBox_LocdSetMode.Items.Add((string)FindResource("Cfg_PtLockSetMode0"));
             comboBox_LocdSetMode.Items.Add((string)FindResource("Cfg_PtLockSetMode1"));
-            comboBox_LocdSetMode.SelectedIndex = (int)m_sMotorParamCfg.m_sProtectCfg.byLockSetMode;
+            comboBox_LocdSetMode.SelectedIndex = m_sMotorParamCfg.m_sProtectCfg.byLockSetMode;
             textBox_LockFlux.Text = m_sMotorParamCfg.m_sProtectCfg.wLockFlux.ToString();
             textBox_LockMinSpeed.Text = m_sMotorParamCfg.m_sProtectCfg.wLockMinSpeed.ToString();
             textBox_LockMaxSpeed.Text = m_sMotorParamCfg.m_sProtectCfg.wLocMaxSpeed.ToString();
@@ -305,21 +305,21 @@ namespace EvlaRel
                 String ComboxStr = "Cfg_OtherLockCoeff" + i;
                 comboBox_LockCoeffSet.Items.Add((String)FindResource(ComboxStr));
             }
-            comboBox_LockCoeffSet.SelectedIndex = (int)m_sMotorParamCfg.m_sProtectCfg.byLockCoeffSet;
+            comboBox_LockCoeffSet.SelectedIndex = m_sMotorParamCfg.m_sProtectCfg.byLockCoeffSet;
             textBox_LPLowCur.Text = m_sMotorParamCfg.m_sProtectCfg.fLpLowCurrent.ToString();
             textBox_LPNorhCur.Text = m_sMotorParamCfg.m_sProtectCfg.fLpNorhCurrent.ToString();
             comboBox_VoltageRecovery.Items.Add((string)FindResource("Cfg_PtVoltageRecv0"));
             comboBox_VoltageRecovery.Items.Add((string)FindResource("Cfg_PtVoltageRecv1"));
-            comboBox_VoltageRecovery.SelectedIndex = (int)m_sMotorParamCfg.m_sProtectCfg.byVolatageRevTime;
+            comboBox_VoltageRecovery.SelectedIndex = m_sMotorParamCfg.m_sProtectCfg.byVolatageRevTime;
             //end-Protection Configuration
 
             //User Define Status
             comboBox_SlpEn.Items.Add((string)FindResource("Cfg_UserEnable0"));
             comboBox_SlpEn.Items.Add((string)FindResource("Cfg_UserEnable1"));
-            comboBox_SlpEn.SelectedIndex = (int)m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlpEn;
+            comboBox_SlpEn.SelectedIndex = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlpEn;
             comboBox_PullupEn.Items.Add((string)FindResource("Cfg_UserEnable0"));
             comboBox_PullupEn.Items.Add((string)FindResource("Cfg_UserEnable1"));
-            comboBox_PullupEn.SelectedIndex = (int)m_sMotorParamCfg.m_sUserStatusInfoCfg.byPullUpEn;
+            comboBox_PullupEn.SelectedIndex = m_sMotorParamCfg.m_sUserStatusInfoCfg.byPullUpEn;
             byte SlaveID;
             string str;
             SlaveID = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId;
@@ -340,7 +340,7 @@ namespace EvlaRel
             textBox_SpdCtrl.Text = SpdCtrl.ToString();
             comboBox_SpiDebug.Items.Add((string)FindResource("Cfg_UserEnable0"));
             comboBox_SpiDebug.Items.Add((string)FindResource("Cfg_UserEnable1"));
-            comboBox_SpiDebug.SelectedIndex = (int)m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug;
+            comboBox_SpiDebug.SelectedIndex = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug;
             byte SpiDebug;
             SpiDebug = 0;
             SpiDebug = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug;
@@ -349,18 +349,18 @@ namespace EvlaRel
             HandleSpiDebug(SpiDebug);
             comboBox_MotorDir.Items.Add((string)FindResource("Cfg_UserMotorDir0"));
             comboBox_MotorDir.Items.Add((string)FindResource("Cfg_UserMotorDir1"));
-            comboBox_MotorDir.SelectedIndex = (int)m_sMotorParamCfg.m_sUserStatusInfoCfg.byMotorDir;
+            comboBox_MotorDir.SelectedIndex = m_sMotorParamCfg.m_sUserStatusInfoCfg.byMotorDir;
             comboBox_FocDebug12.Items.Add((string)FindResource("Cfg_UserCfgFDS000"));
             comboBox_FocDebug12.Items.Add((string)FindResource("Cfg_UserCfgFDS001"));
             comboBox_FocDebug12.Items.Add((string)FindResource("Cfg_UserCfgFDS010"));
             comboBox_FocDebug12.Items.Add((string)FindResource("Cfg_UserCfgFDS011"));
             // The FDS0 and FDS1 values index four-item lists, so each must be 0 to 3.
-            comboBox_FocDebug12.SelectedIndex = (int)m_sMotorParamCfg.m_sUserStatusInfoCfg.byFDS0;
+            comboBox_FocDebug12.SelectedIndex = m_sMotorParamCfg.m_sUserStatusInfoCfg.byFDS0;
             comboBox_FocDebug34.Items.Add((string)FindResource("Cfg_UserCfgFDS100"));
             comboBox_FocDebug34.Items.Add((string)FindResource("Cfg_UserCfgFDS101"));
             comboBox_FocDebug34.Items.Add((string)FindResource("Cfg_UserCfgFDS110"));
             comboBox_FocDebug34.Items.Add((string)FindResource("Cfg_UserCfgFDS111"));
-            comboBox_FocDebug34.SelectedIndex = (int)m_sMotorParamCfg.m_sUserStatusInfoCfg.byFDS1;
+            comboBox_FocDebug34.SelectedIndex = m_sMotorParamCfg.m_sUserStatusInfoCfg.byFDS1;
             //end-User Define Status
 
             //Turn on/off test

@@ -183,38 +183,38 @@ namespace EvlaRel
                     m_byMotorStatus = myReadBuf.byStatusBuf[byIndex+0];
                     m_byFaultStatus = myReadBuf.byStatusBuf[byIndex + 1];
                     //:运行速度
-                    m_wRunningSpeed = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 5]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 4]);
+                    m_wRunningSpeed = (UInt16)(myReadBuf.byStatusBuf[byIndex + 5] << 8 | myReadBuf.byStatusBuf[byIndex + 4]);
                     //UDC：母线电压
-                    m_wUDCVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 7]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 6]);
+                    m_wUDCVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 7] << 8 | myReadBuf.byStatusBuf[byIndex + 6]);
                     //IPD角度
-                    m_wIPDPositionVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 9]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 8]);
+                    m_wIPDPositionVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 9] << 8 | myReadBuf.byStatusBuf[byIndex + 8]);
                     //wout
-                    m_wWOUTVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 11]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 10]);
+                    m_wWOUTVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 11] << 8 | myReadBuf.byStatusBuf[byIndex + 10]);
                     //UQ
-                    m_wUQVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 13]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 12]);
+                    m_wUQVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 13] << 8 | myReadBuf.byStatusBuf[byIndex + 12]);
                     //////////UD
-                    m_wUDVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 15]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 14]);
+                    m_wUDVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 15] << 8 | myReadBuf.byStatusBuf[byIndex + 14]);
                     /////////////IA_Max、IB_Max、IC_MAX  最初的状态寄存器
-                    m_wIA_MaxVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 17]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 16]);
+                    m_wIA_MaxVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 17] << 8 | myReadBuf.byStatusBuf[byIndex + 16]);
                     // Every 16-bit field is little-endian: the odd byte is the high byte. For
                     // example, bytes 0x34 and 0x12 give 0x1234 = 4660.
-                    m_wIB_MaxVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 19]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 18]);
-                    m_wIC_MaxVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 21]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 20]);
+                    m_wIB_MaxVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 19] << 8 | myReadBuf.byStatusBuf[byIndex + 18]);
+                    m_wIC_MaxVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 21] << 8 | myReadBuf.byStatusBuf[byIndex + 20]);
                               
                     /////IA_A  IB_A  IC_A
-                    m_wIA_ARefVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 23]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 22]);
-                    m_wIB_ARefVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 25]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 24]);
-                    m_wIC_ARefVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 27]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 26]);
+                    m_wIA_ARefVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 23] << 8 | myReadBuf.byStatusBuf[byIndex + 22]);
+                    m_wIB_ARefVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 25] << 8 | myReadBuf.byStatusBuf[byIndex + 24]);
+                    m_wIC_ARefVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 27] << 8 | myReadBuf.byStatusBuf[byIndex + 26]);
                     // Offsets 28..37 follow the same low/high byte pairing. Byte 37 is the last
                     // one used, well inside the 64-byte read.
-                    m_wFlux = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 29]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 28]);
-                    m_wPwmReal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 31]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 30]);
+                    m_wFlux = (UInt16)(myReadBuf.byStatusBuf[byIndex + 29] << 8 | myReadBuf.byStatusBuf[byIndex + 28]);
+                    m_wPwmReal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 31] << 8 | myReadBuf.byStatusBuf[byIndex + 30]);
                     //IQ_FDB           
-                    m_wIQFDBVal = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 33]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 32]);
+                    m_wIQFDBVal = (UInt16)(myReadBuf.byStatusBuf[byIndex + 33] << 8 | myReadBuf.byStatusBuf[byIndex + 32]);
                     //IPD输出值
-                    m_wIPDI1Val = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 35]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 34]);
+                    m_wIPDI1Val = (UInt16)(myReadBuf.byStatusBuf[byIndex + 35] << 8 | myReadBuf.byStatusBuf[byIndex + 34]);
                     ////IPD二次检测值
-                    m_wIPDI2Val = (UInt16)((UInt16)(myReadBuf.byStatusBuf[byIndex + 37]) << 8 | (UInt16)myReadBuf.byStatusBuf[byIndex + 36]);
+                    m_wIPDI2Val = (UInt16)(myReadBuf.byStatusBuf[byIndex + 37] << 8 | myReadBuf.byStatusBuf[byIndex + 36]);
                                  
                     // This only applies after a standby status was seen in an earlier cycle. A
                     // zero speed then marks the run as failed and ends it after this cycle, unless

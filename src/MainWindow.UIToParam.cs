@@ -365,7 +365,7 @@ namespace EvlaRel
             m_sMotorParamCfg.m_sFocParamCfg.wEbw = UInt16.Parse(textBox_EBw.Text);
             m_sMotorParamCfg.m_sFocParamCfg.byEkNum = (byte)(comboBox_EKNum.SelectedIndex);
 
-            m_sMotorParamCfg.m_sFocParamCfg.fAtoBw = (float)(float.Parse(textBox_AtoBw.Text)); 
+            m_sMotorParamCfg.m_sFocParamCfg.fAtoBw = float.Parse(textBox_AtoBw.Text); 
             m_sMotorParamCfg.m_sFocParamCfg.bySpdBw = Byte.Parse(textBox_SPDBw.Text);
             string strValue = textBox_SampleTime.Text;
             // Base-16 conversion accepts an optional "0x" prefix, so the "0x0A" form written out
@@ -388,7 +388,7 @@ namespace EvlaRel
             m_sMotorParamCfg.m_sIpdAlignCfg.byAlignTime = (byte)(comboBox_PreLocTime.SelectedIndex);
 
 
-            m_sMotorParamCfg.m_sStartCfg.fStartCurrent =(float)(float.Parse(textBox_StartupCurrent.Text)); 
+            m_sMotorParamCfg.m_sStartCfg.fStartCurrent =float.Parse(textBox_StartupCurrent.Text); 
             m_sMotorParamCfg.m_sStartCfg.byFocEfreqHoldx = (byte)(comboBox_FocEfreqHold.SelectedIndex); 
             // Stored as index plus 1, matching the -1 in UpdateUIDataToUserCfg.
             m_sMotorParamCfg.m_sStartCfg.byFocEfreqMinx = (byte)(comboBox_FocDfreqMin.SelectedIndex + 1); 
@@ -399,10 +399,10 @@ namespace EvlaRel
 
 
             m_sMotorParamCfg.m_sRunCfg.byControlMode = (byte)(comboBox_ControlMode.SelectedIndex); 
-            m_sMotorParamCfg.m_sRunCfg.fDqKp = (float)(float.Parse(textBox_DQKP.Text)); 
-            m_sMotorParamCfg.m_sRunCfg.fDqKi = (float)(float.Parse(textBox_DQKI.Text)); 
-            m_sMotorParamCfg.m_sRunCfg.fWKp = (float)(float.Parse(textBox_Wkp.Text)); 
-            m_sMotorParamCfg.m_sRunCfg.fWKi = (float)(float.Parse(textBox_Wki.Text)); 
+            m_sMotorParamCfg.m_sRunCfg.fDqKp = float.Parse(textBox_DQKP.Text); 
+            m_sMotorParamCfg.m_sRunCfg.fDqKi = float.Parse(textBox_DQKI.Text); 
+            m_sMotorParamCfg.m_sRunCfg.fWKp = float.Parse(textBox_Wkp.Text); 
+            m_sMotorParamCfg.m_sRunCfg.fWKi = float.Parse(textBox_Wki.Text); 
             m_sMotorParamCfg.m_sRunCfg.byRamInc = Byte.Parse(textBox_RampInc.Text); 
             m_sMotorParamCfg.m_sRunCfg.byWoutMax = (byte)(comboBox_WoutMax.SelectedIndex);
 
@@ -461,8 +461,8 @@ namespace EvlaRel
             m_sMotorParamCfg.m_sProtectCfg.wLockMinSpeed = UInt16.Parse(textBox_LockMinSpeed.Text);
             m_sMotorParamCfg.m_sProtectCfg.wLocMaxSpeed = UInt16.Parse(textBox_LockMaxSpeed.Text);
             m_sMotorParamCfg.m_sProtectCfg.byLockCoeffSet = (byte)(comboBox_LockCoeffSet.SelectedIndex);
-            m_sMotorParamCfg.m_sProtectCfg.fLpLowCurrent = (float)(float.Parse(textBox_LPLowCur.Text));
-            m_sMotorParamCfg.m_sProtectCfg.fLpNorhCurrent = (float)(float.Parse(textBox_LPNorhCur.Text));
+            m_sMotorParamCfg.m_sProtectCfg.fLpLowCurrent = float.Parse(textBox_LPLowCur.Text);
+            m_sMotorParamCfg.m_sProtectCfg.fLpNorhCurrent = float.Parse(textBox_LPNorhCur.Text);
             m_sMotorParamCfg.m_sProtectCfg.byVolatageRevTime = (byte)(comboBox_VoltageRecovery.SelectedIndex);
 
 

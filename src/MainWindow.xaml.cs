@@ -67,13 +67,13 @@ namespace EvlaRel
         /// <summary>
         /// This float gives about 6.2831852.
         /// </summary>
-        const float cst_2PI = (float)(2 * 3.1415926f);
+        const float cst_2PI = 2 * 3.1415926f;
 
         /// <summary>
         /// A CRC-16 starts from 0xFFFF and uses polynomial 0x1021, that is x^16 + x^12 + x^5 + 1.
         /// </summary>
-        public const ushort CRC_SEED = ((ushort)0xFFFF);
-        public const ushort POLY16 = ((ushort)0x1021);
+        public const ushort CRC_SEED = 0xFFFF;
+        public const ushort POLY16 = 0x1021;
 
         public const int ONOFF_SIMULATE_MOTOR = 1;
 
@@ -117,9 +117,9 @@ namespace EvlaRel
         public string TAG_ICON;
         public string EDITABLE_ICON;
 
-        float m_fMotorSpeedBase = (float)0;
-        float m_fMotorVoltageBase = (float)0;
-        float m_fMotorCurrentBase = (float)0;
+        float m_fMotorSpeedBase = 0;
+        float m_fMotorVoltageBase = 0;
+        float m_fMotorCurrentBase = 0;
 
         byte m_byFlagEllipseStopCnt = 0;
 
@@ -285,11 +285,11 @@ namespace EvlaRel
             }
 
 
-            m_fMotorSpeedBase = (float)(0);
-            m_fMotorVoltageBase = (float)(0);
-            m_fMotorCurrentBase = (float)(0);
+            m_fMotorSpeedBase = 0;
+            m_fMotorVoltageBase = 0;
+            m_fMotorCurrentBase = 0;
 
-            m_byIsUserCfgLoaded = (byte)(0);
+            m_byIsUserCfgLoaded = 0;
 
             // These paths depend on the process working directory, not the executable folder;
             // starting the tool from another directory makes them point elsewhere.
