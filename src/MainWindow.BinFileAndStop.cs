@@ -431,7 +431,7 @@ namespace EvlaRel
             // This is CRC-16 with polynomial 0x1021 and initial value 0xFFFF, processed MSB first
             // with no final XOR. Each input byte is shifted into the high byte of data, and the
             // top bit of crc XOR data decides whether the polynomial is applied.
-            UInt16 crc = 0xFFFF;
+            UInt16 crc = CRC_SEED;
             UInt16 tmp, data = 0;
             int i, cnt = 0;
             // length counts bytes, so length*8 must not run past buf. The caller passes 272
@@ -444,7 +444,7 @@ namespace EvlaRel
                 crc <<= 1;
                 data <<= 1;
                 if ((tmp & 0x8000) != 0)
-                    crc ^= 0x1021;
+                    crc ^= POLY16;
             }
             return crc;
         }
@@ -856,7 +856,7 @@ namespace EvlaRel
                 byte bySpdCtrlMode = m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd;
                 // The motor is stopped automatically only in speed-control mode 2. In other modes
                 // the user must stop it, and the caller is told to go no further.
-                if (bySpdCtrlMode != 2)
+                if (bySpdCtrlMode != SpdCtrlM_I2C)
                 {
                     MessageBoxResult Result = System.Windows.MessageBox.Show("Please stop motor first and try again.",
                                                                               "Warning",

@@ -39,8 +39,8 @@ namespace EvlaRel
             res = SetCurrentDevID();
 
             //First, Get Motor Status.
-            byte byOptType = 4;
-            byte byCmdType = 0x13;
+            byte byOptType = (byte)(DllDebuggerAPI.E_DevOptType.DEV_OPT_RECORD_REG);
+            byte byCmdType = (byte)(DllDebuggerAPI.E_UsbCommand.USB_READ_STATUS_INFO);
             bool bRes;
             // Selects the operation type the DLL uses for the next transfer. This must come before
             // the GetNandID call, which returns the status buffer.
@@ -116,7 +116,7 @@ namespace EvlaRel
                 byte spdCtrlMd = m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd;
                 // Only speed control mode 2 lets the tool stop the motor itself. In any other mode
                 // the user must stop it by hand.
-                if (spdCtrlMd != 2)
+                if (spdCtrlMd != SpdCtrlM_I2C)
                 {
                     MessageBoxResult result = MessageBox.Show("Please stop motor first and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
                     RestoreReadThread();
@@ -210,8 +210,8 @@ namespace EvlaRel
             sPreRegId.byRegisterNum = 0x1;
             sPreRegId.adwRegAdd[0] = 0x10;
             sPreRegId.adwRegVal[0] = 0x0;
-            byOptType = 0x13;
-            byCmdType = 0x13;
+            byOptType = (byte)eOptStruct.eScalInTer2;
+            byCmdType = (byte)eCmdDescript.eRead;
             bRes = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byCmdType);
             res = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(0, ref sPreRegId);
             if (0 != res)
@@ -243,8 +243,8 @@ namespace EvlaRel
                     return;
                 }
             }
-            byOptType = 0x13;
-            byCmdType = 0x13;
+            byOptType = (byte)eOptStruct.eScalInTer2;
+            byCmdType = (byte)eCmdDescript.eRead;
             bRes = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byCmdType);
             if (!bRes)
             {
@@ -695,11 +695,11 @@ namespace EvlaRel
 
             if (isChecked == true)
             {
-                m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = 1;
+                m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = cst_Enable;
             }
             else
             {
-                m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = 0;
+                m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = cst_Disable;
             }
         }
 
@@ -762,7 +762,7 @@ namespace EvlaRel
             byte byOnOffTestEn = m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn;
             // While the on/off test is enabled, the stop and debug buttons are set opposite to
             // each other according to bCtrlShow.
-            if (1 == byOnOffTestEn)
+            if (cst_Enable == byOnOffTestEn)
             {
                 btnStop.IsEnabled = !bCtrlShow;
                 btnDebug.IsEnabled = bCtrlShow;

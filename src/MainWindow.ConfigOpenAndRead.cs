@@ -457,7 +457,7 @@ namespace EvlaRel
 
             // The saved speed-control value is put back when the on/off test is enabled or a stop
             // sends speed 0. Otherwise the value taken from the UI stands.
-            if (1 == m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn || m_bStopSpdCtrl)
+            if (cst_Enable == m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn || m_bStopSpdCtrl)
             {
                 m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = bySpdCtrlCopy;//这里防止控制模式被其他使能修改掉，带刹车时用调速默认
             }

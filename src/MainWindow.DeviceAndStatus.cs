@@ -58,7 +58,7 @@ namespace EvlaRel
             }
 
 
-            if (byControlMode == 0) //Duty Control -> 0
+            if (byControlMode == Voltage_LOOP) //Duty Control -> 0
             {
                 label_MinSpeed.Content                  = "MinDuty";
                 label_MaxSpeed.Content                  = "MaxDuty";
@@ -74,7 +74,7 @@ namespace EvlaRel
                     : m_sMotorParamCfg.m_sRunCfg.wMaxDuty.ToString();
                
             }
-            else if (byControlMode == 1) //Current Control -> 1
+            else if (byControlMode == Current_LOOP) //Current Control -> 1
             {
                 label_MinSpeed.Content                  = "MinCurrent";
                 label_MaxSpeed.Content                  = "MaxCurrent";
@@ -88,7 +88,7 @@ namespace EvlaRel
                     : m_sMotorParamCfg.m_sRunCfg.fMaxCurrent.ToString();
 
             }
-            else if (byControlMode == 2) //Speed Control -> 2
+            else if (byControlMode == Speed_LOOP) //Speed Control -> 2
             {
                 label_MinSpeed.Content                  = "MinSpeed";
                 label_MaxSpeed.Content                  = "MaxSpeed";
@@ -138,10 +138,10 @@ namespace EvlaRel
                     ConverUIToParam();
                     UpdateUIDataToUserCfg();
                     // Logging is saved as on only when simulated communication is checked.
-                    commonConfigSetting.m_byLogEn = 0;
+                    commonConfigSetting.m_byLogEn = cst_Disable;
                     if (checkBox_SimulateComm.IsChecked == true)
                     {
-                        commonConfigSetting.m_byLogEn = 1;
+                        commonConfigSetting.m_byLogEn = cst_Enable;
                     }
 
                     strConfigPath = Environment.CurrentDirectory + "\\UserConfigFile\\FTClosedConfig.pfd";

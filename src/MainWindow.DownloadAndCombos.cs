@@ -678,7 +678,7 @@ namespace EvlaRel
         /// </summary>
         private Int32 HandleSpdCtrlShow(byte bySpdCtrlMd)
         {
-            if (bySpdCtrlMd == 0 || bySpdCtrlMd == 1)
+            if (bySpdCtrlMd == SpdCtrlM_Anolog || bySpdCtrlMd == SpdCtrlM_DIGITAL)
             {
                 // Setting SelectedIndex raises that combo box's own SelectionChanged handler.
                 comboBox_SpiDebug.SelectedIndex = 0;

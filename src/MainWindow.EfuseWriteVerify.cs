@@ -221,7 +221,7 @@ namespace EvlaRel
 
             // Pass-through mode 1 writes the entries. HandleVerifyFlow reads the same bit layout
             // back with mode 0.
-            ret = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(1, ref sPreRegTemp);
+            ret = DllDebuggerAPI.DLL_GPLB32CmdPassThrough((Int32)(DllDebuggerAPI.E_RW_CMD.WRITE_EFUSE_CMD), ref sPreRegTemp);
             if (0 != ret)
             {
                 MessageBox.Show("Write efuse Fail...");
@@ -579,7 +579,7 @@ namespace EvlaRel
             }
 
             // Pass-through mode 0 fills adwRegVal with one value per requested bit.
-            ret = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(0, ref sPreReg);
+            ret = DllDebuggerAPI.DLL_GPLB32CmdPassThrough((Int32)(DllDebuggerAPI.E_RW_CMD.READ_EFUSE_CMD), ref sPreReg);
             if (0 != ret)
             {
                 MessageBox.Show("read efuse Fail...");
@@ -767,7 +767,7 @@ namespace EvlaRel
             sPreReg.adwRegAdd[0] = 55;
             m_byREfuseArr[39] = (byte)sPreReg.adwRegVal[0];
 
-            byte byOptTypeMSB = 0x13;
+            byte byOptTypeMSB = (byte)eOptStruct.eScalInTer2;
             byte byOptTypeLSB = 0x13;
             bool B_GPLB32SetOptType = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptTypeMSB, byOptTypeLSB);
             if (false == B_GPLB32SetOptType)
@@ -807,7 +807,7 @@ namespace EvlaRel
             sPreReg.adwRegAdd[1] = 55;
             sPreReg.adwRegVal[1] = 0;
 
-            byte byOptTypeMSB = 0x13;
+            byte byOptTypeMSB = (byte)eOptStruct.eScalInTer2;
             byte byOptTypeLSB = 0x13;
             bool B_GPLB32SetOptType = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptTypeMSB, byOptTypeLSB);
             if (false == B_GPLB32SetOptType)

@@ -384,7 +384,7 @@ namespace EvlaRel
             // With on/off testing enabled the on/off controls are re-enabled and Debug stays
             // disabled; otherwise the on/off button is disabled and the normal debug buttons are
             // enabled.
-            if (byVal == 1)
+            if (byVal == cst_Enable)
             {
                 HandleOnoffDisplay(bEna);
                 btnDebug.IsEnabled = !bEna;
@@ -423,11 +423,11 @@ namespace EvlaRel
             if (checkBox_EnNewOnOffTest.IsChecked == true)
             {
                 checkBox_EnOnOff_Page4.IsChecked = false;
-                m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = (byte)1;
+                m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = cst_Enable;
             }
             else
             {
-                m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = (byte)0;
+                m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = cst_Disable;
             }
             // The two on/off test check boxes are mutually exclusive; checking this one clears the
             // other.
@@ -444,7 +444,7 @@ namespace EvlaRel
             }
             btnDebug.IsEnabled = false;
             btnStop.IsEnabled = false;
-            m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = (byte)1;
+            m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = cst_Enable;
             // A default workbook path under the program folder is filled in only if the user has
             // not set one.
             if (textBox_OnOffFilePath.Text == "")
@@ -461,7 +461,7 @@ namespace EvlaRel
             btn_OnOffTest.IsEnabled = false;
             btnDebug.IsEnabled = true;
             btnStop.IsEnabled = true;
-            m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = (byte)0;
+            m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = cst_Disable;
         }
 
         /// <summary>

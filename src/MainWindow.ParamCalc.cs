@@ -565,7 +565,7 @@ namespace EvlaRel
             fIPDAlignAngle = (float)wIPDAlignAngle / 180;
             wIPDAlignAngle = GetQFamatVal(fIPDAlignAngle, 15);
 
-            if (byIPDTestEn == 1)
+            if (byIPDTestEn == cst_Enable)
             {
                 //20191107,锁转号的高8bit赋值
                 byte i;
@@ -730,7 +730,7 @@ namespace EvlaRel
             // duty in mode 0, current in mode 1, and wind current in mode 3. Each maximum is
             // scaled to 0..127 and each minimum to 0..63. For example, in mode 2 a maximum speed
             // of half the speed base gives 63.
-            if (byControlMode == 0x02)
+            if (byControlMode == Speed_LOOP)
             {
                 byMaxSpLo = (byte)((127.0f * (((float)(wMaxSpeed) / fJiSuChiBi)) * 1));
 
@@ -746,7 +746,7 @@ namespace EvlaRel
                     byMinSpLo = 63;
                 }
             }
-            else if (byControlMode == 0x00)
+            else if (byControlMode == Voltage_LOOP)
             {
 
                 byMaxSpLo = (byte)((127.0f * (((float)(byMaxDuty) / 100.0f))));
@@ -763,7 +763,7 @@ namespace EvlaRel
                     byMinSpLo = 63;
                 }
             }
-            else if (byControlMode == 0x01)
+            else if (byControlMode == Current_LOOP)
             {
                 byMaxSpLo = (byte)((127.0f * (((float)(uiMaxCurrent) / 16383.0f))));
 
@@ -779,7 +779,7 @@ namespace EvlaRel
                     byMinSpLo = 63;
                 }
             }
-            else if (byControlMode == 0x03)
+            else if (byControlMode == Wind_LOOP)
             {
                 byMaxSpLo = (byte)((127.0f * (((float)(uiMaxWindCurrent) / fJiSuChiBi)) * 1));
 
@@ -821,11 +821,11 @@ namespace EvlaRel
             byte byIpdSet;
             // The IPD current setting is stored only when byIPDEn is exactly 1; any other value
             // stores 0.
-            if (byIPDEn == 0)
+            if (byIPDEn == cst_Disable)
             {
                 byIpdSet = 0;
             }
-            else if (byIPDEn == 1)
+            else if (byIPDEn == cst_Enable)
             {
                 byIpdSet = byIPDCurrentSet;
             }
@@ -870,7 +870,7 @@ namespace EvlaRel
             bySpiDebug = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug;
             byMotorDir = m_sMotorParamCfg.m_sUserStatusInfoCfg.byMotorDir;
             bySinCtrl = 1;
-            if (bySpdCtrlMd == 0x02)
+            if (bySpdCtrlMd == SpdCtrlM_I2C)
                 bySinCtrl = 1;
             m_byEfuseArr[33] = (byte)(((byte)((bySpiDebug & 0x01) << 2) + ((bySinCtrl & 0x01) << 1) + (byMotorDir & 0x01)));
 

@@ -295,7 +295,7 @@ namespace EvlaRel
             string textTemp = this.textBox_MinSpeed.Text;
 
             // Duty mode has a fixed limit of 50 and does not use the computed bases.
-            if (0 == mode)
+            if (Voltage_LOOP == mode)
             {
                 try
                 {
@@ -323,7 +323,7 @@ namespace EvlaRel
                         this.textBox_MinSpeed.Text = (string)this.FindResource("Cfg_RunMinDuty");
 
             }
-            else if (1 == mode)
+            else if (Current_LOOP == mode)
             {
                 try
                 {
@@ -348,7 +348,7 @@ namespace EvlaRel
                     else
                         this.textBox_MinSpeed.Text = (string)this.FindResource("Cfg_RunMinCurrent");
             }
-            else if (2 == mode)
+            else if (Speed_LOOP == mode)
             {
                 try
                 {
@@ -425,7 +425,7 @@ namespace EvlaRel
             string textTemp = this.textBox_MaxSpeed.Text;
 
             // Duty mode allows 0 to 100 here, against 0 to 50 for the minimum.
-            if (0 == mode)
+            if (Voltage_LOOP == mode)
             {
                 try
                 {
@@ -449,7 +449,7 @@ namespace EvlaRel
                     else
                         this.textBox_MaxSpeed.Text = (string)this.FindResource("Cfg_RunMaxDuty");
             }
-            else if (1 == mode)
+            else if (Current_LOOP == mode)
             {
                 try
                 {
@@ -474,7 +474,7 @@ namespace EvlaRel
                     else
                         this.textBox_MaxSpeed.Text = (string)this.FindResource("Cfg_RunMaxCurrent");
             }
-            else if (2 == mode)
+            else if (Speed_LOOP == mode)
             {
                 try
                 {

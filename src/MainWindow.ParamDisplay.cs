@@ -385,7 +385,7 @@ namespace EvlaRel
             // The enable flag sets the new on/off test box, unless the page-4 test is checked.
             if (checkBox_EnOnOff_Page4.IsChecked != true)
             {
-                checkBox_EnNewOnOffTest.IsChecked = (1 == m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn);
+                checkBox_EnNewOnOffTest.IsChecked = (cst_Enable == m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn);
                 InitOnOffConfig(checkBox_EnNewOnOffTest.IsChecked == true);
             }
             //end-Turn on/off test

@@ -40,8 +40,8 @@ namespace EvlaRel
             // the first one stored.
             DllDebuggerAPI.S_ByteArrayDef myReadBuf = new DllDebuggerAPI.S_ByteArrayDef();
             myReadBuf.byStatusBuf = new byte[64];
-            byte SetOptType = 4;//set type
-            byte SetOptBit = 19;//set bit
+            byte SetOptType = (byte)(DllDebuggerAPI.E_DevOptType.DEV_OPT_RECORD_REG);//set type
+            byte SetOptBit = (byte)(DllDebuggerAPI.E_UsbCommand.USB_READ_STATUS_INFO);//set bit
             // If the adapter cannot be switched to this option type and bit, the worker returns 2
             // before any polling starts. CompleteWork then shows it as a failure, because any
             // non-zero result counts as failure.
@@ -435,10 +435,10 @@ namespace EvlaRel
             ConverUIToParam();
             // The communication log flag is written from the checkbox before the dialog opens. It
             // is saved together with the other parameters.
-            commonConfigSetting.m_byLogEn = 0;//关闭通信相关脚本记录
+            commonConfigSetting.m_byLogEn = cst_Disable;//关闭通信相关脚本记录
             if (checkBox_SimulateComm.IsChecked == true)
             {
-                commonConfigSetting.m_byLogEn = 1;
+                commonConfigSetting.m_byLogEn = cst_Enable;
             }
             if (SaveUserCfgfileDialog.ShowDialog() == true)
             {
@@ -495,7 +495,7 @@ namespace EvlaRel
                 // The checkbox is reset and then set from the loaded file's log flag, so it always
                 // reflects the file just opened.
                 checkBox_SimulateComm.IsChecked = false;                             
-                if (commonConfigSetting.m_byLogEn == 1)
+                if (commonConfigSetting.m_byLogEn == cst_Enable)
                 {
                     checkBox_SimulateComm.IsChecked = true;
                 }
@@ -541,7 +541,7 @@ namespace EvlaRel
             m_sMotorParamCfg.m_sStartCfg.byStartDuty = 3;//启动时的占空比
             m_sMotorParamCfg.m_sStartCfg.byStartDutyInc = 3;//启动时占空比递增速率
             //运行参数配置初始化
-            m_sMotorParamCfg.m_sRunCfg.byControlMode = 2;//0：转矩控制，使用电流环;1：转矩控制，不使用电流环;2：速度开环模式，直接使用各参数值;3：风扇开环模式，直接使用各参数值
+            m_sMotorParamCfg.m_sRunCfg.byControlMode = Speed_LOOP;//0：转矩控制，使用电流环;1：转矩控制，不使用电流环;2：速度开环模式，直接使用各参数值;3：风扇开环模式，直接使用各参数值
             m_sMotorParamCfg.m_sRunCfg.fDqKp = 0.5f;//IPD参数前馈值
             m_sMotorParamCfg.m_sRunCfg.fDqKi = 0.03f;//BEMF参数前馈值
             m_sMotorParamCfg.m_sRunCfg.byRamInc = 5;//斜坡递增速率
@@ -569,7 +569,7 @@ namespace EvlaRel
             m_sMotorParamCfg.m_sWindHandleCfg.byBrakeTime = 3;//刹车时间
 
             //其他参数配置初始化
-            m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd = 2;//速度控制方式
+            m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd = SpdCtrlM_I2C;//速度控制方式
             m_sMotorParamCfg.m_sOhterCfg.byPwmOffMode = 0;//这三个接口不能同时使用，优先权：PWM 设置关断>比较器设置关断>阈值设置关断，三个接口都不用请配置为 0
             m_sMotorParamCfg.m_sOhterCfg.byPwmOffThr = 8;//PWM调速模式下输入低电平占空比设置
             m_sMotorParamCfg.m_sOhterCfg.byFgRd = 1;//FG 输出方式选择

@@ -324,7 +324,7 @@ namespace EvlaRel
             // On/off test values are exported even when the new on/off test is not enabled. In
             // that case they hold whatever was last read. The enable flag saved is the new on/off
             // test box's; the page-4 test is not saved.
-            commonConfigSetting.m_byOnoffTestEn = (byte)(checkBox_EnNewOnOffTest.IsChecked == true ? 1 : 0);
+            commonConfigSetting.m_byOnoffTestEn = checkBox_EnNewOnOffTest.IsChecked == true ? cst_Enable : cst_Disable;
             commonConfigSetting.m_byStartOnOffDuty = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty;
             commonConfigSetting.m_byStartDurationTime = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration;
             commonConfigSetting.m_byStopDuty = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty;
@@ -407,17 +407,17 @@ namespace EvlaRel
             m_sMotorParamCfg.m_sRunCfg.byWoutMax = (byte)(comboBox_WoutMax.SelectedIndex);
 
             //4种控制方式
-            if (0 == m_sMotorParamCfg.m_sRunCfg.byControlMode) //开环
+            if (Voltage_LOOP == m_sMotorParamCfg.m_sRunCfg.byControlMode) //开环
             {
                 m_sMotorParamCfg.m_sRunCfg.wMinDuty = UInt16.Parse(textBox_MinSpeed.Text);
                 m_sMotorParamCfg.m_sRunCfg.wMaxDuty = UInt16.Parse(textBox_MaxSpeed.Text);
             }
-            else if(1 == m_sMotorParamCfg.m_sRunCfg.byControlMode)  //速度电流环
+            else if(Current_LOOP == m_sMotorParamCfg.m_sRunCfg.byControlMode)  //速度电流环
             {
                 m_sMotorParamCfg.m_sRunCfg.fMinCurrent = float.Parse(textBox_MinSpeed.Text);
                 m_sMotorParamCfg.m_sRunCfg.fMaxCurrent = float.Parse(textBox_MaxSpeed.Text);
             }
-            else if(2 == m_sMotorParamCfg.m_sRunCfg.byControlMode) //速度环
+            else if(Speed_LOOP == m_sMotorParamCfg.m_sRunCfg.byControlMode) //速度环
             {
                 m_sMotorParamCfg.m_sRunCfg.wMinSpeed = UInt16.Parse(textBox_MinSpeed.Text);
                 m_sMotorParamCfg.m_sRunCfg.wMaxSpeed = UInt16.Parse(textBox_MaxSpeed.Text);

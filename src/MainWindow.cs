@@ -207,7 +207,7 @@ namespace EvlaRel
 
                 //切换MCU模式
                 byte opt_type, byCmdType;
-                opt_type = 19;
+                opt_type = (byte)eOptStruct.eScalInTer2;
                 byCmdType = 19;
 
                 bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(opt_type, byCmdType);
@@ -289,7 +289,7 @@ namespace EvlaRel
                     sPreCcfgReg.adwRegAdd[k] = sPreReg.adwRegAdd[32 + k + 2];
                     sPreCcfgReg.adwRegVal[k] = sPreReg.adwRegVal[32 + k + 2];
                 }
-                opt_type = 4;
+                opt_type = (byte)eOptStruct.eScalInTer1;
                 byCmdType = 19;
 
                 bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(opt_type, byCmdType);
@@ -335,7 +335,7 @@ namespace EvlaRel
                 // Unless the speed control mode is 2, command 2 is sent with the full register set
                 // to clear the override. The result of setting the operation type is not checked
                 // here.
-                if (spd_ctrl_mode != 2)
+                if (spd_ctrl_mode != SpdCtrlM_I2C)
                 {               
                     opt_type_motor = 0;
                     opt_type = 1;
