@@ -452,7 +452,6 @@ namespace EvlaRel
         private int WriteEfuse2Bin(bool bWriteFlag, byte[] pbyDataBuf, string strFilePath)
         {
             int iRet = 0;
-            string path = strFilePath;
             FileStream fs;
             if (true == bWriteFlag)
             {
@@ -463,7 +462,7 @@ namespace EvlaRel
                     // make this unlikely for Generate.
                     // The writer closes the stream on every path, the early return and a throw
                     // included.
-                    fs = new FileStream(path, FileMode.OpenOrCreate);
+                    fs = new FileStream(strFilePath, FileMode.OpenOrCreate);
                     using (BinaryWriter writeBin = new BinaryWriter(fs))
                     {
                         if (pbyDataBuf == null)
@@ -486,16 +485,14 @@ namespace EvlaRel
             {
                 try
                 {
-                    fs = new FileStream(path, FileMode.Open);
+                    fs = new FileStream(strFilePath, FileMode.Open);
                     BinaryReader readBin = new BinaryReader(fs);
                     // Only a file of exactly 1024 bytes is accepted. In that case the whole file
                     // is read into pbyDataBuf, so the buffer must hold at least 1024 bytes. Any
                     // other length returns 2, which DoOpenOperation reports as an invalid length.
                     if (fs.Length == 1024)
                     {
-                        byte[] pbyCode = pbyDataBuf;
-
-                        readBin.Read(pbyCode, 0, (int)fs.Length);
+                        readBin.Read(pbyDataBuf, 0, (int)fs.Length);
                         iRet = 0;
                     }
                     else
@@ -531,7 +528,6 @@ namespace EvlaRel
             m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1 = byValue;
 
             int num = 0;
-            int RegisterNum = 0;
             num = 32;
              // Register slot n maps to address 16+n+6, so slot 32 maps to address 54. The value
              // byte is also mirrored into m_byEfuseArr at offset n+4.
@@ -648,8 +644,7 @@ namespace EvlaRel
                 this.label_SrcCrc.Content = strDis;
 
             bool WriteFlag = true;
-            string filePath = m_strWriteBinFile;
-            iRet = WriteEfuse2Bin(WriteFlag, m_byWEfuseBitArr, filePath);
+            iRet = WriteEfuse2Bin(WriteFlag, m_byWEfuseBitArr, m_strWriteBinFile);
             if (0 != iRet)
                 return;
             // The display address is rebuilt from bits 1..7 of register 32, which are stored at
@@ -667,7 +662,6 @@ namespace EvlaRel
 
         private void btn_Open_Click(object sender, RoutedEventArgs e)
         {
-            int iRet = 0;
             Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
             openFileDialog.InitialDirectory = System.Environment.CurrentDirectory + "\\UserConfigFile";
             openFileDialog.Filter = "Bin files(*.Bin,*.bin)|*.Bin;*bin|All files (*.*)|*.*";
@@ -677,24 +671,22 @@ namespace EvlaRel
             bool? result = openFileDialog.ShowDialog();
             if (result == true)
             {
-                string filename = openFileDialog.FileName;
-                DoOpenOperation(filename);
+                DoOpenOperation(openFileDialog.FileName);
             }
             return;
         }
 
-        private int DoOpenOperation(string strTmp)
+        private int DoOpenOperation(string strFilePath)
         {
             UInt16 wCrc16 = 0;
             int iRet = 0;
-            string filePath = strTmp;    
-            iRet = WriteEfuse2Bin(false, m_byREfuseBitArr, filePath);
+            iRet = WriteEfuse2Bin(false, m_byREfuseBitArr, strFilePath);
             if (0 == iRet)
             {
-                this.textBox_CodeFile.Text = filePath;
-                this.textBox_CodeFile.ToolTip = filePath;  
+                this.textBox_CodeFile.Text = strFilePath;
+                this.textBox_CodeFile.ToolTip = strFilePath;  
          
-                m_strWriteBinFile = filePath;
+                m_strWriteBinFile = strFilePath;
                 byte byDTypeIndex = 0x07;
                 if (byDTypeIndex == 0x07)
                 {

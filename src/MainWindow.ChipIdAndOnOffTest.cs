@@ -262,10 +262,8 @@ namespace EvlaRel
                     RestoreReadThread();
                     return;
                 }
-                uint devByte = 0;
                 for (byIndex = 0; byIndex < sPreRegId.byRegisterNum; byIndex++)
                 {
-                    devByte = (byte)sPreRegId.adwRegAdd[byIndex];
                     // Register values are truncated to a byte. Index 0 (0x36) goes to slot 38 and
                     // index 1 (0x37) to slot 39.
                     m_byREfuseArr[38 + byIndex] = (byte)sPreRegId.adwRegVal[byIndex];
@@ -319,7 +317,6 @@ namespace EvlaRel
 
         private void textBox_PassedCnt_LostFocus(object sender, RoutedEventArgs e)
         {
-            ushort wDeltaCnt = 0;
             int res = 0;
             string strPassedCntTemp = textBox_PassedCnt.Text;
             res = CheckPassOrFailValidation(strPassedCntTemp);
@@ -353,7 +350,6 @@ namespace EvlaRel
 
         private void textBox_FailedCnt_LostFocus(object sender, RoutedEventArgs e)
         {
-            ushort wDeltaCnt = 0;
             int res = 0;
             string strFailedCntTemp = textBox_FailedCnt.Text;
             res = CheckPassOrFailValidation(strFailedCntTemp);
@@ -400,7 +396,6 @@ namespace EvlaRel
         /// </summary>
         private int HandlePassOrFailCntShow()
         {
-            ushort wDeltaCnt = 0;
             // m_dwTotalCnt is changed only when display current lable, not save config value
             m_dwTotalCnt = m_dwPassCnt + m_dwFailCnt;
             // show total cnt in debug Canvas
@@ -416,8 +411,7 @@ namespace EvlaRel
         /// </summary>
         private void timer_OnTick(object sender, EventArgs e)
         {
-            byte tmpOnDuty = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty;
-            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = tmpOnDuty;
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty;
             int res;
             bool bCanceled = true;
             bCanceled = m_bCanceled;
@@ -430,8 +424,7 @@ namespace EvlaRel
         private void timer_OffTick(object sender, EventArgs e)
         {
             int res;
-            byte tmpOffDuty = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty;
-            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = tmpOffDuty;
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty;
 
             bool bCanceled = true;
             // The off handler also stops issuing operations once the executed count reaches the
@@ -537,7 +530,6 @@ namespace EvlaRel
                         m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty;
                         OnOffTimer.Interval = TimeSpan.FromSeconds(m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration);
 
-                        int nStartTime = System.Environment.TickCount;
                         // readTimer polls the speed during the on phase and stops itself on the
                         // first pass, fail or timeout.
                         readTimer.IsEnabled = true;
@@ -782,11 +774,8 @@ namespace EvlaRel
 
         private void btn_OnOffTest_Display_Click(object sender, RoutedEventArgs e)
         {
-            byte byTempDutyFir = 0;
-            byTempDutyFir = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl;
             // generate onoff test file path
             DateTime dtNow = DateTime.Now;
-            int testItem = 0;
             string fileNameByTime = dtNow.ToString("yyyy_MM_dd_HH_mm_ss");
             // Each run gets its own time-stamped .xls file under the log folder of the current
             // directory.
@@ -839,13 +828,9 @@ namespace EvlaRel
                 OnTimer.Interval = TimeSpan.FromSeconds(byStartDuration);
                 OffTimer.Interval = TimeSpan.FromSeconds(byStopDuration);
                 int res = 0;
-                int readCnt = 0;
 
                 byTempValue = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty;
                 m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = byTempValue;
-                byte byWTE1;
-                byte byRTE1;
-                bool sent = true;
                 // Sends the start duty once right away, so the first on phase begins before any
                 // timer tick.
                 res = ExecuteDebugOperation();
@@ -854,8 +839,6 @@ namespace EvlaRel
                     LogWriteDataToTxt();
                 }
 
-                byWTE1 = 0;
-                byRTE1 = 0;
 
                 {
                     OutputDebugString("begin onoff test..\r\n");

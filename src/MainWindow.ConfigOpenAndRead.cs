@@ -25,12 +25,11 @@ namespace EvlaRel
 
         public int OpenSpecifyConfig(string filename)
         {
-            string strPathName = filename;
             int ret = 0;
 
             // A nonzero code from LoadConfig is returned unchanged, and none of the motor
             // parameters are touched.
-            ret = commonConfigSetting.LoadConfig(strPathName);
+            ret = commonConfigSetting.LoadConfig(filename);
             if (0 != ret)
             {
                 return ret;   //文件解析错误
@@ -343,10 +342,9 @@ namespace EvlaRel
 
 
             
-            ProgressBar progBar0 = new ProgressBar();
             // Index 6 is the progress bar, because it was the seventh item added to the status bar
             // above. Adding or reordering status bar items shifts these indices.
-            progBar0 = (ProgressBar)statusBar1.Items.GetItemAt(6);
+            ProgressBar progBar0 = (ProgressBar)statusBar1.Items.GetItemAt(6);
             Duration duaration40 = new Duration(TimeSpan.FromSeconds(1));
             DoubleAnimation doubleanimation40 = new DoubleAnimation(40, duaration40);
             progBar0.BeginAnimation(ProgressBar.ValueProperty, doubleanimation40);
@@ -406,15 +404,11 @@ namespace EvlaRel
             // TimeSpan.ToString gives "hh:mm:ss.fffffff", so the first 11 characters keep hours to
             // hundredths of a second. For example, "00:00:01.2345678" becomes "00:00:01.23".
             string str2 = str1.Substring(0, 11);
-            TextBlock txt0 = new TextBlock();
-            txt0.Text = str2;
-            // Index 3 is the elapsed-time text block, the fourth item added. The new TextBlock
-            // built just above is replaced by this lookup and is never shown.
-            txt0 = (TextBlock)statusBar1.Items.GetItemAt(3);
+            // Index 3 is the elapsed-time text block, the fourth item added.
+            TextBlock txt0 = (TextBlock)statusBar1.Items.GetItemAt(3);
             txt0.Text = str2;
             statusBar1.Items.Refresh();
-            ProgressBar progBar1 = new ProgressBar();
-            progBar1 = (ProgressBar)statusBar1.Items.GetItemAt(6);
+            ProgressBar progBar1 = (ProgressBar)statusBar1.Items.GetItemAt(6);
             Duration duaration21 = new Duration(TimeSpan.FromSeconds(1));
             DoubleAnimation doubleanimation21 = new DoubleAnimation(100, duaration21);
             progBar1.BeginAnimation(ProgressBar.ValueProperty, doubleanimation21);

@@ -195,7 +195,6 @@ namespace EvlaRel
         /// </summary>
         private bool GetFaultStringByIndex(StringBuilder strBuildTmp, byte byFaultBits)
         {
-            string strTmp = strBuildTmp.ToString();
             int i = 0;
             byte byMask = 0;
             InitStautsDisplay();
@@ -209,32 +208,26 @@ namespace EvlaRel
                     switch (i)
                     {
                         case 0:
-                            strTmp += "Stall";
                             strBuildTmp.Append("Stall");
                             ellipse_DuZhan.Fill = Brushes.Red;
                             break;
                         case 1:
-                            strTmp += "PhaseLoss";
                             strBuildTmp.Append("PhaseLoss");
                             ellipse_LossPhase.Fill = Brushes.Red;
                             break;
                         case 2:
-                            strTmp += "UVLO";
                             strBuildTmp.Append("UVLO");
                             ellipse_UnderVoltage.Fill = Brushes.Red;
                             break;
                         case 3:
-                            strTmp += "OVLO";
                             strBuildTmp.Append("OVLO");
                             ellipse_OverVoltage.Fill = Brushes.Red;
                             break;
                         case 4:
-                            strTmp += "TSD";
                             strBuildTmp.Append("TSD");
                             ellipse_OverTemp.Fill = Brushes.Red;
                             break;
                         case 5:
-                            strTmp += "OCP";
                             strBuildTmp.Append("OCP");
                             ellipse_OverCurrent.Fill = Brushes.Red;
                             break;
@@ -555,7 +548,6 @@ namespace EvlaRel
             if (!bResult) return false;
 
             int i32DevCnt = DllDebuggerAPI.DLL_GPL32DownloaderGetDeviceCount();
-            int i32TmpCnt = 0;
             int i32RecordedDevCnt = arrDeviceSN.Count();
 
             // An arrival with devices already recorded, or a removal with none recorded, is a
@@ -641,7 +633,6 @@ namespace EvlaRel
                     newItem.m_strDevSN = strDevSN.ToString();
                     m_DevList.Add(newItem);
                     arrPortMapInfo.Add(devinfo);
-                    string strTmp = new string(devinfo.tszDevSN);
                     // Selects the device and loads the debugger config for it. A failure here
                     // returns with the serial and port info already added to the lists.
                     bResult = PluginUSBDevice(strDevSN.ToString(), devinfo.wHubIndex, devinfo.wPortIndex);

@@ -106,7 +106,6 @@ namespace EvlaRel
             // therefore still writes those two entries before the method returns.
             iRet = InitParamBeforeDebug();
             Int32 i = 0;
-            Int32 nRegIndex = 0;
             
             //Write Efuse
             
@@ -133,7 +132,6 @@ namespace EvlaRel
 
             Int32 j = 0;
             i = 0;
-            nRegIndex = 0;
 
             DllDebuggerAPI.S_PreReg sPreReg1 = new DllDebuggerAPI.S_PreReg();
             sPreReg1.adwRegAdd = new UInt32[384];
@@ -150,8 +148,7 @@ namespace EvlaRel
                 sPreReg1.adwRegVal[i] = 0;
             }
 
-            ProgressBar pb6 = new ProgressBar();
-            pb6 = (ProgressBar)statusBar1.Items.GetItemAt(6);           
+            ProgressBar pb6 = (ProgressBar)statusBar1.Items.GetItemAt(6);           
             Duration tduration6 = new Duration(TimeSpan.FromSeconds(1d));
             DoubleAnimation tdoubleanimation6 = new DoubleAnimation(60, tduration6);
             pb6.BeginAnimation(ProgressBar.ValueProperty, tdoubleanimation6); 
@@ -230,16 +227,11 @@ namespace EvlaRel
             // as in "00:00:01.23". A span of exactly whole seconds prints only 8 characters, and
             // then Substring throws.
             string strRunTime = strRunTimeTotal.Substring(0, 11);
-            TextBlock tbkTotalTime = new TextBlock();
-            tbkTotalTime.Text = strRunTime;
-            // The new TextBlock above is replaced at once by the existing status bar item at index
-            // 3, so only that item is updated.
-            tbkTotalTime = (TextBlock)statusBar1.Items.GetItemAt(3);
+            TextBlock tbkTotalTime = (TextBlock)statusBar1.Items.GetItemAt(3);
             tbkTotalTime.Text = strRunTime;
 
             statusBar1.Items.Refresh();
-            ProgressBar pro7 = new ProgressBar();
-            pro7 = (ProgressBar)statusBar1.Items.GetItemAt(6);          
+            ProgressBar pro7 = (ProgressBar)statusBar1.Items.GetItemAt(6);          
             Duration tDuration7 = new Duration(TimeSpan.FromSeconds(1d));
             DoubleAnimation tdoubleanimation7 = new DoubleAnimation(100, tDuration7);
             pro7.BeginAnimation(ProgressBar.ValueProperty, tdoubleanimation7);       
@@ -422,8 +414,7 @@ namespace EvlaRel
             else
             {
 
-                ProgressBar pb6 = new ProgressBar();
-                pb6 = (ProgressBar)statusBar1.Items.GetItemAt(6);       
+                ProgressBar pb6 = (ProgressBar)statusBar1.Items.GetItemAt(6);       
                 Duration tduration6 = new Duration(TimeSpan.FromSeconds(1d));
                 // The bar animates to 40 while its tooltip says 60%.
                 DoubleAnimation tdoubleanimation6 = new DoubleAnimation(40, tduration6);
@@ -475,14 +466,11 @@ namespace EvlaRel
       
                 string strRunTimeTotal = ts1.ToString();
                 string strRunTime = strRunTimeTotal.Substring(0, 11);
-                TextBlock tbkTotalTime = new TextBlock();
-                tbkTotalTime.Text = strRunTime;
-                tbkTotalTime = (TextBlock)statusBar1.Items.GetItemAt(3);
+                TextBlock tbkTotalTime = (TextBlock)statusBar1.Items.GetItemAt(3);
                 tbkTotalTime.Text = strRunTime;
 
                 statusBar1.Items.Refresh();
-                ProgressBar pro7 = new ProgressBar();
-                pro7 = (ProgressBar)statusBar1.Items.GetItemAt(6);     
+                ProgressBar pro7 = (ProgressBar)statusBar1.Items.GetItemAt(6);     
                 Duration tDuration7 = new Duration(TimeSpan.FromSeconds(1d));
                 DoubleAnimation tdoubleanimation7 = new DoubleAnimation(100, tDuration7);
                 pro7.BeginAnimation(ProgressBar.ValueProperty, tdoubleanimation7);      

@@ -119,7 +119,6 @@ namespace EvlaRel
 
             dtBeginTime = System.DateTime.Now;
             #endregion
-            int i = 0;
             int j = 0;
             // Holds one entry per fuse bit. The bit index goes up to 319, so 384 slots are enough.
             DllDebuggerAPI.S_PreReg sPreRegTemp = new DllDebuggerAPI.S_PreReg();
@@ -136,8 +135,7 @@ namespace EvlaRel
             }
 
             //Progress bar for download progress
-            ProgressBar StatusProgressFirst = new ProgressBar();
-            StatusProgressFirst = (statusBar1.Items.GetItemAt(6) as ProgressBar);
+            ProgressBar StatusProgressFirst = (statusBar1.Items.GetItemAt(6) as ProgressBar);
             Duration Durationtime_WriteSuccess = new Duration(TimeSpan.FromSeconds(1));
             DoubleAnimation Process_Val_WriteSuccess = new DoubleAnimation(60, Durationtime_WriteSuccess);
             StatusProgressFirst.BeginAnimation(ProgressBar.ValueProperty, Process_Val_WriteSuccess);
@@ -156,10 +154,6 @@ namespace EvlaRel
                 byte byRegType = 1;
                 if (1 == byRegType)
                 {
-                    UInt32 val = 0;
-                    UInt32 addr = 0;
-
-                    val = sPreReg.adwRegVal[j];
                     for (int nbit = 0; nbit < 8; nbit++)
                     {
                         // Mode 1 copies from the write-side bit array and mode 2 from the
@@ -254,16 +248,12 @@ namespace EvlaRel
             // seconds and two fraction digits.
             String strMMSS = strts.Substring(0, 11);
 
-            TextBlock ElapsedTimeValue = new TextBlock();
-            ElapsedTimeValue.Text = strMMSS;
-
-            ElapsedTimeValue = (statusBar1.Items.GetItemAt(3) as TextBlock);
+            TextBlock ElapsedTimeValue = (statusBar1.Items.GetItemAt(3) as TextBlock);
             ElapsedTimeValue.Text = strMMSS;
             statusBar1.Items.Refresh();
 
             //Progress bar for download progress
-            ProgressBar StatusProgressSecond = new ProgressBar();
-            StatusProgressSecond = (statusBar1.Items.GetItemAt(6) as ProgressBar);
+            ProgressBar StatusProgressSecond = (statusBar1.Items.GetItemAt(6) as ProgressBar);
             Duration Durationtime_80Percent = new Duration(TimeSpan.FromSeconds(1));
             DoubleAnimation Process_Val_80Percent = new DoubleAnimation(80, Durationtime_80Percent);
             StatusProgressSecond.BeginAnimation(ProgressBar.ValueProperty, Process_Val_80Percent);
@@ -296,8 +286,7 @@ namespace EvlaRel
                     textBox_PassedCnt.Text = m_dwPassCnt.ToString();
 
                     //Progress bar for download progress
-                    ProgressBar StatusProgressCompleted = new ProgressBar();
-                    StatusProgressCompleted = (statusBar1.Items.GetItemAt(6) as ProgressBar);
+                    ProgressBar StatusProgressCompleted = (statusBar1.Items.GetItemAt(6) as ProgressBar);
                     Duration Durationtime_Completed = new Duration(TimeSpan.FromSeconds(1));
                     DoubleAnimation Process_Val_Completed = new DoubleAnimation(100, Durationtime_Completed);
                     StatusProgressCompleted.BeginAnimation(ProgressBar.ValueProperty, Process_Val_Completed);
@@ -361,8 +350,6 @@ namespace EvlaRel
         private void btn_Verify_Click(object sender, RoutedEventArgs e)
         {
             int ret = 0;
-            int i = 0;
-            int j = 0;
 
             // The same connection check as for writing, so a verify never runs without a device.
             if (false == btnRead.IsEnabled)
@@ -455,8 +442,7 @@ namespace EvlaRel
 
             dtBeginTime = System.DateTime.Now;
 
-            ProgressBar StatusProgressSecond = new ProgressBar();
-            StatusProgressSecond = (statusBar1.Items.GetItemAt(6) as ProgressBar);
+            ProgressBar StatusProgressSecond = (statusBar1.Items.GetItemAt(6) as ProgressBar);
             Duration Durationtime_SuccessReadSome = new Duration(TimeSpan.FromSeconds(1));
             DoubleAnimation Process_Val_SuccessReadSome = new DoubleAnimation(40, Durationtime_SuccessReadSome);
             StatusProgressSecond.BeginAnimation(ProgressBar.ValueProperty, Process_Val_SuccessReadSome);
@@ -493,15 +479,11 @@ namespace EvlaRel
                     string strts = ts.ToString();
                     String strMMSS = strts.Substring(0, 11);
 
-                    TextBlock ElapsedTimeValue = new TextBlock();
-                    ElapsedTimeValue.Text = strMMSS;
-
-                    ElapsedTimeValue = (statusBar1.Items.GetItemAt(3) as TextBlock);
+                    TextBlock ElapsedTimeValue = (statusBar1.Items.GetItemAt(3) as TextBlock);
                     ElapsedTimeValue.Text = strMMSS;
                     statusBar1.Items.Refresh();
 
-                    ProgressBar StatusProgressSchedule = new ProgressBar();
-                    StatusProgressSchedule = (statusBar1.Items.GetItemAt(6) as ProgressBar);
+                    ProgressBar StatusProgressSchedule = (statusBar1.Items.GetItemAt(6) as ProgressBar);
                     Duration Durationtime_CompletedReadEFS = new Duration(TimeSpan.FromSeconds(1));
                     DoubleAnimation Process_Val_CompletedReadEFS = new DoubleAnimation(100, Durationtime_CompletedReadEFS);
                     StatusProgressSchedule.BeginAnimation(ProgressBar.ValueProperty, Process_Val_CompletedReadEFS);
@@ -587,7 +569,6 @@ namespace EvlaRel
             }
 
             byte byValTemp = 0;
-            byte byAddrTemp = 0;
 
             for (int i = 0; i < this.sPreReg.byRegisterNum; i++)
             {

@@ -296,9 +296,7 @@ namespace EvlaRel
         {
             while (true)
             {
-                byte byVal = 0;
                 int i = 0;
-                int j = 0;
 
                 byte byOnTimerStarted = 0;
                 byte byOffTimerStarted = 0;
@@ -412,8 +410,7 @@ namespace EvlaRel
                 bool bEna = true;
                 HandleOnoffDisplay(bEna);
                 btnDebug.IsEnabled = !bEna;
-                byte byData = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty;
-                m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = byData;
+                m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty;
                 int ret = ExecuteDebugOperation();
             }
             textBox_DoneCnt.Text = nCnt.ToString();
@@ -480,7 +477,6 @@ namespace EvlaRel
             dt.Columns.Add("Status");
             dt.Columns.Add("Remark");
             DataRow dr;
-            int i = 0;
             DateTime dtNow = DateTime.Now;
             int nVal = 0;
             dr = dt.NewRow();
@@ -671,7 +667,6 @@ namespace EvlaRel
             int i;
             double minVal = m_sMotorParamCfg.m_sOnOffTestCfg.dMinDetectTime;
             double maxVal = m_sMotorParamCfg.m_sOnOffTestCfg.dMaxDetectTime;
-            double dSetp = m_ChartStep;
             PointPairList pointListPass = new PointPairList();
             PointPairList pointListFail = new PointPairList();
             for (i = 0; i < m_TimeList.Count; i++)
@@ -855,8 +850,7 @@ namespace EvlaRel
             string str1 = ((Array)e.Data.GetData(DataFormats.FileDrop)).GetValue(0).ToString();
             try
             {
-                string filePath = (string)str1;
-                DoOpenOperation(filePath);
+                DoOpenOperation(str1);
             }
             catch (Exception ex)
             {

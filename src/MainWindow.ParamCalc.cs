@@ -459,11 +459,9 @@ namespace EvlaRel
                 uiKi = 31;
             }
 
-            byte byWKhz;
             byte byWoutMax;
             byte byWkbrake;
             byte byWkw;
-            byWKhz = 0;
             byWoutMax = m_sMotorParamCfg.m_sRunCfg.byWoutMax;
             byWkbrake = m_sMotorParamCfg.m_sWindHandleCfg.byBrakeTime;
             byWkw = m_sMotorParamCfg.m_sWindHandleCfg.byRevBrakeSpeed;

@@ -341,12 +341,9 @@ namespace EvlaRel
             comboBox_SpiDebug.Items.Add((string)FindResource("Cfg_UserEnable0"));
             comboBox_SpiDebug.Items.Add((string)FindResource("Cfg_UserEnable1"));
             comboBox_SpiDebug.SelectedIndex = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug;
-            byte SpiDebug;
-            SpiDebug = 0;
-            SpiDebug = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug;
             // HandleSpiDebug takes the raw stored byte, not the combo box index, although both
             // hold the same value at this point.
-            HandleSpiDebug(SpiDebug);
+            HandleSpiDebug(m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug);
             comboBox_MotorDir.Items.Add((string)FindResource("Cfg_UserMotorDir0"));
             comboBox_MotorDir.Items.Add((string)FindResource("Cfg_UserMotorDir1"));
             comboBox_MotorDir.SelectedIndex = m_sMotorParamCfg.m_sUserStatusInfoCfg.byMotorDir;

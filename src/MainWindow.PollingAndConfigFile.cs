@@ -452,14 +452,12 @@ namespace EvlaRel
         public int SaveSpecifyConfig(String filename)
         {
             int i32ResultValue = 0;
-            String strFileFolder;
             // With no loaded config object there is nothing to save, so the method returns 1
             // without touching the file.
             if (commonConfigSetting == null)
                 return 1;
-            strFileFolder = filename;
             // Any non-zero code from SaveConfig is passed back to the caller unchanged.
-            i32ResultValue = commonConfigSetting.SaveConfig(strFileFolder);
+            i32ResultValue = commonConfigSetting.SaveConfig(filename);
             if (i32ResultValue != 0)
             {
                 return i32ResultValue;

@@ -40,8 +40,6 @@ namespace EvlaRel
                 || selectItem.DisplayName == "FOC Parameter" || selectItem.DisplayName == "Motor & Hardware")
             {
                 tabControl1.SelectedIndex = selectedIndex;
-
-                string strArrtitbute = groupBox_mortorHwParam.Header.ToString();
             }
             else if (selectItem.DisplayName == "Setting2" || selectItem.DisplayName == "Others" || selectItem.DisplayName == "Protection"
                 || selectItem.DisplayName == "RSD" || selectItem.DisplayName == "Chip Setting")

@@ -133,9 +133,7 @@ namespace EvlaRel
         private void comboBox_SpiDebug_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug = (byte)(comboBox_SpiDebug.SelectedIndex); 
-            byte bySpiDebug = 0;
-            bySpiDebug = (byte)(m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug);
-            HandleSpiDebug(bySpiDebug);
+            HandleSpiDebug(m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug);
         }
         
         /// <summary>
@@ -299,8 +297,7 @@ namespace EvlaRel
             commonConfigSetting.m_strUID1 = strValue;
 
             // Speed control is exported as plain decimal text, unlike the hex fields above it.
-            byte value = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl;
-            commonConfigSetting.m_strSpdCtrl = value.ToString();
+            commonConfigSetting.m_strSpdCtrl = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl.ToString();
 
             commonConfigSetting.m_bySpiDebug = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug;
             commonConfigSetting.m_byMotorDir = m_sMotorParamCfg.m_sUserStatusInfoCfg.byMotorDir;
@@ -380,9 +377,7 @@ namespace EvlaRel
             // subtracts 1 again.
             m_sMotorParamCfg.m_sIpdAlignCfg.byIPDCurrentSet = (byte)(comboBox_IPDCurrentSet.SelectedIndex + 1);
             m_sMotorParamCfg.m_sIpdAlignCfg.byIPDTestEn = (byte)(comboBox_IPDTestEn.SelectedIndex);
-            string strDelay = textBox_IPDAlignAngle.Text;
-            UInt16 iDelay = UInt16.Parse(strDelay);
-            m_sMotorParamCfg.m_sIpdAlignCfg.wIPDAlignAngle = iDelay;  
+            m_sMotorParamCfg.m_sIpdAlignCfg.wIPDAlignAngle = UInt16.Parse(textBox_IPDAlignAngle.Text);
             m_sMotorParamCfg.m_sIpdAlignCfg.byAlignEn = (byte)(comboBox_PreLocationEn.SelectedIndex);
             m_sMotorParamCfg.m_sIpdAlignCfg.byAlignDuty = (byte)(comboBox_PreCurrent.SelectedIndex);
             m_sMotorParamCfg.m_sIpdAlignCfg.byAlignTime = (byte)(comboBox_PreLocTime.SelectedIndex);

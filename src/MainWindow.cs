@@ -34,8 +34,6 @@ namespace EvlaRel
                 UInt32 dwRegAdd = 0;
                 UInt32 dwRegVal = 0;
                 string strSave = "";
-                string strDatErrAdd = "";
-                string strDatErrVal = "";
                 bool bFirstAdd = true;
                 if (bFirstAdd)
                 {
@@ -56,16 +54,14 @@ namespace EvlaRel
                     // so 0x1A5 prints as 0xA5.
                     byte RegAdd =  (byte)dwRegAdd;
                     string sRegAdd = string.Format("   Reg[0x{0:X2}]", RegAdd);
-                    strDatErrAdd = sRegAdd;
                     
 
                     byte RegVal = (byte)dwRegVal;
                     string sRegVal = string.Format(" 0x{0:X2}", RegVal);
-                    strDatErrVal = sRegVal;
 
-                    strSave += (strDatErrAdd);
+                    strSave += (sRegAdd);
                     strSave += (" = ");
-                    strSave += (strDatErrVal);
+                    strSave += (sRegVal);
                     strSave += "\r\n";
                 }
                 // Drops the final character, the '\n' of the last "\r\n". With no registers this
@@ -192,7 +188,6 @@ namespace EvlaRel
             // stops the whole run with 1.
             for (Int32 i = 0; i < m_DevList.Count; i++)
             {
-                string i32SN = m_DevList.ElementAt(i).m_strDevSN;
                 if (m_DevList.ElementAt(i).DevWorkState == CDevListItemData.WORKER_STATE.WS_ENDEDTASK)
                     m_DevList.ElementAt(i).DevWorkState = CDevListItemData.WORKER_STATE.WS_READY;
                 //判断设备状态
@@ -263,8 +258,7 @@ namespace EvlaRel
                 }
 
                 // DEBUG显示进度
-                ProgressBar downpb1 = new ProgressBar();
-                downpb1 = (ProgressBar)statusBar1.Items.GetItemAt(6);
+                ProgressBar downpb1 = (ProgressBar)statusBar1.Items.GetItemAt(6);
                 Duration duration1 = new Duration(TimeSpan.FromSeconds(1));
                 DoubleAnimation doubleanimation1 = new DoubleAnimation(70, duration1);
                 downpb1.BeginAnimation(ProgressBar.ValueProperty, doubleanimation1);
@@ -317,8 +311,7 @@ namespace EvlaRel
                     break;
 
                 //DEBUG显示进度
-                ProgressBar downpb2 = new ProgressBar();
-                downpb2 = (ProgressBar)statusBar1.Items.GetItemAt(6);
+                ProgressBar downpb2 = (ProgressBar)statusBar1.Items.GetItemAt(6);
                 Duration duration2 = new Duration(TimeSpan.FromSeconds(1));
                 DoubleAnimation doubleanimation2 = new DoubleAnimation(90, duration2);
                 downpb2.BeginAnimation(ProgressBar.ValueProperty, doubleanimation2);
@@ -330,14 +323,12 @@ namespace EvlaRel
                 statusBar1.Items.Refresh();
 
                 //  写完寄存器参数
-                byte opt_type_motor = 1;           //需要操作的类型
                 byte spd_ctrl_mode = m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd;      //速度控制模式
                 // Unless the speed control mode is 2, command 2 is sent with the full register set
                 // to clear the override. The result of setting the operation type is not checked
                 // here.
                 if (spd_ctrl_mode != SpdCtrlM_I2C)
                 {               
-                    opt_type_motor = 0;
                     opt_type = 1;
                     byCmdType = 19;
 
@@ -352,8 +343,7 @@ namespace EvlaRel
                 }
 
                 //DEBUG显示进度
-                ProgressBar downpb3 = new ProgressBar();
-                downpb3 = (ProgressBar)statusBar1.Items.GetItemAt(6);
+                ProgressBar downpb3 = (ProgressBar)statusBar1.Items.GetItemAt(6);
                 Duration duration3 = new Duration(TimeSpan.FromSeconds(1));
                 DoubleAnimation doubleanimation3 = new DoubleAnimation(100, duration3);
                 downpb3.BeginAnimation(ProgressBar.ValueProperty, doubleanimation3);
@@ -486,7 +476,6 @@ namespace EvlaRel
         /// </summary>
         private void timer_Tick(object sender, EventArgs e)
         {
-            byte tmp = m_byMotorStatus;
             textBox_MotorStatus.Text = m_byMotorStatus.ToString();
             // update status bar infomation
             StringBuilder strMotorState = new StringBuilder();
@@ -509,7 +498,6 @@ namespace EvlaRel
                 StringBuilder strFault = new StringBuilder();
                 strFault.Capacity = 30;
                 GetFaultStringByIndex(strFault, m_byFaultStatus);
-                byte temp = m_byFaultStatus;
                 textBox_FaultStatus.Text = m_byFaultStatus.ToString();                           
 
                 if (m_eBtnOptType == E_BtnOptType.eBtn_OPT_ON_OFF_TEST)
@@ -530,11 +518,10 @@ namespace EvlaRel
                             m_byOldFaultVal = m_byFaultStatus;
                             OutputDebugString("old_val" + m_byOldFaultVal.ToString());
                             m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = 0;
-                            int i32Ret = ExecuteDebugOperation();
-                            string strPath = m_strFilePath;
+                            ExecuteDebugOperation();
                             m_strFailRemark = strFault.ToString();
                             OutputDebugString(m_strFailRemark);
-                            SaveAsExcel(strPath);
+                            SaveAsExcel(m_strFilePath);
                         }
                     }
                     else
@@ -553,7 +540,6 @@ namespace EvlaRel
                 StringBuilder strFault = new StringBuilder();
                 strFault.Capacity = 30;
                 GetFaultStringByIndex(strFault, m_byFaultStatus);
-                byte temp = m_byFaultStatus;
                 textBox_FaultStatus.Text = m_byFaultStatus.ToString();
             }
             // Update motor speed
@@ -567,9 +553,6 @@ namespace EvlaRel
             // and the countdown is reset to 6.
             if ((wMotorSpeedVal == 0 && m_byMotorStatus == 0))
             {
-                string str1 = "ms" + m_byMotorStatus.ToString();
-                string str2 = "rs" + m_wRunningSpeed.ToString();
-                string old_str = str1 + str2;
                 if (myStoryboard != null)
                 {
                     if (m_byFlagEllipseStopCnt > 0)
@@ -580,8 +563,7 @@ namespace EvlaRel
                             myStoryboard.Remove(flagEllipse);
                             myStoryboard = null;
                             m_byFlagEllipseStopCnt = 6;
-                            Ellipse tbShowStatus1 = new Ellipse();
-                            tbShowStatus1 = (Ellipse)statusBar1.Items.GetItemAt(4);
+                            Ellipse tbShowStatus1 = (Ellipse)statusBar1.Items.GetItemAt(4);
                             tbShowStatus1.Fill = Brushes.Yellow;
 
                             TextBlock tbShowLocation1 = null;
@@ -603,14 +585,12 @@ namespace EvlaRel
                 }
             }
        
-            Ellipse tbShowStatus = new Ellipse();
-            tbShowStatus = (Ellipse)statusBar1.Items.GetItemAt(4);
+            Ellipse tbShowStatus = (Ellipse)statusBar1.Items.GetItemAt(4);
             // The status bar ellipse always mirrors the main status light.
             tbShowStatus.Fill = flagEllipse.Fill;
 
             statusBar1.Items.Refresh();
 
-            UInt16 speed = (UInt16)wMotorSpeedVal;
             textBox_TargetSpeed.Text = wMotorSpeedVal.ToString();
 
             // Update UI

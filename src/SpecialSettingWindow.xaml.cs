@@ -432,7 +432,6 @@ namespace EvlaRel
         {
             int iRet = 0;
             String strBinFileName = textBox_ReadEfuse.Text;
-            String addrValue;
             // An empty path stops the read before any chip access. The text box can also be typed
             // into directly, so the path is not guaranteed to come from the save dialog.
             if (strBinFileName.Length == 0)
@@ -456,8 +455,7 @@ namespace EvlaRel
                         // Shown as four uppercase hex digits with leading zeros, for example 0x1A3
                         // becomes "0x01A3". The value must fit in 16 bits to stay four digits
                         // wide.
-                        addrValue = string.Format("0x{0:X4}", m_tMainWindow.m_wTgtSrcVal);
-                        label_readEfuseAdmin.Content = addrValue;
+                        label_readEfuseAdmin.Content = string.Format("0x{0:X4}", m_tMainWindow.m_wTgtSrcVal);
                         label_EfuseStatus.Content = "Status1:100%.Read efuse successfully";
                     }
                 }
